@@ -1,0 +1,72 @@
+using gardaLia.Dialogs;
+using gardaLia.Engine;
+using gardaLia.ViewModels.CallWindow;
+using Common.ViewModels;
+using System;
+using gardaLia.Views.ExtensionMethods;
+
+namespace gardaLia.Presenters
+{
+    /// <summary>
+    /// Shows shared contacts received during a call, reusing an open window for later contacts. It
+    /// subscribes when created, so Dispose must be called to unsubscribe.
+    /// </summary>
+    class SharedContactPresenter : IDisposable
+    {
+        public SharedContactWindow View { get; private set; }
+        public SharedContactVM ViewModel { get; private set; }
+
+        public SharedContactPresenter()
+        {
+            ConferenceManager.ShareContactReceive += OnShareContactReceive;
+        }
+
+        public void Dispose()
+        {
+            if (View != null)
+                View.Close();
+
+            ConferenceManager.ShareContactReceive -= OnShareContactReceive;
+        }
+
+
+        private void OnShareContactReceive(SharedContact sharedContact)
+        {
+            // Assigned before the dispatch, so a quick second contact can replace this one before
+            // the window binds to it.
+            ViewModel = new SharedContactVM(sharedContact);
+
+            App.Current.Dispatcher.BeginInvoke((Action)(() =>
+            {
+                if (View == null)
+                {
+                    View = new SharedContactWindow { DataContext = ViewModel };
+
+                    // Display the Shared Contact Window modally over the Call Window.
+                    View.SetOwner(NavigationPresenter._videoCallWindow);
+                    View.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+
+                    View.Closed += View_Closed;
+                    ViewModel.CloseRequested += View.Close;
+
+                    View.ShowDialog();
+                }
+                else
+                    View.DataContext = ViewModel;
+            }));
+        }
+
+        /// <summary>
+        /// Clears both references so the next shared contact opens a new window.
+        /// </summary>
+        private void View_Closed(object sender, EventArgs e)
+        {
+            ViewModel.Dispose();
+            ViewModel = null;
+            View = null;
+
+            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
+            System.Windows.Application.Current.Activate();
+        }
+    }
+}

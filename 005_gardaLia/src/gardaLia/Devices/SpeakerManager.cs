@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using gardaLia.Helpers;
+
+namespace gardaLia.Devices
+{
+    public abstract unsafe class SpeakerManager
+    {
+        /// <summary>
+        /// Filled by Refresh; the base class never creates this list.
+        /// </summary>
+        public List<Speaker> Speakers;
+
+        public abstract void Refresh();
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace gardaLia.Views.Windows.PromoPages
+{
+    public partial class ShareTextWindow : Window
+    {
+        /// <summary>
+        /// All content and behaviour come from the markup loaded here.
+        /// </summary>
+        public ShareTextWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

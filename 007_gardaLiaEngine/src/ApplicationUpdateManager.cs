@@ -1,0 +1,4 @@
+namespace gardaLia.Engine
+{
+public delegate void ApplicationUpdateEvent(ApplicationUpdate applicationUpdate);
+}

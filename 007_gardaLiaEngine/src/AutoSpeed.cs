@@ -1,0 +1,13 @@
+namespace gardaLia.Engine
+{
+/// <summary>
+/// Legacy is zero, so a default value selects Legacy.
+/// </summary>
+public enum AutoSpeed
+{
+Legacy = 0,
+Limited = 1,
+Auto = 2
+}
+}
+#pragma warning restore 1591

@@ -1,0 +1,34 @@
+namespace gardaLia.Engine
+{
+#pragma warning disable 1591
+/// <summary>
+/// Values are not in declaration order: Favorite 4 comes after DialPad 5, MyPhone 16 after UIButton
+/// 17; implicit members follow the member above them, so CallWithEncryption is 27.
+/// </summary>
+public enum DialSource
+{
+Unknown = 0,
+Contact,
+CallHistory,
+SignMail,
+DialPad = 5,
+Favorite = 4,
+Vrcl = 6,
+RecentCalls = 8,
+InternetSearch = 10,
+WebDial,
+PushNotificationMissedCall,
+PushNotificationSignMail,
+CorporateDirectory,
+FastSearch,
+UIButton = 17,
+MyPhone = 16,
+DirectSignMail = 21,
+DirectSignMailFailure,
+CallHistoryDisconnected,
+RecentCallsDisconnected,
+BlockList = 26,
+CallWithEncryption,
+}
+#pragma warning restore 1591
+}

@@ -1,0 +1,12 @@
+namespace gardaLia.Engine
+{
+	/// <summary>
+	/// Private constructor, so no instance can be created from outside the class.
+	/// </summary>
+	public class NetworkUtility
+	{
+		private NetworkUtility()
+		{
+		}
+	}
+}

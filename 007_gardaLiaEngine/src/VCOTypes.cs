@@ -1,0 +1,12 @@
+namespace gardaLia.Engine
+{
+/// <summary>
+/// Zero means no VCO line, so a default value disables VCO.
+/// </summary>
+public enum VCOTypes
+{
+None = 0,
+OneLine = 1,
+TwoLine = 2,
+}
+}

@@ -1,0 +1,22 @@
+namespace gardaLia.Engine
+{
+/// <summary>
+/// NotAvailable is zero, so an uninitialized state reads as not available.
+/// </summary>
+public enum DhviCallState
+{
+NotAvailable = 0,
+Capable = 1,
+Connecting = 2,
+Connected = 3,
+Failed = 4,
+}
+public enum HearingCallStatus
+{
+Disconnected = 0,
+Connecting = 1,
+Connected = 2,
+}
+}
+#pragma warning disable 1591
+#pragma warning restore 1591
