@@ -8,7 +8,9 @@ namespace gardaLia.DataModels.Logging
     {
         LDAP,
         ERROR,
-        AppReady
+        AppReady,
+        ApplicationStartup,
+        INF
     }
 
     public interface IEventType

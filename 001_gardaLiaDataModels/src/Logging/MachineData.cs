@@ -10,7 +10,8 @@ namespace gardaLia.DataModels.Logging
     public enum NetworkType
     {
         WiFi,
-        Wired
+        Wired,
+        Wireless = WiFi
     }
 
     /// <summary>

@@ -12,6 +12,8 @@ namespace gardaLia
         NoCameraFound,
         NoCameraVideo,
         WaitingForVideo,
-        PrivacyEnabled
+        PrivacyEnabled,
+        PRIVACY_MODE = PrivacyEnabled,
+        Idle = Normal
     }
 }
