@@ -12,6 +12,9 @@ Accepting                 = 1,
 Accepted                  = 2,
 Rejecting                 = 3,
 Rejected                  = 4,
+Pending = Accepting,
+Received = NeedsAcceptance,
+RejectionPending = Rejecting,
 }
 #pragma warning restore 1591
 }

@@ -7,7 +7,10 @@ public enum AutoSpeed
 {
 Legacy = 0,
 Limited = 1,
-Auto = 2
+Auto = 2,
+Off = Legacy,
+HD3600 = Limited,
+HD7200 = Auto,
 }
 }
 #pragma warning restore 1591

@@ -8,7 +8,7 @@ namespace gardaLia.Engine
     /// Callback handle for block-list error signals. It also owns the native signal connection that
     /// calls through the handle's pointer.
     /// </summary>
-    internal class BlockListErrorSignalHandler : BlockListErrorCallbackHandle
+    internal partial class BlockListErrorSignalHandler : BlockListErrorCallbackHandle
     {
         private unsafe CstiSignalConnection* m_signalConnection;
 

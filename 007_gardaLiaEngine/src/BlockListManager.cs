@@ -8,7 +8,7 @@ namespace gardaLia.Engine
     /// Turns native block-list error responses into managed events, and reports change notices for
     /// the affected item.
     /// </summary>
-    public class BlockListManager
+    public partial class BlockListManager
     {
         private unsafe IstiBlockListManager* m_blockListManager;
         private BlockListErrorSignalHandler m_errorCallback;

@@ -5,7 +5,7 @@ namespace gardaLia.Engine
     /// <summary>
     /// Boolean setting stored as an integer, 1 for true and 0 for false.
     /// </summary>
-    public class BoolProperty : CoreProperty
+    public partial class BoolProperty : CoreProperty
     {
         private bool _defaultValue;
 

@@ -6,11 +6,18 @@ User,
 Phone,
 LocalDevice,
 LocalUser,
+System = Phone,
+Implementation = LocalDevice,
+Local = LocalDevice,
+SelraZoPhone = Phone,
+Call = 4,
+Unknown = 5,
 }
 public enum PropertyStorageLocation
 {
 Persistent,
 Temporary,
+User = 2,
 }
 public enum StorageLocation
 {
@@ -23,6 +30,8 @@ NotSubmitted = 0,
 Submitted = 1,
 VPUserVerify = 2,
 Unknown = 3,
+NotRequired = 4,
+ChangedAddressNotValidated = 5,
 }
 /// <summary>
 /// The error codes have the high bit set, so they are negative as int, as the trailing values show;

@@ -2,7 +2,7 @@ namespace gardaLia.Engine
 {
     using System.Runtime.ExceptionServices;
 
-    public class CallHistoryManager
+    public partial class CallHistoryManager
     {
         private unsafe IstiCallHistoryManager* m_pCallHistoryManager;
 

@@ -13,12 +13,28 @@ Dialed = 5,
 Contact = 6,
 Blocked = 7,
 Recent = 8,
+Received = Answered,
+ReceivedCalls = Answered,
+MissedCall = Missed,
+MissedCalls = Missed,
+DialedCalls = Dialed,
+Phonebook = Contact,
+BlockList = Blocked,
+Available = 9,
+BlockedVP = 10,
+Business = 11,
+Inaccessible = 12,
+LDAP = 13,
+PrivateContact = 14,
 }
 public enum LdapSearchScope
 {
 Base,
 OneLevel,
-Subtree
+Subtree,
+LDAP_SCOPE_BASE = Base,
+LDAP_SCOPE_ONELEVEL = OneLevel,
+LDAP_SCOPE_SUBTREE = Subtree,
 }
 }
 #pragma warning restore 1591

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using gardaLia.Engine;
 using System;
 using System.Collections.Generic;
-using gardaLia.Data;
 using System.ComponentModel;
 using System.Diagnostics.Contracts;
 using System.Net.NetworkInformation;
@@ -14,11 +13,10 @@ using System.Runtime.InteropServices;
 using System.Timers;
 using System.Threading;
 using System.Linq;
-using gardaLia.Globalization;
 
 namespace gardaLia.Engine
 {
-    public class ConferenceManager
+    public partial class ConferenceManager
     {
         #region Events
         /// <summary>

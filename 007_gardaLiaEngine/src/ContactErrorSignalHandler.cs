@@ -4,7 +4,7 @@ namespace gardaLia.Engine
     using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;
 
-    internal class ContactErrorSignalHandler : ContactErrorCallbackHandle
+    internal partial class ContactErrorSignalHandler : ContactErrorCallbackHandle
     {
         private unsafe CstiSignalConnection* m_signalConnection;
 

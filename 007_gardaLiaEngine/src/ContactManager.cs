@@ -7,7 +7,7 @@ namespace gardaLia.Engine
     /// <summary>
     /// Turns native contact-manager error responses into managed events.
     /// </summary>
-    public class ContactManager
+    public partial class ContactManager
     {
         private unsafe IstiContactManager* m_pContactManager;
         private ContactErrorSignalHandler m_errorCallback;

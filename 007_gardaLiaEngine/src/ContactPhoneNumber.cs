@@ -7,7 +7,7 @@ namespace gardaLia.Engine
 	/// Holds one dialable number of a contact; PublicId and DialString are never null after
 	/// construction, since missing values get a new GUID or an empty string.
 	/// </summary>
-	public class ContactPhoneNumber
+	public partial class ContactPhoneNumber
 	{
 		public ContactPhoneNumber(int itemId, string publicId, PhoneNumberType type, string dialString)
 		{

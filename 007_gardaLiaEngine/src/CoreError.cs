@@ -6,7 +6,7 @@ using Vp200Ui;
 
 namespace gardaLia.Engine
 {
-	public class CoreError : IDisposable
+	public partial class CoreError : IDisposable
 	{
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace gardaLia.Engine
 {
-	public partial class CoreService
+	public unsafe partial class CoreService
 	{
 		public static event ImageUpload ImageURLUploadGet;
 		protected static void raise_ImageURLUploadGet(uint value0, string value1, string value2, string value3)

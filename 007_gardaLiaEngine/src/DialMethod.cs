@@ -14,5 +14,10 @@ Unknown = 8,
 OtherVRSProvider = 10,
 UnknownWithVCO,
 VrsDisconnected,
+VRS = VideoRelayService,
+VrsVi = VideoRelayServiceWithVCO,
+Relay = 13,
+FreePhone = 14,
+EmergencyCall = 15,
 }
 }

@@ -9,7 +9,7 @@ namespace gardaLia.Engine
     /// Text stored as Base64 of data protected for the current Windows user, so only that user can
     /// decrypt it.
     /// </summary>
-    public class EncryptedStringProperty : StringProperty
+    public partial class EncryptedStringProperty : StringProperty
     {
         public override string Value
         {

@@ -7,7 +7,7 @@ namespace gardaLia.Engine
     /// Enumeration setting stored as the integer of its member. The casts through object assume the
     /// enumeration's underlying type is int.
     /// </summary>
-    public class EnumProperty<EnumType> : CoreProperty
+    public partial class EnumProperty<EnumType> : CoreProperty
         where EnumType : Enum
     {
         private readonly EnumType _defaultValue;

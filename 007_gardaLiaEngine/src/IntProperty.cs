@@ -6,7 +6,7 @@ namespace gardaLia.Engine
     /// Integer setting backed by the core property store; the default is returned whenever no value
     /// is stored.
     /// </summary>
-    public class IntProperty : CoreProperty
+    public partial class IntProperty : CoreProperty
     {
         private readonly int _defaultValue;
 

@@ -8,7 +8,7 @@ namespace gardaLia.Engine
     /// Callback handle for signals that carry an int. It also owns the native signal connection
     /// that calls through the handle's pointer.
     /// </summary>
-    internal class IntSignalHandler : IntCallbackHandle
+    internal partial class IntSignalHandler : IntCallbackHandle
     {
         private unsafe CstiSignalConnection* m_signalConnection;
 

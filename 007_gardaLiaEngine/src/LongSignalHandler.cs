@@ -8,7 +8,7 @@ namespace gardaLia.Engine
     /// Callback handle for signals that carry a long. It also owns the native signal connection
     /// that calls through the handle's pointer.
     /// </summary>
-    internal class LongSignalHandler : LongCallbackHandle
+    internal partial class LongSignalHandler : LongCallbackHandle
     {
         private unsafe CstiSignalConnection* m_signalConnection;
 

@@ -56,12 +56,20 @@ MessageFromOther = 3,
 NewsItem = 4,
 FromTechSupport = 5,
 DirectSignMail = 9,
+DirectMail = DirectSignMail,
+ScribeInbox = 10,
+CarbonInbox = 11,
+AslHubMDN = 12,
+InterpreterInbox = 13,
 }
 public enum MessageListItemType
 {
 Unknown = 0,
 VideoCenter = 1,
-SignMail = 2
+SignMail = 2,
+SignMailMessage = SignMail,
+TordelorMessage = VideoCenter,
+Call = 3,
 }
 /// <summary>
 /// MessageDownloadUrlListGetResult is implicitly 12 while SignMailSendResult is set to 9, which is
@@ -119,6 +127,12 @@ DEFAULT,
 PERSONAL,
 PERSONALTEXT,
 TEXT,
+None = NONE,
+Default = DEFAULT,
+RoamingVideo = PERSONAL,
+RecordedText = PERSONALTEXT,
+RecordedVideoAndRoamingText = 5,
+Text = TEXT,
 }
 #pragma warning restore 1591
 }

@@ -6,7 +6,7 @@ using Vp200Ui;
 
 namespace gardaLia.Engine
 {
-	public class MessageError : IDisposable
+	public partial class MessageError : IDisposable
 	{
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)

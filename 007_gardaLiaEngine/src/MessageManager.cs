@@ -7,7 +7,7 @@ namespace gardaLia.Engine
 	/// <summary>
 	/// Relays the native message-count signal to managed subscribers.
 	/// </summary>
-	public class MessageManager
+	public partial class MessageManager
 	{
 		public delegate void MessageCountDelegate(int count);
 

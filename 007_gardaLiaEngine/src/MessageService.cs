@@ -6,7 +6,7 @@ namespace gardaLia.Engine
 	//
 	// Summary:
 	//     Provides access to the messaging features of selrazoVP.
-	public class MessageService
+	public partial class MessageService
 	{
 		private MessageService()
 		{

@@ -6,7 +6,7 @@ namespace gardaLia.Engine
     /// Boolean whose public value is the inverse of what is stored. For example, setting Value to
     /// true stores 0.
     /// </summary>
-    public class NegatedBoolProperty : BoolProperty
+    public partial class NegatedBoolProperty : BoolProperty
 
     {
         public NegatedBoolProperty(string name, PropertyType type, bool defaultValue, StorageLocation location)

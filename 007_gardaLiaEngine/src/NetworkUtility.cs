@@ -3,7 +3,7 @@ namespace gardaLia.Engine
 	/// <summary>
 	/// Private constructor, so no instance can be created from outside the class.
 	/// </summary>
-	public class NetworkUtility
+	public partial class NetworkUtility
 	{
 		private NetworkUtility()
 		{

@@ -18,6 +18,14 @@ Disconnected = 1 << 7,
 CriticalError = 1 << 8,
 InitiatingTransfer = 1 << 9, // This state should be temporary as the Core decides if the number is valid to initiate a transfer, this allows us to sequence icon state changes along with initiateTransfer method calls
 Transfering = 1 << 10, // This state should be temporary as the Core decides if the transfer is completed
+Setup = 1 << 11,
+Incoming = 1 << 12,
+Terminated = Disconnected,
+ACTIVE = Connected,
+WAIT = Connecting,
+CLOSE = Disconnecting,
+CimNotificationReceived = 1 << 13,
+CreatedCirCallSession = 1 << 14,
 }
 /// <summary>
 /// Bit 16 is unused: Unreachable is bit 15 and LocalHangup is bit 17.
@@ -92,6 +100,26 @@ AnonymousDirectSignMailNotAllowed,
 LocalHangupBeforeAnswer = 22,
 LocalHangupBeforeDirectoryResolve,
 EncryptionRequired = 28,
+LocalHangup = LocalHangupBeforeAnswer,
+RemoteHangup = 29,
+Rejected = RemoteSystemRejected,
+Busy = RemoteSystemBusy,
+CallTransferring = 30,
+CallRedirectSignMail = 31,
+DialStringUnreachable = RemoteSystemUnreachable,
+Unlicensed = 32,
+InvalidAddress = 33,
+MustSignOut = 34,
+RegistrationFailure = 35,
+SmartConnectError = 36,
+BadCredential = 37,
+AddressInUse = 38,
+EncryptionNotAllowed = 39,
+EncryptionDialStringError = 40,
+AccessDenied = 41,
+NotOnNetwork = RemoteSystemOutOfNetwork,
+NotRegistered = RemoteSystemUnregistered,
+PersonalIdUnavailable = 42,
 }
 /// <summary>
 /// NotSet is -1, so a default of zero reads as Update.
@@ -108,12 +136,28 @@ WorkIssuedMobileDevice,
 OtherSharedSpace,
 OtherPrivateSpace,
 Prison,
-Restricted
+Restricted,
+Campus = 10,
+Home = PrivateLivingSpace,
+Federal = 11,
+School = 12,
+Hospital = 13,
+Government = 14,
+State = 15,
+Enterprise = 16,
+Community = 17,
+Local = 18,
+Undefined = 19,
+Unset = NotSet,
+CurrentLocation = Update,
+RemoteSte = 20,
 }
 public enum TransferFailedReason
 {
 Unspecified = 0,
 UnableToTransferTo911,
+UnableToConnectCall = 2,
+UnableToTransferCall = 3,
 }
 /// <summary>
 /// Bit values with no zero member, so a default-initialized field matches neither direction.
@@ -122,6 +166,7 @@ public enum CallDirection
 {
 Incoming = 1 << 0,
 Outgoing = 1 << 1,
+INBOUND = Incoming,
 }
 /// <summary>
 /// SIP is bit 1 (value 2), not 1.

@@ -10,6 +10,8 @@ Disabled = -1,
 Hidden = 0,
 ReadOnly = 1,
 ReadWrite = 2,
+None = Hidden,
+Conference = 3,
 }
 }
 #pragma warning disable 1591

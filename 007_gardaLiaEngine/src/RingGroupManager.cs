@@ -3,7 +3,7 @@ namespace gardaLia.Engine
 	/// <summary>
 	/// Has no members yet; the constructor only allows instances to be created.
 	/// </summary>
-	public class RingGroupManager
+	public partial class RingGroupManager
 	{
 		public RingGroupManager()
 		{

@@ -8,6 +8,9 @@ public enum RingGroupMemberState
 Unknown = 0,
 Active = 1,
 Pending = 2,
+Accepted = Active,
+Ready = 3,
+Invalid = 4,
 }
 }
 #pragma warning disable 1591

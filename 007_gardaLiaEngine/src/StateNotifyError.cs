@@ -6,7 +6,7 @@ using Vp200Ui;
 
 namespace gardaLia.Engine
 {
-	public class StateNotifyError : IDisposable
+	public partial class StateNotifyError : IDisposable
 	{
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)

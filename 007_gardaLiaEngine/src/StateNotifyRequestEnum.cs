@@ -54,7 +54,12 @@ RingGroupInfoChanged,
 DisplayRingGroupWizard = 39,
 AgreementChanged = 40,
 UserNotification = 41,
-ProfileImageChanged = 42
+ProfileImageChanged = 42,
+ServerShutDown = 43,
+AgreementUpdated = AgreementChanged,
+ACDRoutingChanged = 44,
+BackToDefaultProfilePhoto = 45,
+UserAssociated = 46,
 }
 /// <summary>
 /// Values 1 to 14 and -5 to -1 match the same names in CoreErrorEnum.

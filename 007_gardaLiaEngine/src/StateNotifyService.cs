@@ -3,7 +3,7 @@ namespace gardaLia.Engine
 	/// <summary>
 	/// Static events for state notifications; instances can only be made inside this assembly.
 	/// </summary>
-	public class StateNotifyService
+	public partial class StateNotifyService
 	{
 		internal StateNotifyService()
 		{

@@ -5,7 +5,7 @@ namespace gardaLia.Engine
     /// <summary>
     /// Text setting; the default is returned whenever no text is stored.
     /// </summary>
-    public class StringProperty : CoreProperty
+    public partial class StringProperty : CoreProperty
     {
         protected readonly string _defaultValue;
 

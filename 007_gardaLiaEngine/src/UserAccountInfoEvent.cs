@@ -14,7 +14,9 @@ Unknown = 0,
 UserLoggedOut = 1,
 InvalidCredentials = 2,
 LoggedInOnAnotherDevice = 3,
-PasswordChanged = 4
+PasswordChanged = 4,
+DuplicateLogin = LoggedInOnAnotherDevice,
+UserCredentialsUpdated = PasswordChanged,
 }
 public enum LoginFailureReason
 {

@@ -8,5 +8,11 @@ public enum VCOTypes
 None = 0,
 OneLine = 1,
 TwoLine = 2,
+Disabled = None,
+Enabled = OneLine,
+CallbackOnly = 3,
+NO_VCO = None,
+FULL_VCO = OneLine,
+TWO_LINE_VCO = TwoLine,
 }
 }

@@ -11,7 +11,10 @@ public enum SecureCallMode
 {
 NotPreferred = 0,
 Preferred = 1,
-Required =2
+Required =2,
+Secure = Required,
+UseAbsolutely = 3,
+SecoreRegistered = 4,
 }
 }
 #pragma warning restore 1591

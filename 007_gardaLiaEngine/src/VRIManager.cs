@@ -10,6 +10,11 @@ Capable = 1,
 Connecting = 2,
 Connected = 3,
 Failed = 4,
+NEW = 5,
+WILL_PLACE = 6,
+IN_QUEUE = 7,
+CONNECTING = Connecting,
+Enabled = Capable,
 }
 public enum HearingCallStatus
 {

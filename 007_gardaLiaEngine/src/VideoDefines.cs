@@ -15,6 +15,8 @@ public enum ColorSpace
 {
 COLORSPACE_I420 = 0,
 COLORSPACE_NV12 = 1,
+RGB24 = 2,
+YUV422 = 3,
 }
 /// <summary>
 /// Plain value struct; a default instance has Width and Height of zero.

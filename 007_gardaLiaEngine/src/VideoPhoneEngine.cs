@@ -9,7 +9,7 @@ namespace gardaLia.Engine
     /// Process-wide singleton that holds the native engine pointer and the manager objects built on
     /// it.
     /// </summary>
-    public class VideoPhoneEngine
+    public partial class VideoPhoneEngine
     {
         private bool _VRCLEnabled = false;
         public ContactManager Contacts;
@@ -72,6 +72,11 @@ namespace gardaLia.Engine
             get
             {
                 return this._VRCLEnabled;
+            }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                this._VRCLEnabled = value;
             }
         }
 

@@ -17,6 +17,13 @@ public enum TraceCategory
           AppNotify,
           Engine,
           Settings,
+Application = 8,
+DispatcherTrace = 9,
+GeneralTrace = 10,
+UI = 11,
+UNEXPECTED_EVENT = 12,
+VideoTrace = 13,
+View = 14,
 }
 #pragma warning restore 1591
 }
