@@ -190,7 +190,7 @@ namespace gardaLia.Views.CustomControls
         /// Expects digits only, so separators from earlier passes never pile up. Each Insert shifts
         /// later positions, which is why the indices allow for dashes already added.
         /// </summary>
-        private string InsertDashes(string tempText)
+        internal static string InsertDashes(string tempText)
         {
             // Don't format SIP addresses
             if (!tempText.ToLower().StartsWith("sip"))

@@ -6,10 +6,9 @@ namespace gardaLia.Views.MarkupExtensions
     public class SubstringConverterExtension : MarkupExtension
     {
         /// <summary>
-        /// This static holds an instance of this extension type, and ProvideValue returns that
-        /// instance.
+        /// One shared converter serves all bindings, so it must not keep per-binding state.
         /// </summary>
-        static SubstringConverterExtension converter = new SubstringConverterExtension();
+        static Converters.SubstringConverter converter = new Converters.SubstringConverter();
         public SubstringConverterExtension():base()
         {
 

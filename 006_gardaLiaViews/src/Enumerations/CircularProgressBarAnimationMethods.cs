@@ -1,0 +1,8 @@
+namespace gardaLia.Views.Enumerations
+{
+    public enum CircularProgressBarAnimationMethods
+    {
+        Spinning,
+        Marching
+    }
+}
