@@ -13,7 +13,9 @@ namespace gardaLia.Devices
     {
         InUse, // Tried to start, but camera is used
         Stopped, // Camera has been asked to be stopped
-        Started // Camera was successfully started
+        Started, // Camera was successfully started
+        Active = Started,
+        Error = InUse
     }
 
     /// <summary>
@@ -77,9 +79,18 @@ namespace gardaLia.Devices
         VideoFormat_WMV3,
         VideoFormat_WVC1,
         VideoFormat_420O,
+        HKYV,
+        RGB48,
+        MJPGC, // MJPG that the camera hands on decoded (MJPGDecoder)
         /// <summary>
         /// Catch-all for formats not in this list; it stays last.
         /// </summary>
-        VideoFormat_Unknown
+        VideoFormat_Unknown,
+        I420 = VideoFormat_I420,
+        YUY2 = VideoFormat_YUY2,
+        RGB24 = VideoFormat_RGB24,
+        RGB32 = VideoFormat_RGB32,
+        MJPG = VideoFormat_MJPG,
+        H264 = VideoFormat_H264
     }
 }

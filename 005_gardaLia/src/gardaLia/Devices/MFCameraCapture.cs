@@ -1,10 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
-using gardaLia.Helpers;
 
 namespace gardaLia.Devices
 {
-    public unsafe class MFCameraCapture : CameraCapture, IDisposable
+    public unsafe partial class MFCameraCapture : CameraCapture, IDisposable
     {
         #region Definitions
         private readonly MFInstance mediaFoundationInstance;

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+
+namespace gardaLia.Devices
+{
+    /// <summary>
+    /// A Media Foundation capture device. Start runs the capture at CurrentAttribute, delivering
+    /// each frame in OutputFormat at the encode size to ReceiveFrame; the receiver owns the buffer.
+    /// </summary>
+    public class Camera
+    {
+        private readonly MFCaptureDevice m_device;
+        private CameraController m_controller;
+
+        public Action<CameraFrameBuffer> ReceiveFrame;
+        public Action<CameraFrameBuffer> ReceiveSnapshot;
+        public event Action<CameraStates> CameraStateChange;
+
+        internal Camera(MFCaptureDevice device, List<CameraAttributes> attributes)
+        {
+            m_device = device;
+            Name = device.FriendlyName;
+            DeviceID = device.SymbolicLink;
+            Attributes = attributes;
+            CurrentAttribute = attributes.Count > 0 ? attributes[0] : null;
+            OutputFormat = VideoFormat.RGB24;
+            if (CurrentAttribute != null)
+                CaptureDimensions(CurrentAttribute, CurrentAttribute.Width, CurrentAttribute.Height);
+        }
+
+        public string Name { get; private set; }
+        public string DeviceID { get; private set; }
+        public List<CameraAttributes> Attributes { get; private set; }
+        public CameraAttributes CurrentAttribute { get; set; }
+        public VideoFormat OutputFormat { get; set; }
+        public int EncodeWidth { get; private set; }
+        public int EncodeHeight { get; private set; }
+        public CameraStates CurrentState { get; private set; } = CameraStates.Stopped;
+
+        /// <summary>
+        /// Chooses the capture mode and the size frames are handed on at. A running capture
+        /// carries on at the new size.
+        /// </summary>
+        public void CaptureDimensions(CameraAttributes attributes, int width, int height)
+        {
+            CurrentAttribute = attributes;
+            EncodeWidth = width;
+            EncodeHeight = height;
+            if (CurrentState == CameraStates.Active && !StartDevice())
+                SetState(CameraStates.Error);
+        }
+
+        public CameraController GetCameraController()
+        {
+            if (m_controller == null)
+            {
+                unsafe
+                {
+                    m_controller = new CameraController(IAMCameraControl.Create(m_device, 0), IAMVideoProcAmp.Create(m_device));
+                }
+            }
+            return m_controller;
+        }
+
+        public void Start()
+        {
+            if (CurrentAttribute == null)
+                return;
+            SetState(StartDevice() ? CameraStates.Active : CameraStates.Error);
+        }
+
+        public void Stop()
+        {
+            m_device.Stop();
+            SetState(CameraStates.Stopped);
+        }
+
+        private bool StartDevice()
+        {
+            var attributes = CurrentAttribute;
+            int width = EncodeWidth, height = EncodeHeight;
+            VideoFormat format = OutputFormat;
+            return m_device.Start(format, width, height, (int)attributes.FrameRate, (buffer, length) =>
+            {
+                var frame = new CameraFrameBuffer(buffer, length, width, height, format, attributes);
+                var receiver = ReceiveFrame;
+                if (receiver != null)
+                    receiver(frame);
+                else
+                    frame.Dispose();
+            });
+        }
+
+        private void SetState(CameraStates state)
+        {
+            CurrentState = state;
+            CameraStateChange?.Invoke(state);
+        }
+    }
+}
