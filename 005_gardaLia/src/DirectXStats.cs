@@ -3,7 +3,7 @@
 
 using ManagedDirectX;
 using System.Collections.Generic;
-using gardaLia.Helpers;
+using Microsoft.Windows.SystemQueries;
 
 #endregion
 

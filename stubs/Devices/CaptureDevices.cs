@@ -42,16 +42,21 @@ public unsafe sealed class MFCaptureDevice
 
     public bool IsStarted => m_timer != null;
 
-    /// <summary>Starts delivering zeroed frames of width x height in the output format at the given rate.</summary>
+    /// <summary>
+    /// Starts delivering blank frames of width x height in the output format at the given rate;
+    /// MJPG output gives MJPEG samples. Each sample is AllocHGlobal memory the receiver owns.
+    /// </summary>
     public bool Start(VideoFormat output, int width, int height, int frameRate, Action<IntPtr, int> onSample)
     {
         if (InUse) return false;
-        int length = FrameLength(output, width, height);
+        bool mjpg = output == VideoFormat.MJPG || output == VideoFormat.MJPGC;
+        int length = mjpg ? IMFTransform.WriteSample(null, width, height) : FrameLength(output, width, height);
         m_timer?.Dispose();
         m_timer = new Timer(_ =>
         {
             IntPtr data = Marshal.AllocHGlobal(length);
             new Span<byte>((void*)data, length).Clear();
+            if (mjpg) IMFTransform.WriteSample((byte*)data, width, height);
             onSample(data, length);
         }, null, 0, 1000 / Math.Max(1, frameRate));
         return true;

@@ -75,15 +75,23 @@ namespace gardaLia.Devices
             SetState(CameraStates.Stopped);
         }
 
+        /// <summary>
+        /// MJPG modes arrive compressed and go through MJPGDecoder; other modes come from the
+        /// source already in the output format.
+        /// </summary>
         private bool StartDevice()
         {
             var attributes = CurrentAttribute;
             int width = EncodeWidth, height = EncodeHeight;
             VideoFormat format = OutputFormat;
-            return m_device.Start(format, width, height, (int)attributes.FrameRate, (buffer, length) =>
+            bool mjpg = attributes.VideoFormat == VideoFormat.MJPG || attributes.VideoFormat == VideoFormat.MJPGC;
+            return m_device.Start(mjpg ? VideoFormat.MJPG : format, width, height, (int)attributes.FrameRate, (buffer, length) =>
             {
-                var frame = new CameraFrameBuffer(buffer, length, width, height, format, attributes);
+                var frame = mjpg ? MJPGDecoder.Decode(buffer, length, format, attributes)
+                    : new CameraFrameBuffer(buffer, length, width, height, format, attributes);
                 var receiver = ReceiveFrame;
+                if (frame == null)
+                    return;
                 if (receiver != null)
                     receiver(frame);
                 else

@@ -1,4 +1,3 @@
-using gardaLia.Helpers;
 
 namespace gardaLia.Devices
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using gardaLia.Helpers;
 
 namespace gardaLia.Devices
 {

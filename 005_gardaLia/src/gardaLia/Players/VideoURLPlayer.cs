@@ -11,7 +11,7 @@ namespace gardaLia.Players
     /// Forwards playback commands to a native session and turns its callbacks into status,
     /// back-buffer and drawing-area events.
     /// </summary>
-    public class VideoURLPlayer : IDisposable
+    public partial class VideoURLPlayer : IDisposable
     {
         private Action<PlayerStatus> m_StatusEvent;
         private Action<IntPtr> m_SendBackBufferEvent;
