@@ -1,6 +1,6 @@
 // Stand-in for the Windows functions the mixed-mode device code called directly: ole32
 // (CoInitializeEx, CoTaskMemFree, IUnknown::Release), mfplat (MFStartup, MFShutdown) and the
-// kernel32 message-table lookup. It keeps the start counts and frees what it is given.
+// kernel32 LoadLibraryW of the message-table module. It keeps the start counts and frees what it is given.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -41,16 +41,14 @@ internal unsafe partial class Module1
         if (p != null) NativeMemory.Free(p);
     }
 
-    /// <summary>LoadLibraryW: a module handle for the message-table lookup.</summary>
+    /// <summary>LoadLibraryW of a message-table module: the stand-in has none to load, so it gives null (FreeLibrary accepts null).</summary>
     internal static HINSTANCE__* LoadLibraryW(string name)
     {
-        var p = (HINSTANCE__*)NativeMemory.Alloc((nuint)sizeof(HINSTANCE__));
-        p->_name = name.GetHashCode();
-        return p;
+        return null;
     }
 }
 
-public struct HINSTANCE__ { internal int _name; }
+public struct HINSTANCE__ { }
 
 /// <summary>The CRT, Win32 and Media Foundation functions the dead Module1 helpers call.</summary>
 internal unsafe partial class Module1

@@ -18,16 +18,18 @@ namespace gardaLia.Tests
             return capture.Cameras.First();
         }
 
-        private static CameraFrameBuffer FirstFrame(Camera camera)
+        /// <summary>The first frame delivered and its length while it was valid.</summary>
+        private static (CameraFrameBuffer, int) FirstFrame(Camera camera)
         {
             using var got = new ManualResetEventSlim();
             CameraFrameBuffer frame = null;
-            camera.ReceiveFrame = f => { if (Interlocked.CompareExchange(ref frame, f, null) == null) got.Set(); else f.Dispose(); };
+            int length = 0;
+            camera.ReceiveFrame = f => { if (Interlocked.CompareExchange(ref frame, f, null) == null) { length = f.GetLength(); got.Set(); } };
             camera.Start();
             try
             {
                 Assert.True(got.Wait(5000), "no frame");
-                return frame;
+                return (frame, length);
             }
             finally
             {
@@ -45,14 +47,13 @@ namespace gardaLia.Tests
             var states = new List<CameraStates>();
             camera.CameraStateChange += states.Add;
             camera.CaptureDimensions(camera.Attributes.First(a => a.VideoFormat == VideoFormat.YUY2), 320, 240);
-            using (CameraFrameBuffer frame = FirstFrame(camera))
-            {
-                Assert.Equal(320, frame.EncodeWidth);
-                Assert.Equal(240, frame.EncodeHeight);
-                Assert.Equal(VideoFormat.RGB24, frame.OutputFormat);
-                Assert.Equal(320 * 240 * 3, frame.GetLength());
-                Assert.Equal(30, frame.Attributes.FrameRate);
-            }
+            var (frame, length) = FirstFrame(camera);
+            Assert.Equal(320, frame.EncodeWidth);
+            Assert.Equal(240, frame.EncodeHeight);
+            Assert.Equal(VideoFormat.RGB24, frame.OutputFormat);
+            Assert.Equal(320 * 240 * 3, length);
+            Assert.Equal(30, frame.Attributes.FrameRate);
+            Assert.Equal(0, frame.GetLength());   // freed by the camera when it stopped
             Assert.Equal(new[] { CameraStates.Active, CameraStates.Stopped }, states);
             Assert.Equal(CameraStates.Stopped, camera.CurrentState);
         }
@@ -71,11 +72,9 @@ namespace gardaLia.Tests
             Camera camera = FirstCamera(out _);
             camera.OutputFormat = VideoFormat.I420;
             camera.CaptureDimensions(camera.Attributes.First(a => a.VideoFormat == VideoFormat.MJPG), 1280, 720);
-            using (CameraFrameBuffer frame = FirstFrame(camera))
-            {
-                Assert.Equal(VideoFormat.I420, frame.OutputFormat);
-                Assert.Equal(1280 * 720 * 3 / 2, frame.GetLength());
-            }
+            var (frame, length) = FirstFrame(camera);
+            Assert.Equal(VideoFormat.I420, frame.OutputFormat);
+            Assert.Equal(1280 * 720 * 3 / 2, length);
             MJPGDecoder.Shutdown();
         }
 

@@ -16,8 +16,8 @@ namespace MFUtilities
         }
 
         /// <summary>
-        /// Media Foundation codes are named from mferror.dll's table; other codes take the
-        /// system text for the HRESULT.
+        /// The code in hex, then the system text for it; Media Foundation codes (0xC00Dxxxx)
+        /// are marked as such.
         /// </summary>
         public string HRToString(int hr)
         {

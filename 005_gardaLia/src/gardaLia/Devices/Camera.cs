@@ -1,16 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace gardaLia.Devices
 {
     /// <summary>
     /// A Media Foundation capture device. Start runs the capture at CurrentAttribute, delivering
-    /// each frame in OutputFormat at the encode size to ReceiveFrame; the receiver owns the buffer.
+    /// each frame in OutputFormat at the encode size to ReceiveFrame. A frame stays valid until
+    /// the next one has been delivered or the camera stops; then the camera frees it.
     /// </summary>
     public class Camera
     {
         private readonly MFCaptureDevice m_device;
         private CameraController m_controller;
+        private CameraFrameBuffer m_lastFrame;
 
         public Action<CameraFrameBuffer> ReceiveFrame;
         public Action<CameraFrameBuffer> ReceiveSnapshot;
@@ -72,6 +75,7 @@ namespace gardaLia.Devices
         public void Stop()
         {
             m_device.Stop();
+            Interlocked.Exchange(ref m_lastFrame, null)?.Dispose();
             SetState(CameraStates.Stopped);
         }
 
@@ -89,13 +93,11 @@ namespace gardaLia.Devices
             {
                 var frame = mjpg ? MJPGDecoder.Decode(buffer, length, format, attributes)
                     : new CameraFrameBuffer(buffer, length, width, height, format, attributes);
-                var receiver = ReceiveFrame;
                 if (frame == null)
                     return;
-                if (receiver != null)
-                    receiver(frame);
-                else
-                    frame.Dispose();
+                var previous = Interlocked.Exchange(ref m_lastFrame, frame);
+                ReceiveFrame?.Invoke(frame);
+                previous?.Dispose();
             });
         }
 

@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace gardaLia.Devices
 {
     /// <summary>
-    /// One frame from a camera in unmanaged memory, owned by the buffer: whoever receives it
-    /// disposes it, which frees the memory.
+    /// One frame from a camera in unmanaged memory, owned by the buffer; Dispose frees it and may
+    /// be called more than once.
     /// </summary>
     public class CameraFrameBuffer : IDisposable
     {
@@ -39,16 +39,9 @@ namespace gardaLia.Devices
 
         public void Dispose()
         {
-            IntPtr buffer = m_buffer;
-            m_buffer = IntPtr.Zero;
+            IntPtr buffer = System.Threading.Interlocked.Exchange(ref m_buffer, IntPtr.Zero);
             if (buffer != IntPtr.Zero)
                 Marshal.FreeHGlobal(buffer);
-            GC.SuppressFinalize(this);
-        }
-
-        ~CameraFrameBuffer()
-        {
-            Dispose();
         }
     }
 }
