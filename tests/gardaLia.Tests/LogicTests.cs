@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using STUN.Client;
+using STUN.Message;
+using Xunit;
+
+namespace gardaLia.Tests
+{
+    public class LogicTests
+    {
+        /// <summary>
+        /// A STUN server on this machine: primary 127.0.0.1:port, alternates on 127.0.0.2 and on a
+        /// second port, answering change requests as told; Mapped plays the NAT in front of the client.
+        /// </summary>
+        private sealed class StunResponder : IDisposable
+        {
+            private readonly Socket[,] _sockets = new Socket[2, 2];
+            public Func<IPEndPoint, int, IPEndPoint> Mapped = (source, socketIndex) => source;
+            public bool AnswerChangeIP = true, AnswerChangePort = true;
+
+            public StunResponder(int port = 0)
+            {
+                for (int p = 0; p < 2; p++)
+                    for (int ip = 0; ip < 2; ip++)
+                    {
+                        var s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                        int bindPort = ip == 0 ? (p == 0 ? port : 0) : ((IPEndPoint)_sockets[0, p].LocalEndPoint).Port;
+                        s.Bind(new IPEndPoint(IPAddress.Parse(ip == 0 ? "127.0.0.1" : "127.0.0.2"), bindPort));
+                        _sockets[ip, p] = s;
+                        int ipIndex = ip, portIndex = p;
+                        Task.Run(() => Serve(ipIndex, portIndex));
+                    }
+            }
+
+            public int Port => ((IPEndPoint)_sockets[0, 0].LocalEndPoint).Port;
+
+            private void Serve(int ip, int port)
+            {
+                var buffer = new byte[512];
+                try
+                {
+                    while (true)
+                    {
+                        EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                        int count = _sockets[ip, port].ReceiveFrom(buffer, ref from);
+                        var request = new STUN_Message();
+                        request.Parse(buffer.Take(count).ToArray());
+                        bool changeIP = request.ChangeRequest?.ChangeIP == true, changePort = request.ChangeRequest?.ChangePort == true;
+                        if ((changeIP && !AnswerChangeIP) || (changePort && !AnswerChangePort))
+                            continue;
+                        Socket reply = _sockets[changeIP ? 1 - ip : ip, changePort ? 1 - port : port];
+                        var response = new STUN_Message { Type = STUN_MessageType.BindingResponse };
+                        request.TransactionID.CopyTo(response.TransactionID, 0);
+                        response.MappedAddress = Mapped((IPEndPoint)from, ip * 2 + port);
+                        response.SourceAddress = (IPEndPoint)reply.LocalEndPoint;
+                        response.ChangedAddress = (IPEndPoint)_sockets[1, 1].LocalEndPoint;
+                        reply.SendTo(response.ToByteData(), from);
+                    }
+                }
+                catch (Exception)
+                {
+                    // Socket closed by Dispose.
+                }
+            }
+
+            public void Dispose()
+            {
+                foreach (Socket s in _sockets)
+                    s.Dispose();
+            }
+        }
+
+        private static readonly IPEndPoint NatPublic = new IPEndPoint(IPAddress.Parse("198.51.100.7"), 40000);
+
+        [Theory]
+        [InlineData("open", STUN_NetType.OpenInternet)]
+        [InlineData("firewall", STUN_NetType.SymmetricUdpFirewall)]
+        [InlineData("fullcone", STUN_NetType.FullCone)]
+        [InlineData("symmetric", STUN_NetType.Symmetric)]
+        [InlineData("restricted", STUN_NetType.RestrictedCone)]
+        [InlineData("portrestricted", STUN_NetType.PortRestrictedCone)]
+        public void StunQueryFindsTheNatTypeTheResponderImplies(string network, STUN_NetType expected)
+        {
+            using (var server = new StunResponder())
+            using (var client = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                client.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                if (network != "open" && network != "firewall")
+                    server.Mapped = (source, socketIndex) => network == "symmetric" ? new IPEndPoint(NatPublic.Address, NatPublic.Port + socketIndex) : NatPublic;
+                server.AnswerChangeIP = network == "open" || network == "fullcone";
+                server.AnswerChangePort = server.AnswerChangeIP || network == "restricted";
+
+                STUN_Result result = STUN_Client.Query("127.0.0.1", server.Port, client);
+
+                Assert.Equal(expected, result.NetType);
+                Assert.Equal(network == "open" || network == "firewall" ? client.LocalEndPoint : NatPublic, result.PublicEndPoint);
+            }
+        }
+
+        [Fact]
+        public void StunQueryWithNoServerReportsUdpBlocked()
+        {
+            using (var client = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                client.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                int closedPort;
+                using (var probe = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+                {
+                    probe.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                    closedPort = ((IPEndPoint)probe.LocalEndPoint).Port;
+                }
+                STUN_Result result = STUN_Client.Query("127.0.0.1", closedPort, client);
+                Assert.Equal(STUN_NetType.UdpBlocked, result.NetType);
+                Assert.Null(result.PublicEndPoint);
+            }
+        }
+    }
+}
