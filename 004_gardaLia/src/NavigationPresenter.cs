@@ -1880,7 +1880,7 @@ namespace gardaLia
 
 		public static async void ShowMessage(string message, string caption)
 		{
-			Task<bool> result = MessageBoxEx.Show(message, caption);
+			Task<MessageBoxResult> result = MessageBoxEx.Show(message, caption);
 			await result;
 		}
 

@@ -65,8 +65,8 @@ namespace gardaLia.Presenters
             ViewModel = null;
             View = null;
 
-            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
-            System.Windows.Application.Current.Activate();
+            WindowUtils.SetNativeEnabled(MainWindowPresenter.MainWindow, true);
+            App.Current.Activate();
         }
     }
 }

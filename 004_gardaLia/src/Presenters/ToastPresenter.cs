@@ -236,7 +236,7 @@ namespace gardaLia.Presenters
 		private void ShowCallHistory(ToastNotification sender, Object args)
 		{
 			MainWindowPresenter.MainWindowVM.ShowCallHistory();
-            System.Windows.Application.Current.Activate();
+            App.Current.Activate();
 		}
 
         /// <summary>

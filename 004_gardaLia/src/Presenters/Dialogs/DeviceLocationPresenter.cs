@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Ninject;
 using gardaLia.Dialogs;
 using gardaLia.Engine;
 using gardaLia.Enums;

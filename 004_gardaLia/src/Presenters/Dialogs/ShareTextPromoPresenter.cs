@@ -1,5 +1,4 @@
 using System;
-using Ninject;
 using gardaLia.Engine;
 
 namespace gardaLia.Presenters.Dialogs

@@ -1,4 +1,3 @@
-using Ninject;
 using gardaLia.Enums;
 using System.Windows;
 using gardaLia.Engine;

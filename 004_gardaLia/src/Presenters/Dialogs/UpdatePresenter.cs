@@ -1,5 +1,4 @@
 using System;
-using Ninject;
 using gardaLia.Enums;
 using gardaLia.Engine;
 using gardaLia.ViewModels.Settings;

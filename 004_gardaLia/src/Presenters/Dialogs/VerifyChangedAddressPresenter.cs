@@ -1,4 +1,3 @@
-using Ninject;
 using gardaLia.Enums;
 using gardaLia.Engine;
 using gardaLia.ViewModels.Settings;
