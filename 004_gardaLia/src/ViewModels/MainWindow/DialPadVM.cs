@@ -1,5 +1,4 @@
-using gardaLia.Common;
-using gardaLia.Common.ViewModels;
+using Common;
 using gardaLia.Engine;
 using gardaLia.ViewModels.Interfaces;
 using System;
