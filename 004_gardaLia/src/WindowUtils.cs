@@ -58,3 +58,17 @@ namespace gardaLia
         }
     }
 }
+
+namespace gardaLia
+{
+    /// <summary>
+    /// Application.Current.Activate(), as the presenters call it: the program's Activate.
+    /// </summary>
+    public static class ApplicationEM
+    {
+        public static void Activate(this System.Windows.Application application)
+        {
+            (application as App)?.Activate();
+        }
+    }
+}

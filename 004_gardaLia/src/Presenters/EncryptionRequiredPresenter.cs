@@ -57,8 +57,8 @@ namespace gardaLia.Presenters
 
             // Re-enables the main window natively after the modal dialog closes, then brings the
             // app forward.
-            WindowUtils.SetNativeEnabled(MainWindowPresenter.MainWindow, true);
-            App.Current.Activate();
+            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
+            System.Windows.Application.Current.Activate();
         }
     }
 }

@@ -65,8 +65,8 @@ namespace gardaLia.Presenters
             ViewModel = null;
             View = null;
 
-            WindowUtils.SetNativeEnabled(MainWindowPresenter.MainWindow, true);
-            App.Current.Activate();
+            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
+            System.Windows.Application.Current.Activate();
         }
     }
 }

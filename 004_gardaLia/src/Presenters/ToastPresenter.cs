@@ -236,7 +236,7 @@ namespace gardaLia.Presenters
 		private void ShowCallHistory(ToastNotification sender, Object args)
 		{
 			MainWindowPresenter.MainWindowVM.ShowCallHistory();
-            App.Current.Activate();
+            System.Windows.Application.Current.Activate();
 		}
 
         /// <summary>
