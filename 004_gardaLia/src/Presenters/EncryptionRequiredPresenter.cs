@@ -45,7 +45,10 @@ namespace gardaLia.Presenters
                     View.ShowDialog();
                 }
                 else
+                {
                     View.DataContext = ViewModel;
+                    ViewModel.CloseRequested += View.Close;
+                }
             }));
         }
 
@@ -57,7 +60,7 @@ namespace gardaLia.Presenters
 
             // Re-enables the main window natively after the modal dialog closes, then brings the
             // app forward.
-            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
+            WindowUtils.SetNativeEnabled(MainWindowPresenter.MainWindow, true);
             System.Windows.Application.Current.Activate();
         }
     }

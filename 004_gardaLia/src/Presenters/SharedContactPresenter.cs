@@ -52,7 +52,10 @@ namespace gardaLia.Presenters
                     View.ShowDialog();
                 }
                 else
+                {
                     View.DataContext = ViewModel;
+                    ViewModel.CloseRequested += View.Close;
+                }
             }));
         }
 
@@ -65,7 +68,7 @@ namespace gardaLia.Presenters
             ViewModel = null;
             View = null;
 
-            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
+            WindowUtils.SetNativeEnabled(MainWindowPresenter.MainWindow, true);
             System.Windows.Application.Current.Activate();
         }
     }

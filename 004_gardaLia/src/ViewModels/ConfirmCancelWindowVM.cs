@@ -6,7 +6,7 @@ namespace gardaLia.ViewModels
     /// Wraps a view model that also implements IConfirmCancel, so the window can bind confirm and
     /// cancel commands around it.
     /// </summary>
-    public class ConfirmCancelWindowVM<T> : Common.ViewModels.ViewModelBase where T : Common.ViewModels.ViewModelBase, gardaLia.ViewModels.Interfaces.IConfirmCancel
+    public partial class ConfirmCancelWindowVM<T> : Common.ViewModels.ViewModelBase where T : Common.ViewModels.ViewModelBase, gardaLia.ViewModels.Interfaces.IConfirmCancel
     {
         public T ConfirmCancelVM { get; private set; }
 
