@@ -52,7 +52,10 @@ namespace gardaLia.Presenters
                     View.ShowDialog();
                 }
                 else
+                {
                     View.DataContext = ViewModel;
+                    ViewModel.CloseRequested += View.Close;
+                }
             }));
         }
 
