@@ -11,7 +11,6 @@ using gardaLia.Yelp;
 using gardaLia.Yelp.Models;
 using System;
 using System.Collections.Generic;
-using System.Device.Location;
 using System.Linq;
 using System.Windows;
 using gardaLia.ViewModels.Interfaces;

@@ -74,7 +74,7 @@ namespace gardaLia.ViewModels.MainWindow
         /// Instantiates a new instance of the <see cref="InternetSearchDialogVM"/> class.
         /// </summary>
         public InternetSearchDialogVM()
-            : base(ZIP_CODE)
+            : base(new[] { ZIP_CODE })
         {
             CancelCommand = new BasicCommand(DoNotAllow);
 
