@@ -27,7 +27,7 @@ namespace gardaLia
         public LocationSettingsPanel _locationSettingsPanel = new LocationSettingsPanel();
         public MyPhoneCreateGroupSettingsPanel _myPhoneCreateGroupSettingsPanel = new MyPhoneCreateGroupSettingsPanel();
         public MyPhoneGroupSettingsPanel _myPhoneGroupSettingsPanel = new MyPhoneGroupSettingsPanel();
-        public SupportSettingsPanel _helpSettingsPanel = new SupportSettingsPanel();
+        public HelpSettingsPanel _helpSettingsPanel = new HelpSettingsPanel();
 
         GeneralSettingsVM generalSettings = new GeneralSettingsVM();
         public UserAccountSettingsVM _userAccountSettings = new UserAccountSettingsVM();
