@@ -48,14 +48,24 @@ namespace gardaLia.ViewModels.Settings
 		{
 			if (string.IsNullOrEmpty(oldPassword))
 				return LocalizationNames.ChangePasswordOldPasswordMissingMessage;
+			var error = CheckNewPin(newPassword, confirmPassword, phoneNumber);
+			if (error == null && newPassword == oldPassword)
+				return LocalizationNames.ChangePasswordNewPasswordMatchMessage;
+			return error;
+		}
+
+		/// <summary>
+		/// The rules for a new PIN (also a new myPhone group's PIN): digits only, 4 to 15 long, not
+		/// one repeated digit, not a run up or down, not part of the phone number.
+		/// </summary>
+		public static LocalizationNames? CheckNewPin(string newPassword, string confirmPassword, string phoneNumber)
+		{
 			if (string.IsNullOrEmpty(newPassword))
 				return LocalizationNames.ChangePasswordNewPasswordMissingMessage;
 			if (string.IsNullOrEmpty(confirmPassword))
 				return LocalizationNames.ChangePasswordConfirmPasswordMissingMessage;
 			if (newPassword != confirmPassword)
 				return LocalizationNames.ChangePasswordConfirmError;
-			if (newPassword == oldPassword)
-				return LocalizationNames.ChangePasswordNewPasswordMatchMessage;
 			if (!newPassword.All(char.IsDigit))
 				return LocalizationNames.ChangePasswordSettingsCharacterError;
 			if (newPassword.Length < MinLength || newPassword.Length > MaxLength)
