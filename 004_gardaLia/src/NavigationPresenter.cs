@@ -1685,6 +1685,8 @@ namespace gardaLia
 					if (_userLogin != null)
 						_userLogin.WriteUserInfo();
 					ConferenceManager.RequestHeartbeat();
+					if (PropertyManager.ShowLowDiskSpaceWarning.Value)
+						ViewModels.LowDiskSpaceWarning.LowDiskSpaceWarningVM.LowDiskSpaceWarning();
 				});
 		}
 
