@@ -766,7 +766,9 @@ namespace gardaLia.ViewModels
 
             System.Diagnostics.Trace.Listeners.Clear();
 
-            System.Diagnostics.Trace.Listeners.Add(new CustomTraceListener());
+            var listener = new CustomTraceListener();
+            System.Diagnostics.Trace.Listeners.Add(listener);
+            new TraceWindow { DataContext = new TraceWindowVM(listener) }.Show();
         }
 
         internal void CallFirstSpeedDialItem()

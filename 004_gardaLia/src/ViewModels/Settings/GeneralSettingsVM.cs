@@ -51,7 +51,12 @@ namespace gardaLia.ViewModels.Settings
 		/// </summary>
 		public bool IsBlockCallerIDAllowed => PropertyManager.IsBlockCallerIDEnabled.Value;
 
-		public List<string> Themes { get; } = new List<string>();
+		/// <summary>
+		/// The stored names of the themes, in the order they are offered.
+		/// </summary>
+		public static readonly string[] ThemeNames = { "Selrazo", "System", "HighContrastLight", "HighContrastDark" };
+
+		public List<string> Themes { get; } = new List<string>(ThemeNames);
 
 		public ICommand SetupInternetDialCommand { get; private set; }
 		public ICommand RestoreWindowSizesCommand { get; private set; }
@@ -80,10 +85,8 @@ namespace gardaLia.ViewModels.Settings
 			_h265 = PropertyManager.EnableH265.Value;
 			_secureCall = PropertyManager.SecureCallMode.Value == SecureCallMode.Secure;
 			_theme = PropertyManager.Theme.Value;
-			Themes.Clear();
-			Themes.Add("Default");
-			if (!string.IsNullOrEmpty(_theme) && !Themes.Contains(_theme))
-				Themes.Add(_theme);
+			if (string.IsNullOrEmpty(_theme))
+				_theme = ThemeNames[0];
 			OnPropertyChanged(string.Empty);
 		}
 
@@ -114,7 +117,8 @@ namespace gardaLia.ViewModels.Settings
 				ConferenceManager.SetSecureCallMode(mode);
 			}
 
-			if (!string.IsNullOrEmpty(Theme))
+			string storedTheme = string.IsNullOrEmpty(PropertyManager.Theme.Value) ? ThemeNames[0] : PropertyManager.Theme.Value;
+			if (!string.IsNullOrEmpty(Theme) && Theme != storedTheme)
 				PropertyManager.Theme.Value = Theme;
 			return true;
 		}
