@@ -19,7 +19,7 @@ namespace gardaLia.ViewModels.Device
 			OriginalValue = property.Value;
 			OriginalAuto = property.Auto;
 			string type = property is CameraControlProperty control ? "CameraControl" + control.PropertyType
-				: property is CameraVideoProperty video ? "VideoQuality" + ((VideoQualityType)video.PropertyType) : "";
+				: property is CameraVideoProperty video ? "VideoQuality" + video.PropertyType : "";
 			Name = Enum.TryParse(type, out LocalizationNames name) ? Localize.GetString(name) : type;
 			if (string.IsNullOrEmpty(Name))
 				Name = type;
@@ -28,8 +28,9 @@ namespace gardaLia.ViewModels.Device
 		public string Name { get; private set; }
 		public int OriginalValue { get; private set; }
 		public bool OriginalAuto { get; private set; }
-		public int Minimum => _property.Minimum;
-		public int Maximum => _property.Maximum;
+		public int Minimum => _property.Min;
+		public int Maximum => _property.Max;
+		public bool CanAuto => _property.CanAuto;
 
 		public int CurrentValue
 		{
@@ -59,7 +60,7 @@ namespace gardaLia.ViewModels.Device
 
 		public void SetDefault()
 		{
-			CurrentValue = _property.DefaultValue;
+			CurrentValue = _property.Default;
 		}
 	}
 }
