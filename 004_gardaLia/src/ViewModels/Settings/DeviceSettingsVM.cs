@@ -61,6 +61,7 @@ namespace gardaLia.ViewModels.Settings
 				{
 					_selectedCamera = value;
 					OnSettingChanged(value?.Name, nameof(SelectedCamera), "VideoCaptureDevice");
+					((BasicCommand)CameraPropertiesCommand).RaiseCanExecuteChanged();
 				}
 			}
 		}
