@@ -1685,6 +1685,8 @@ namespace gardaLia
 					if (_userLogin != null)
 						_userLogin.WriteUserInfo();
 					ConferenceManager.RequestHeartbeat();
+					if (PropertyManager.ShowLowDiskSpaceWarning.Value)
+						ViewModels.LowDiskSpaceWarning.LowDiskSpaceWarningVM.LowDiskSpaceWarning();
 				});
 		}
 
@@ -1880,7 +1882,7 @@ namespace gardaLia
 
 		public static async void ShowMessage(string message, string caption)
 		{
-			Task<bool> result = MessageBoxEx.Show(message, caption);
+			Task<MessageBoxResult> result = MessageBoxEx.Show(message, caption);
 			await result;
 		}
 
