@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
-using Common.Settings.TordelorSettings;
+using Common.Settings;
+using static Common.Settings.TordelorSettings;
 using gardaLia.Views.UserControls;
 
 namespace gardaLia.Views.Windows
