@@ -60,7 +60,7 @@ namespace gardaLia.Tests
         [Fact]
         public void EveryIconTypeHasItsTemplateAndAdaptivePanelHasSubRow()
         {
-            var doc = LoadViewsXaml("Resources/Icons.xaml");
+            var doc = LoadViewsXaml("Icons/IconTemplates.xaml");
             var keys = Keys(doc);
 
             Assert.Empty(Enum.GetNames(typeof(IconTypes)).Where(n => !keys.Contains(n + "IconCT")));
