@@ -62,13 +62,27 @@ namespace gardaLia.Engine
             pCall->DtmfToneSend(GetDtmfDigit(digit));
         }
 
-        /// <summary>Sends text to the shared-text area of both ends.</summary>
-        public void SendSharedText(string text)
+        /// <summary>Sends text to the shared-text area of both ends; typed text goes character by character.</summary>
+        public void SendText(string text, SharedTextSource source)
         {
             if (string.IsNullOrEmpty(text))
                 return;
             fixed (byte* bytes = System.Text.Encoding.UTF8.GetBytes(text + "\0"))
                 pCall->TextSend((sbyte*)bytes);
+        }
+
+        /// <summary>Sends a contact card to the remote end.</summary>
+        public void ShareContact(SharedContact contact)
+        {
+            if (contact == null)
+                return;
+            SstiSharedContact* native = (SstiSharedContact*)Module1.@new((uint)sizeof(SstiSharedContact));
+            StandIn.Strings.Write(&native->Name, contact.Name);
+            StandIn.Strings.Write(&native->Company, contact.CompanyName);
+            StandIn.Strings.Write(&native->Number, contact.DialString);
+            native->PhoneNumberType = (int)contact.NumberType;
+            pCall->ContactShare(native);
+            Module1.delete(native, (uint)sizeof(SstiSharedContact));
         }
 
         public void RemoteLightRingFlash()

@@ -63,6 +63,15 @@ namespace gardaLia.Engine
                 _contactPhoneNumbers.Add(new ContactPhoneNumber(ItemId, null, type, dialString));
         }
 
+        /// <summary>Sets the number of the given type with the public id it is known by (a directory entry's).</summary>
+        public void PhoneNumberSet(PhoneNumberType type, string dialString, string publicId)
+        {
+            PhoneNumberSet(type, dialString);
+            ContactPhoneNumber number = _contactPhoneNumbers.FirstOrDefault(n => n.Type == type);
+            if (number != null && publicId != null)
+                number.PublicId = publicId;
+        }
+
         /// <summary>The item's own dial string, else its first number (home, work, mobile, then any).</summary>
         public string GetDefaultDialString()
         {

@@ -6,6 +6,18 @@ namespace gardaLia.Engine.Service.Core
     internal static class CoreNamespace { }
 }
 
+namespace gardaLia.Engine.Managers
+{
+    // Named by a using directive of the program's SignMail logic.
+    internal static class ManagersNamespace { }
+}
+
+namespace gardaLia.Engine.Calling
+{
+    // Named by a using directive of the program's call history view model.
+    internal static class CallingNamespace { }
+}
+
 namespace gardaLia.Engine
 {
     /// <summary>The two greeting video addresses of a SignMail greeting.</summary>

@@ -18,6 +18,7 @@ namespace StandIn
         public string DialString, RemoteName, NewDialString = "", SharedText = "";
         public bool Connected, Ended, HeldLocal, HeldRemote, DirectSignMail, LeftMessage;
         public int LightRingFlashes;
+        public readonly List<SharedContact> SharedContacts = new List<SharedContact>();
         public CallResult Result = CallResult.Unknown;
         public readonly List<char> Dtmf = new List<char>();
         readonly std.fq* strings = (std.fq*)NativeMemory.AllocZeroed(24 * 4);
@@ -113,6 +114,17 @@ namespace StandIn
             Notify(CCIAppNotifyEnum.CallInformationChanged);
         }
 
+        /// <summary>Test hook: the remote end shares a contact card.</summary>
+        public void ReceiveContact(string name, string company, string number, PhoneNumberType type)
+        {
+            if (!Connected) return;
+            var contact = (SstiSharedContact*)NativeMemory.AllocZeroed((nuint)sizeof(SstiSharedContact));
+            Strings.Write(&contact->Name, name); Strings.Write(&contact->Company, company); Strings.Write(&contact->Number, number);
+            contact->PhoneNumberType = (int)type;
+            Host.Signals?.RaisePointer(Host.Signals.SharedContact, contact);
+            NativeMemory.Free(contact);
+        }
+
         /// <summary>Ends the call: Disconnecting, the call-history entry, Disconnected.</summary>
         public bool End(CallResult result, bool notify = true)
         {
@@ -153,6 +165,11 @@ public unsafe partial struct IstiCall
 
 public unsafe partial struct IstiCall
 {
+    public void ContactShare(SstiSharedContact* contact)
+    {
+        var c = C;
+        if (c != null && c.Connected) c.SharedContacts.Add(new gardaLia.Engine.SharedContact(contact));
+    }
     public void RemoteLightRingFlash() { var c = C; if (c != null && c.Connected) c.LightRingFlashes++; }
 }
 
