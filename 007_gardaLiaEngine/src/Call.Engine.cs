@@ -11,6 +11,7 @@ namespace gardaLia.Engine
     public unsafe partial class Call
     {
         private string _relayLanguage;
+        private bool _turnedAway;
 
         public Call(IstiCall* call)
         {
@@ -140,11 +141,20 @@ namespace gardaLia.Engine
         internal void OnAppNotify(CCIAppNotifyEnum message, uint eventParam)
         {
             Refresh();
+            if (_turnedAway)
+            {
+                if (message == CCIAppNotifyEnum.Disconnected)
+                    using (new ScopeLock(_callMap))
+                        _callMap.Remove(InstanceId);
+                return;
+            }
             switch (message)
             {
                 case CCIAppNotifyEnum.IncomingCall:
                     if (ConferenceManager.IncomingCallsBlocked)
                     {
+                        // An incoming call the user does not take now is rejected unseen.
+                        _turnedAway = true;
                         pCall->Reject();
                         return;
                     }

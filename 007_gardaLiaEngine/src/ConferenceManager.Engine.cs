@@ -24,7 +24,7 @@ namespace gardaLia.Engine
         /// <summary>Opens the property store, creates and starts the engine and hooks the network events.</summary>
         public static unsafe void Initialize(Version softwareVersion)
         {
-            if (Initialized)
+            if (Initialized && VideoPhoneEngine.Pointer() != null)
                 return;
             PropertyManager.Initialize(softwareVersion);
             engineCallback = new VideoPhoneEngine.EngineCallBackDelegate(EnqueueAppNotifyMessage);
@@ -38,6 +38,7 @@ namespace gardaLia.Engine
             NetworkChange.NetworkAddressChanged += hNetworkAddressChanged;
             NetworkChange.NetworkAvailabilityChanged += hNetworkAvailabilityChanged;
             PropertyManager.CallWaitingEnabled.PropertyChanged += hCallWaitingEnabledChanged;
+            CoreService.ReceivedAllUserSettings -= OnReceivedAllUserSettings;
             CoreService.ReceivedAllUserSettings += OnReceivedAllUserSettings;
             Initialized = true;
             VideoPhoneEngine.Pointer()->Startup();

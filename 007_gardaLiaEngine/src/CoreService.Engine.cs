@@ -182,7 +182,7 @@ namespace gardaLia.Engine
 
         public static bool BlockListEnabledGet()
         {
-            return PropertyManager.IsBlockCallerIDEnabled.Value || PropertyManager.GetPropertyBool("BlockListEnabled", true);
+            return PropertyManager.GetPropertyBool("BlockListEnabled", true);
         }
 
         public static void SetBlockListQuota(int quota)

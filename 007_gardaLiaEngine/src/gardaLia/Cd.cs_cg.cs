@@ -10,7 +10,7 @@ namespace gardaLia
 	/// managed event queue. The three classes after it follow the same pattern for std.cx, std.cy
 	/// and std.cz.
 	/// </summary>
-	internal class cd : IDisposable
+	internal partial class cd : IDisposable
 	{
 		public delegate void CallbackDelegate(cd signal);
 
@@ -76,7 +76,7 @@ namespace gardaLia
 			GC.KeepAlive(this);
 		}
 	}
-	internal class ce : IDisposable
+	internal partial class ce : IDisposable
 	{
 		public delegate void CallbackDelegate(ce signal);
 
@@ -134,7 +134,7 @@ namespace gardaLia
 			GC.KeepAlive(this);
 		}
 	}
-	internal class cf : IDisposable
+	internal partial class cf : IDisposable
 	{
 		public delegate void CallbackDelegate(cf signal);
 
@@ -188,7 +188,7 @@ namespace gardaLia
 			GC.KeepAlive(this);
 		}
 	}
-	internal class cg : IDisposable
+	internal partial class cg : IDisposable
 	{
 		public delegate void CallbackDelegate(cg signal);
 

@@ -49,10 +49,14 @@ namespace StandIn
             var c = new SimCall(dialString, name, false) { DirectSignMail = directSignMail };
             c.Notify(CCIAppNotifyEnum.Dialing);
             if (Digits(dialString).Length < 7) { c.End(CallResult.RemoteSystemUnreachable); return c.Ptr; }
-            c.Notify(CCIAppNotifyEnum.Ringing);
             c.Notify(CCIAppNotifyEnum.RemoteRingCount, 1);
             c.Connected = true;
             c.Notify(CCIAppNotifyEnum.Conferencing);
+            if (directSignMail)
+            {
+                c.LeftMessage = Host.Media.Recording = true;
+                c.Notify(CCIAppNotifyEnum.LeaveMessage);
+            }
             return c.Ptr;
         }
 
@@ -64,6 +68,7 @@ namespace StandIn
             lock (a) if (a.Blocked.Any(b => b.ContainsDialString(from))) return null;
             var c = new SimCall(from, name, true);
             c.Notify(CCIAppNotifyEnum.IncomingCall);
+            c.Notify(CCIAppNotifyEnum.Ringing, 1);
             c.Notify(CCIAppNotifyEnum.FlashLightRing);
             return c;
         }
@@ -132,7 +137,11 @@ namespace StandIn
             Result = result;
             if (notify) Notify(CCIAppNotifyEnum.Disconnecting);
             Lists.AddHistory(this);
-            if (DirectSignMail && Connected) Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+            if (LeftMessage)
+            {
+                Host.Media.Recording = false;
+                Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+            }
             if (notify) Notify(CCIAppNotifyEnum.Disconnected);
             return true;
         }

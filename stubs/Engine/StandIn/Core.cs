@@ -62,6 +62,7 @@ namespace StandIn
             if (a == null || address == null) return;
             a.Address = new EmergencyAddress { Address = address.Address, Address2 = address.Address2, City = address.City, State = address.State, Zip = address.Zip };
             a.AddressStatus = EmergencyAddressProvisionStatus.Submitted;
+            Host.Notify(CCIAppNotifyEnum.StateNotifyResponse, (uint)StateNotifyResponseEnum.EmergencyProvisionStatusChange, Host.Post(""));
         }
 
         public static void EmergencyAddressUpdateAccept(bool accept)

@@ -12,6 +12,7 @@ namespace StandIn
         const int Slots = 1 << 16;
         static readonly int* arena = (int*)NativeMemory.AllocZeroed(Slots * 4);
         static readonly Dictionary<int, object> objects = new Dictionary<int, object>();
+        static readonly Stack<int> freed = new Stack<int>();
         static int next = 1;
 
         /// <summary>Places a new opaque object for <paramref name="backend"/>; returns its pointer.</summary>
@@ -19,7 +20,8 @@ namespace StandIn
         {
             lock (objects)
             {
-                int h = next++ % Slots;
+                if (freed.Count == 0 && next == Slots) throw new OutOfMemoryException("handle arena full");
+                int h = freed.Count > 0 ? freed.Pop() : next++;
                 arena[h] = h;
                 objects[h] = backend;
                 return (T*)(arena + h);
@@ -29,7 +31,7 @@ namespace StandIn
         /// <summary>The handle a pointer stands for (the 32-bit value AppNotify carries).</summary>
         public static uint Of(void* p) { return p == null ? 0u : (uint)((int*)p - arena); }
         public static B Get<B>(int h) where B : class { lock (objects) return objects.TryGetValue(h, out object o) ? o as B : null; }
-        public static void Free(int h) { lock (objects) objects.Remove(h); }
+        public static void Free(int h) { lock (objects) if (objects.Remove(h)) freed.Push(h); }
     }
 
     /// <summary>std::string contents: inline up to 15 bytes, else in a string heap found by handle.</summary>

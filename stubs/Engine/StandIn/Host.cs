@@ -55,7 +55,9 @@ namespace StandIn
                         {
                             string[] f = line.Split('\t');
                             if (line.StartsWith("#") || f.Length < 2) continue;
-                            accounts[f[0]] = new Account { Number = f[0], Pin = f[1], Name = f.ElementAtOrDefault(2) ?? "", TollFree = f.ElementAtOrDefault(3) ?? "", Email = f.ElementAtOrDefault(4) ?? "" };
+                            Account a = accounts[f[0]] = new Account { Number = f[0], Pin = f[1], Name = f.ElementAtOrDefault(2) ?? "", TollFree = f.ElementAtOrDefault(3) ?? "", Email = f.ElementAtOrDefault(4) ?? "" };
+                            foreach (string agreement in (f.ElementAtOrDefault(5) ?? "").Split(';').Where(x => x.Contains("=")))
+                                a.Agreements.Add(new AgreementInfo { AgreementPublicId = agreement.Split('=')[0], AgreementType = agreement.Split('=')[0], AgreementContent = agreement.Substring(agreement.IndexOf('=') + 1) });
                         }
                     return accounts;
                 }

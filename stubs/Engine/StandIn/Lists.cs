@@ -53,6 +53,12 @@ namespace StandIn
                     Host.Signals?.RaiseBlockList(IstiBlockListManager.Response.eNUMBER_ALREADY_IN_LIST, 0, item.GetDefaultDialString());
                     return 0;
                 }
+                int quota = PropertyStore.GetInt("BlockListQuota", 0, out _);
+                if (blocked && quota > 0 && a.Blocked.Count >= quota)
+                {
+                    Host.Signals?.RaiseBlockList(IstiBlockListManager.Response.eBLOCK_ADD_ERROR, 0, item.GetDefaultDialString());
+                    return 0;
+                }
                 CallListItem stored = item.Copy();
                 stored.ItemId = a.NextId++;
                 foreach (ContactPhoneNumber n in stored.ContactPhoneNumbers) n.ItemId = stored.ItemId;

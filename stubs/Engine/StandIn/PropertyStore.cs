@@ -13,6 +13,8 @@ namespace StandIn
         static readonly Dictionary<string, Entry> values = new Dictionary<string, Entry>();
         static bool loaded;
         static string dataFolder;
+        /// <summary>PropertyType.LocalDevice: the type of a value set by name alone.</summary>
+        const int LocalDevice = 2;
 
         /// <summary>The engine's dynamic data folder (set by stiOSDynamicDataFolderSet).</summary>
         public static string DataFolder
@@ -65,7 +67,7 @@ namespace StandIn
             {
                 Load();
                 if (values.TryGetValue(name, out Entry e) && type < 0) { type = e.Type; location = e.Location; }
-                values[name] = new Entry { Kind = kind, Text = text, Type = Math.Max(type, 0), Location = Math.Max(location, 0) };
+                values[name] = new Entry { Kind = kind, Text = text, Type = type < 0 ? LocalDevice : type, Location = Math.Max(location, 0) };
             }
         }
 
