@@ -73,7 +73,7 @@ namespace gardaLia.Engine
 
         protected int getIntValue(int defaultValue, ref bool exists)
         {
-            return PropertyStore.GetInt(_name, PropertyStore.GetInt("default:" + _name, defaultValue, out _), out exists);
+            return PropertyStore.GetInt(_name, defaultValue, out exists);
         }
 
         protected void setIntValue(int value) { PropertyStore.SetInt(_name, value, (int)_type, _location); }
@@ -89,7 +89,7 @@ namespace gardaLia.Engine
 
         protected void setInt64Value(long value) { PropertyStore.SetInt64(_name, value, (int)_type, _location); }
 
-        /// <summary>The store's default, kept in the temporary location so it is never written out.</summary>
+        /// <summary>Tells the store the default; kept in the temporary location, so it is never written out.</summary>
         protected void setDefaultValue(int value)
         {
             PropertyStore.SetInt("default:" + _name, value, (int)PropertyType.LocalDevice, (int)PropertyManager.EStorageLocation.Temporary);

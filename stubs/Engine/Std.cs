@@ -36,8 +36,8 @@ namespace std
     public struct nv {} public struct nu {} public struct ph {} public struct pf {} public struct pd {}
     public struct pb {} public struct oz {} public struct oh {} public struct og {} public struct no {}
     public struct nm {} public struct ct {}
-    public struct _Container_base0 {} public struct _Ref_count_base {} public struct _Zero_then_variadic_args_t {}
-    public struct _Iterator_base0 {}
+    public struct _Ref_count_base {} public struct _Iterator_base0 {}
+    // _Container_base0 and _Zero_then_variadic_args_t come from the devices stand-in (gardaLia.Devices).
 }
 
 /// <summary>std::string as the callback parameters name it.</summary>
