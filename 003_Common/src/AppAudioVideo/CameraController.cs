@@ -13,6 +13,8 @@ namespace Common.AppAudioVideo
         SIF,
 		Wide,
 		Other,
+		SixteenByNine = Wide,
+		FourByThree = Standard,
 	}
 	public class CameraInformation
 	{

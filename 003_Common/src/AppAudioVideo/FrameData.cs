@@ -166,6 +166,7 @@ namespace Common.AppAudioVideo
 			NoCameraFound,
 			InitializingCamera,
 			Black,
+			CamerasBeingReset,
 		}
 	}
 }
