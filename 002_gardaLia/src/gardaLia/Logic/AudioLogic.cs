@@ -1,6 +1,5 @@
 using gardaLia.Engine;
 using System.ComponentModel;
-using WillowPM;
 
 namespace gardaLia.Logic
 {

@@ -1,7 +1,5 @@
-using gardaLia.Common;
 using gardaLia.Devices;
 using gardaLia.Engine;
-using gardaLia.Engine.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
