@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Common;
+using Common.AppAudioVideo;
 using Common.USBLight;
 using Common.ViewModels;
+using gardaLia.Devices;
+using gardaLia.Engine;
 using HIDIOWINCS;
+using System.Linq;
 using Xunit;
 
 namespace gardaLia.Tests
@@ -85,6 +89,38 @@ namespace gardaLia.Tests
                 USBLightControl.Teardown();
                 DelcomHID.Plugged = null;
             }
+        }
+        [Fact]
+        public void BestCameraCapabilityFollowsAspectAndCaptureLines()
+        {
+            EngineTests.StartEngine();
+            Camera camera = new MFCameraCapture().Cameras.First();
+            var info = new CameraInformation(camera);
+            int lines = PropertyManager.MaxCaptureLines.Value;
+            try
+            {
+                PropertyManager.MaxCaptureLines.Value = 720;
+                CameraCapability wide = info.GetBestCapability(AspectRatios.SixteenByNine);
+                Assert.Equal((1280, 720, 1280, 30L, AspectRatios.Wide), (wide.Width, wide.Height, wide.NativeWidth, wide.FrameRate, wide.AspectRatio));
+
+                // 480 lines: no 16:9 mode is wide enough; 4:3 takes 640x480 (the 15 fps mode is too slow).
+                PropertyManager.MaxCaptureLines.Value = 480;
+                Assert.Null(info.GetBestCapability(AspectRatios.SixteenByNine));
+                CameraCapability standard = info.GetBestCapability(AspectRatios.FourByThree);
+                Assert.Equal((640, 480, AspectRatios.Standard), (standard.Width, standard.Height, standard.AspectRatio));
+                Assert.Equal(720, info.GetBestCapability(AspectRatios.Wide, includeAllValues: true).Height);
+            }
+            finally
+            {
+                PropertyManager.MaxCaptureLines.Value = lines;
+            }
+        }
+
+        [Fact]
+        public void ErrorTextFallsBackWhenTheEngineHasNone()
+        {
+            Assert.Equal("A Core Error Occurred", Common.CoreError.GetErrorString(0xFFFFFFF0));
+            Assert.Equal(gardaLia.Engine.CoreError.ErrorStringGet((uint)CoreErrorEnum.InvalidPin), Common.CoreError.GetErrorString((uint)CoreErrorEnum.InvalidPin));
         }
     }
 }

@@ -2,7 +2,15 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
+using gardaLia.DataModels.Logging;
+using gardaLia.Engine;
+using gardaLia.Logic;
+using gardaLia.Logic.CallInformation;
+using gardaLia.Logic.CoreRequests;
+using gardaLia.Logic.Logging;
+using StandIn;
 using STUN.Client;
 using STUN.Message;
 using Xunit;
@@ -116,6 +124,110 @@ namespace gardaLia.Tests
                 Assert.Equal(STUN_NetType.UdpBlocked, result.NetType);
                 Assert.Null(result.PublicEndPoint);
             }
+        }
+
+        [Fact]
+        public void ValidAdaptersAreThoseTheStunServerAnswers()
+        {
+            using (new StunResponder(3478))
+            {
+                var adapters = StunTest.ReturnValidAdapters("127.0.0.1");
+                Assert.Contains(adapters, a => IPAddress.IsLoopback(a.ip));
+            }
+        }
+
+        private static void SignIn()
+        {
+            EngineTests.StartEngine();
+            if (Host.Current == null)
+                CoreService.Login("18015550102", "5678");
+            Assert.True(SpinWait.SpinUntil(() => CoreService.LoggedIn, 5000), "not signed in");
+        }
+
+        [Fact]
+        public void VcoSettingsReachTheConferenceManagerAndVcoTurnsAudioOn()
+        {
+            EngineTests.StartEngine();
+            AudioLogic.VcoCallbackNumber = "18015550177";
+            AudioLogic.VcoPreference = VCOTypes.CallbackOnly;
+            Assert.Equal((VCOTypes.CallbackOnly, "18015550177"), (ConferenceManager._vcoType, ConferenceManager._vcoCallbackNumber));
+
+            AudioLogic.IsAudioEnabled = false;
+            AudioLogic.VcoPreference = VCOTypes.Enabled;
+            Assert.True(AudioLogic.IsAudioEnabled);
+            Assert.Equal(VCOTypes.FULL_VCO, ConferenceManager._vcoType);
+        }
+
+        [Fact]
+        public void IncomingCallsAreRejectedWhileRejectAllIsSet()
+        {
+            SignIn();
+            RejectIncomingCallsLogic.Initialize();
+            try
+            {
+                RejectIncomingCallsLogic.RejectAllIncomingCalls = true;
+                SimCall rejected = SimCall.Ring("18015550160", "Caller One");
+                Assert.True(SpinWait.SpinUntil(() => rejected.Ended, 5000), "call not rejected");
+                Assert.Equal(CallResult.LocalSystemRejected, rejected.Result);
+
+                RejectIncomingCallsLogic.RejectAllIncomingCalls = false;
+                Call ringing = EngineTests.Await<Call>(h => Call.CallIncoming += h, h => Call.CallIncoming -= h,
+                    () => SimCall.Ring("18015550161", "Caller Two"));
+                Assert.Equal("18015550161", SimCall.Digits(ringing.DialString));
+                ringing.BeginReject();
+            }
+            finally
+            {
+                RejectIncomingCallsLogic.RejectAllIncomingCalls = false;
+            }
+        }
+
+        [Fact]
+        public void AgreementIsAcceptedOrItsRejectionFailsToSave()
+        {
+            SignIn();
+            lock (Host.Current) Host.Current.Agreements.Add(new AgreementInfo { AgreementPublicId = "terms-h003", AgreementType = "Terms" });
+            var agreement = new AgreementInfo { AgreementPublicId = "terms-h003" };
+
+            AgreementInfo accepted = EngineTests.Await<AgreementInfo>(h => AgreementsLogic.AgreementAccepted += h, h => AgreementsLogic.AgreementAccepted -= h,
+                () => AgreementsLogic.Accept(agreement));
+            Assert.Same(agreement, accepted);
+            Assert.Equal(AgreementStatus.Accepted, agreement.Status);
+            Assert.Equal(AgreementStatus.Accepted, Host.Current.Agreements.Single(a => a.AgreementPublicId == "terms-h003").Status);
+
+            // An agreement the service does not know cannot be saved: it goes back to Received.
+            var unknown = new AgreementInfo { AgreementPublicId = "no-such-agreement" };
+            using var failed = new ManualResetEventSlim();
+            Action onFailed = failed.Set;
+            AgreementsLogic.FailedToSave += onFailed;
+            AgreementsLogic.Reject(unknown);
+            Assert.True(failed.Wait(5000), "FailedToSave not raised");
+            AgreementsLogic.FailedToSave -= onFailed;
+            Assert.Equal(AgreementStatus.Received, unknown.Status);
+        }
+
+        [Fact]
+        public void InvalidStoredMachineIdIsReplacedByAGeneratedOne()
+        {
+            EngineTests.StartEngine();
+            PropertyManager.SetPropertyValue("MacAddress", "00:50:56:12:34:56");   // a VMware adapter
+
+            string id = SystemInfo.GetMachineID();
+
+            Assert.StartsWith("FF:04:", id);
+            Assert.True(SystemInfo.IsValidAddress(id));
+            Assert.Equal(id, SystemInfo.GetMachineID());
+            Assert.False(SystemInfo.IsValidAddress("00:00:00:00:00:00"));
+        }
+
+        [Fact]
+        public void SplunkEventIsSentThroughTheRemoteLog()
+        {
+            EngineTests.StartEngine();
+            var data = new ApplicationStartupData { PublicIP = "127.0.0.1", InstantLogIn = true, TimeFromLogin = 2.5 };
+            new SplunkLogger().LogEvent(data, EventType.ApplicationStartup);
+            lock (Core.RemoteLog)
+                Assert.Contains(Core.RemoteLog, line => line.StartsWith("EventType=ApplicationStartup ") && line.Contains("PublicIP=127.0.0.1"));
         }
     }
 }
