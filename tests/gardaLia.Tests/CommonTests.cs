@@ -13,6 +13,7 @@ using Xunit;
 
 namespace gardaLia.Tests
 {
+    [Collection("Engine")]
     public class CommonTests
     {
         [Fact]

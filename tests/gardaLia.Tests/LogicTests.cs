@@ -17,6 +17,7 @@ using Xunit;
 
 namespace gardaLia.Tests
 {
+    [Collection("Engine")]
     public class LogicTests
     {
         /// <summary>
