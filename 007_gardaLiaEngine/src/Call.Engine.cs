@@ -11,6 +11,7 @@ namespace gardaLia.Engine
     public unsafe partial class Call
     {
         private string _relayLanguage;
+        private bool _turnedAway;
 
         public Call(IstiCall* call)
         {
@@ -62,13 +63,27 @@ namespace gardaLia.Engine
             pCall->DtmfToneSend(GetDtmfDigit(digit));
         }
 
-        /// <summary>Sends text to the shared-text area of both ends.</summary>
-        public void SendSharedText(string text)
+        /// <summary>Sends text to the shared-text area of both ends; typed text goes character by character.</summary>
+        public void SendText(string text, SharedTextSource source)
         {
             if (string.IsNullOrEmpty(text))
                 return;
             fixed (byte* bytes = System.Text.Encoding.UTF8.GetBytes(text + "\0"))
                 pCall->TextSend((sbyte*)bytes);
+        }
+
+        /// <summary>Sends a contact card to the remote end.</summary>
+        public void ShareContact(SharedContact contact)
+        {
+            if (contact == null)
+                return;
+            SstiSharedContact* native = (SstiSharedContact*)Module1.@new((uint)sizeof(SstiSharedContact));
+            StandIn.Strings.Write(&native->Name, contact.Name);
+            StandIn.Strings.Write(&native->Company, contact.CompanyName);
+            StandIn.Strings.Write(&native->Number, contact.DialString);
+            native->PhoneNumberType = (int)contact.NumberType;
+            pCall->ContactShare(native);
+            Module1.delete(native, (uint)sizeof(SstiSharedContact));
         }
 
         public void RemoteLightRingFlash()
@@ -126,11 +141,20 @@ namespace gardaLia.Engine
         internal void OnAppNotify(CCIAppNotifyEnum message, uint eventParam)
         {
             Refresh();
+            if (_turnedAway)
+            {
+                if (message == CCIAppNotifyEnum.Disconnected)
+                    using (new ScopeLock(_callMap))
+                        _callMap.Remove(InstanceId);
+                return;
+            }
             switch (message)
             {
                 case CCIAppNotifyEnum.IncomingCall:
                     if (ConferenceManager.IncomingCallsBlocked)
                     {
+                        // An incoming call the user does not take now is rejected unseen.
+                        _turnedAway = true;
                         pCall->Reject();
                         return;
                     }

@@ -18,6 +18,7 @@ namespace StandIn
         public string DialString, RemoteName, NewDialString = "", SharedText = "";
         public bool Connected, Ended, HeldLocal, HeldRemote, DirectSignMail, LeftMessage;
         public int LightRingFlashes;
+        public readonly List<SharedContact> SharedContacts = new List<SharedContact>();
         public CallResult Result = CallResult.Unknown;
         public readonly List<char> Dtmf = new List<char>();
         readonly std.fq* strings = (std.fq*)NativeMemory.AllocZeroed(24 * 4);
@@ -48,10 +49,14 @@ namespace StandIn
             var c = new SimCall(dialString, name, false) { DirectSignMail = directSignMail };
             c.Notify(CCIAppNotifyEnum.Dialing);
             if (Digits(dialString).Length < 7) { c.End(CallResult.RemoteSystemUnreachable); return c.Ptr; }
-            c.Notify(CCIAppNotifyEnum.Ringing);
             c.Notify(CCIAppNotifyEnum.RemoteRingCount, 1);
             c.Connected = true;
             c.Notify(CCIAppNotifyEnum.Conferencing);
+            if (directSignMail)
+            {
+                c.LeftMessage = Host.Media.Recording = true;
+                c.Notify(CCIAppNotifyEnum.LeaveMessage);
+            }
             return c.Ptr;
         }
 
@@ -63,6 +68,7 @@ namespace StandIn
             lock (a) if (a.Blocked.Any(b => b.ContainsDialString(from))) return null;
             var c = new SimCall(from, name, true);
             c.Notify(CCIAppNotifyEnum.IncomingCall);
+            c.Notify(CCIAppNotifyEnum.Ringing, 1);
             c.Notify(CCIAppNotifyEnum.FlashLightRing);
             return c;
         }
@@ -113,6 +119,17 @@ namespace StandIn
             Notify(CCIAppNotifyEnum.CallInformationChanged);
         }
 
+        /// <summary>Test hook: the remote end shares a contact card.</summary>
+        public void ReceiveContact(string name, string company, string number, PhoneNumberType type)
+        {
+            if (!Connected) return;
+            var contact = (SstiSharedContact*)NativeMemory.AllocZeroed((nuint)sizeof(SstiSharedContact));
+            Strings.Write(&contact->Name, name); Strings.Write(&contact->Company, company); Strings.Write(&contact->Number, number);
+            contact->PhoneNumberType = (int)type;
+            Host.Signals?.RaisePointer(Host.Signals.SharedContact, contact);
+            NativeMemory.Free(contact);
+        }
+
         /// <summary>Ends the call: Disconnecting, the call-history entry, Disconnected.</summary>
         public bool End(CallResult result, bool notify = true)
         {
@@ -120,7 +137,11 @@ namespace StandIn
             Result = result;
             if (notify) Notify(CCIAppNotifyEnum.Disconnecting);
             Lists.AddHistory(this);
-            if (DirectSignMail && Connected) Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+            if (LeftMessage)
+            {
+                Host.Media.Recording = false;
+                Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+            }
             if (notify) Notify(CCIAppNotifyEnum.Disconnected);
             return true;
         }
@@ -153,6 +174,11 @@ public unsafe partial struct IstiCall
 
 public unsafe partial struct IstiCall
 {
+    public void ContactShare(SstiSharedContact* contact)
+    {
+        var c = C;
+        if (c != null && c.Connected) c.SharedContacts.Add(new gardaLia.Engine.SharedContact(contact));
+    }
     public void RemoteLightRingFlash() { var c = C; if (c != null && c.Connected) c.LightRingFlashes++; }
 }
 
