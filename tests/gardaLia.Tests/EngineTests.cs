@@ -8,6 +8,7 @@ using Xunit;
 
 namespace gardaLia.Tests
 {
+    [Collection("Engine")]
     public class EngineTests
     {
         private const string Alex = "18015550101", AlexPin = "1234", Blair = "18015550102", BlairPin = "5678";
