@@ -119,6 +119,23 @@ namespace StandIn
             Notify(CCIAppNotifyEnum.CallInformationChanged);
         }
 
+        /// <summary>Test hooks: the remote end holds, resumes or hangs up.</summary>
+        public void RemoteHold()
+        {
+            if (!Connected || HeldRemote) return;
+            HeldRemote = true;
+            Notify(CCIAppNotifyEnum.HeldCallRemote);
+        }
+
+        public void RemoteResume()
+        {
+            if (!HeldRemote) return;
+            HeldRemote = false;
+            Notify(CCIAppNotifyEnum.ResumedCallRemote);
+        }
+
+        public bool RemoteHangUp() { return End(Connected ? CallResult.RemoteHangup : CallResult.RemoteSystemRejected); }
+
         /// <summary>Test hook: the remote end shares a contact card.</summary>
         public void ReceiveContact(string name, string company, string number, PhoneNumberType type)
         {
