@@ -208,10 +208,11 @@ public unsafe partial struct IstiVideophoneEngine
         s.ServiceOutage->Connect(serviceOutage);
         s.ExternalCameraUse->Connect(externalCameraUse);
     }
-    /// <summary>Reports start-up complete and the SIP transport connected.</summary>
+    /// <summary>Reports start-up complete, the core service and the SIP transport connected.</summary>
     public void Startup()
     {
         StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.ConferenceManagerStartupComplete, 0, 0);
+        StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.CoreServiceConnected, 0, 0);
         StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.RadvisionTcpConnectionStateChanged, (uint)RvSipTransportConnectionState.RVSIP_TRANSPORT_CONN_STATE_TCP_CONNECTED, 0);
     }
     public IstiCall* CallDial(string dialString, string calledName, bool directSignMail, bool encrypted)
