@@ -13,8 +13,8 @@ NotPreferred = 0,
 Preferred = 1,
 Required =2,
 Secure = Required,
-UseAbsolutely = 3,
-SecoreRegistered = 4,
+UseAbsolutely = Required,
+SecoreRegistered = 3,
 }
 }
 #pragma warning restore 1591
