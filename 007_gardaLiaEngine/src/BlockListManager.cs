@@ -232,8 +232,9 @@ namespace gardaLia.Engine
                         CoreService.RaiseBlockedItemsChanged(blockedItemDisplayId);
                         break;
                     }
-                    // A number already in the list raises no event and writes no log.
+                    // A number already in the list raises its own event, with no change notice.
                     case IstiBlockListManager.Response.eNUMBER_ALREADY_IN_LIST:
+                        this.m_blockedNumberExistsError?.Invoke();
                         break;
 
                     // A denied request raises only its own event, with no change notice.

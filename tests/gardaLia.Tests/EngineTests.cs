@@ -216,7 +216,8 @@ namespace gardaLia.Tests
             var blocked = new CallListItem { Name = "Pest", Type = CallListType.Blocked, DialString = "18015550170" };
             Await<string>(h => CoreService.BlockedItemsChanged += h.Invoke, h => CoreService.BlockedItemsChanged -= h.Invoke, () => Assert.True(CoreService.AddCallListItem(blocked)));
             var again = new CallListItem { Name = "Pest again", Type = CallListType.Blocked, DialString = "18015550170" };
-            Assert.False(CoreService.AddCallListItem(again));
+            BlockListManager blockList = VideoPhoneEngine.Instance.BlockList;
+            Wait(h => blockList.BlockedNumberExistsError += h, h => blockList.BlockedNumberExistsError -= h, () => Assert.False(CoreService.AddCallListItem(again)));
             Assert.Single(CoreService.GetBlockList().Items, b => b.DialString == "18015550170");
             Assert.Null(SimCall.Ring("18015550170", "Pest"));
         }
