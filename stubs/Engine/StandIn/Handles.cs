@@ -59,8 +59,22 @@ namespace StandIn
             }
             byte* mem = (byte*)NativeMemory.AllocZeroed((nuint)b.Length + 1);
             Marshal.Copy(b, 0, (IntPtr)mem, b.Length);
+            lock (heap)
+            {
+                // A string that already had heap text gives its slot to the new text.
+                int h = s->_res > 15 ? *(int*)s->_buf : 0;
+                if (h > 0 && h < heap.Count) { NativeMemory.Free((void*)heap[h]); heap[h] = (IntPtr)mem; }
+                else { *(int*)s->_buf = heap.Count; heap.Add((IntPtr)mem); }
+            }
             s->_res = b.Length;
-            lock (heap) { *(int*)s->_buf = heap.Count; heap.Add((IntPtr)mem); }
+        }
+        /// <summary>Frees a std::string made with New, heap text included.</summary>
+        public static void Free(void* p)
+        {
+            std.fq* s = (std.fq*)p;
+            if (s->_res > 15)
+                lock (heap) { int h = *(int*)s->_buf; NativeMemory.Free((void*)heap[h]); heap[h] = IntPtr.Zero; }
+            NativeMemory.Free(p);
         }
         /// <summary>A new std::string in native memory (24 bytes), as a callback hands it over.</summary>
         public static T* New<T>(string value) where T : unmanaged

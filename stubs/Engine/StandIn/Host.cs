@@ -175,7 +175,7 @@ namespace StandIn
         {
             var s = Strings.New<std.istring>(text);
             StandIn.Signals.Raise(signal, fn => ((delegate* unmanaged<std.istring*, void>)fn)(s));
-            System.Runtime.InteropServices.NativeMemory.Free(s);
+            Strings.Free(s);
         }
         public void RaisePointer(CstiSignal* signal, void* p) { StandIn.Signals.Raise(signal, fn => ((delegate* unmanaged<void*, void>)fn)(p)); }
     }

@@ -49,7 +49,7 @@ namespace StandIn
             {
                 var s = Strings.New<std.cp>(itemId);
                 ((delegate* unmanaged<int, int, uint, std.cp*, void>)fn)(response, result, requestId, s);
-                NativeMemory.Free(s);
+                Strings.Free(s);
             });
         }
     }
