@@ -5,6 +5,9 @@ using gardaLia.DataModels.Logging;
 using Microsoft.Windows.SystemQueries;
 using Xunit;
 
+// The engine stand-in is one process-wide engine, as the real one is: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace gardaLia.Tests
 {
     public class DataModelsTests
