@@ -11,8 +11,10 @@ namespace gardaLia
         /// <summary>Returns true when the dial string was a code and has been handled.</summary>
         public static bool ProcessDialCode(string dialString)
         {
+            if (!PropertyManager.IsDebugMode || string.IsNullOrEmpty(dialString))
+                return false;
             var mainWindowVM = MainWindowPresenter.MainWindowVM;
-            if (!PropertyManager.IsDebugMode || mainWindowVM == null || string.IsNullOrEmpty(dialString))
+            if (mainWindowVM == null)
                 return false;
 
             System.Windows.Input.ICommand command;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -41,19 +40,13 @@ namespace gardaLia.Presenters.Dialogs
             nameof(DeviceLocationPresenter), nameof(AgreementDialogPresenter), nameof(UserRegistrationPresenter)
         };
 
-        /// <summary>Every presenter of the program: each concrete subclass's static Instance.</summary>
-        internal static IReadOnlyList<DialogPresenter> All
+        /// <summary>Every presenter of the program (the singletons), in no particular order.</summary>
+        internal static IReadOnlyList<DialogPresenter> All => _all ??= new List<DialogPresenter>
         {
-            get
-            {
-                if (_all == null)
-                    _all = typeof(DialogPresenter).Assembly.GetTypes()
-                        .Where(t => t.IsSubclassOf(typeof(DialogPresenter)) && !t.IsAbstract)
-                        .Select(t => t.GetProperty("Instance", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) as DialogPresenter)
-                        .Where(p => p != null).ToList();
-                return _all;
-            }
-        }
+            UpdatePresenter.Instance, AgreementDialogPresenter.Instance, UserRegistrationPresenter.Instance,
+            CallCirNondismissablePresenter.Instance, CallCirDismissablePresenter.Instance, DeviceLocationPresenter.Instance,
+            SubmitAddressPresenter.Instance, VerifyChangedAddressPresenter.Instance, ShareTextPromoPresenter.Instance
+        };
 
         #region Static: all presenters
 
