@@ -45,7 +45,10 @@ namespace gardaLia.Presenters
                     View.ShowDialog();
                 }
                 else
+                {
                     View.DataContext = ViewModel;
+                    ViewModel.CloseRequested += View.Close;
+                }
             }));
         }
 
