@@ -4,6 +4,7 @@ using System.Windows;
 using gardaLia.Engine;
 using gardaLia.Logic.CoreRequests;
 using gardaLia.ViewModels;
+using gardaLia.Views.Localization;
 
 namespace gardaLia.Presenters.Dialogs
 {
@@ -36,7 +37,8 @@ namespace gardaLia.Presenters.Dialogs
                 agreement = agreements.First(IsUnprocessed);
 
             var window = new AgreementWindow();
-            viewModel = new AgreementVM { AgreementTitle = agreement.AgreementType, AgreementText = agreement.AgreementContent };
+            string title = string.IsNullOrWhiteSpace(agreement.AgreementType) ? Localize.GetString(LocalizationNames.AgreementWindowDefaultTitle) : agreement.AgreementType;
+            viewModel = new AgreementVM { AgreementTitle = title, AgreementText = agreement.AgreementContent };
             viewModel.Accepted += () => AgreementsLogic.Accept(agreement);
             viewModel.Rejected += () => AgreementsLogic.Reject(agreement);
             viewModel.Dismissed += SignOut;
@@ -50,6 +52,7 @@ namespace gardaLia.Presenters.Dialogs
             AgreementsLogic.AgreementsReceived += OnAgreementsReceived;
             AgreementsLogic.AgreementAccepted += OnAgreementAccepted;
             AgreementsLogic.AgreementRejected += OnAgreementRejected;
+            AgreementsLogic.FailedToSave += OnFailedToSave;
         }
 
         protected override void UnregisterEvents()
@@ -57,6 +60,7 @@ namespace gardaLia.Presenters.Dialogs
             AgreementsLogic.AgreementsReceived -= OnAgreementsReceived;
             AgreementsLogic.AgreementAccepted -= OnAgreementAccepted;
             AgreementsLogic.AgreementRejected -= OnAgreementRejected;
+            AgreementsLogic.FailedToSave -= OnFailedToSave;
         }
 
         protected override bool ShouldIgnoreEvent() => !HasUnprocessedAgreements || !CoreService.LoggedIn;
@@ -104,6 +108,14 @@ namespace gardaLia.Presenters.Dialogs
         private void OnAgreementAccepted(AgreementInfo agreement) => OnCloseRequested();
 
         private void OnAgreementRejected(AgreementInfo agreement) => SignOut();
+
+        /// <summary>Core did not take the answer: the user is told, and the agreement is asked again.</summary>
+        private void OnFailedToSave()
+        {
+            NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.AgreementDialogPresenterSendFailedMessage),
+                Localize.GetString(LocalizationNames.AgreementDialogPresenterSendFailedTitle));
+            ProcessItem();
+        }
 
         private void SignOut()
         {
