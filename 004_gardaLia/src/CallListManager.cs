@@ -26,7 +26,7 @@ namespace gardaLia
             _instance = this;
             ContactList = new ContactListManagerVM();
             CallHistory = new CallHistoryManagerVM();
-            BlockedCallers = new BlockedCallersVM();
+            BlockedCallers = new BlockedCallersManagerVM();
             LdapContacts = new LdapContactsManagerVM();
             FavoriteContacts = new FavoriteContactsManagerVM();
             SignMailMessageList = new SignMailMessageListManagerVM();
@@ -34,7 +34,7 @@ namespace gardaLia
 
         public ContactListManagerVM ContactList { get; private set; }
         public CallHistoryManagerVM CallHistory { get; private set; }
-        public BlockedCallersVM BlockedCallers { get; private set; }
+        public BlockedCallersManagerVM BlockedCallers { get; private set; }
         public LdapContactsManagerVM LdapContacts { get; private set; }
         public FavoriteContactsManagerVM FavoriteContacts { get; private set; }
         public SignMailMessageListManagerVM SignMailMessageList { get; private set; }
@@ -50,6 +50,7 @@ namespace gardaLia
         public static void UpdateAllButContacts(string dialString)
         {
             Instance.CallHistory.Update(dialString);
+            Instance.BlockedCallers.Update(dialString);
             Instance.LdapContacts.Update(dialString);
         }
     }

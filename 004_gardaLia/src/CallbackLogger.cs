@@ -24,10 +24,10 @@ namespace gardaLia
             set
             {
                 if (_instance != null)
-                    Trace.Listeners.Remove(_instance);
+                    System.Diagnostics.Trace.Listeners.Remove(_instance);
                 _instance = value;
                 if (value != null)
-                    Trace.Listeners.Add(value);
+                    System.Diagnostics.Trace.Listeners.Add(value);
             }
         }
 

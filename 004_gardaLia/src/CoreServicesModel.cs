@@ -11,7 +11,6 @@ using gardaLia.Presenters.Dialogs;
 using gardaLia.ViewModels.Phonebook;
 using gardaLia.ViewModels.Settings;
 using gardaLia.Views.Localization;
-using System.Windows.Forms;
 
 namespace gardaLia
 {
@@ -893,9 +892,9 @@ namespace gardaLia
             // Initialize the registry information for call list items so they get favorite image correctly
 
             CallListManager.Instance.ContactList.Reset(new List<CallListItem>());
-            CallListManager.Instance.CallHistory.AddReceivedList(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Received));
-            CallListManager.Instance.CallHistory.AddDialedList(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Dialed));
-            CallListManager.Instance.CallHistory.AddMissedList(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Missed));
+            CallListManager.Instance.CallHistory.AddReceivedList(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Received).Items);
+            CallListManager.Instance.CallHistory.AddDialedList(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Dialed).Items);
+            CallListManager.Instance.CallHistory.AddMissedList(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Missed).Items);
         }
 
         private static void SpanishFeatures_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

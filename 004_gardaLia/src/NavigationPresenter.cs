@@ -1279,7 +1279,7 @@ namespace gardaLia
             }
 
             // If all the checks clear, save the item.
-            return CoreServicesModel.SaveCallListItem(item);
+            return CoreServicesModel.SaveCallListItem(item, false);
         }
 		#endregion StorePortion
 

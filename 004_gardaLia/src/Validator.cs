@@ -19,15 +19,15 @@ namespace gardaLia
 
         public static string RemoveNonNumeric(string text) => TextUtilities.RemoveNonNumeric(text);
 
-        /// <summary>A domestic number, an international one (011 and 7 to 15 digits more) or a short N11 code.</summary>
-        public static bool ValidatePhone(string phone)
+        /// <summary>A domestic number, an international one (011 and 7 to 15 digits more) or, when allowed, a short N11 code.</summary>
+        public static bool ValidatePhone(string phone, bool allowN11 = true)
         {
             if (string.IsNullOrWhiteSpace(phone) || phone.Any(char.IsLetter))
                 return false;
             string digits = RemoveNonNumeric(phone);
             return UnformattedDomesticPhoneRegex.IsMatch(digits)
                    || (digits.StartsWith("011") && digits.Length >= 10 && digits.Length <= 18)
-                   || IsN11Number(digits);
+                   || (allowN11 && IsN11Number(digits));
         }
 
         /// <summary>211 to 911 (N11 service codes), optionally with a leading 1.</summary>

@@ -766,9 +766,9 @@ namespace gardaLia.ViewModels
 
             System.Diagnostics.Trace.Listeners.Clear();
 
-            var listener = new CustomTraceListener();
-            System.Diagnostics.Trace.Listeners.Add(listener);
-            new TraceWindow { DataContext = new TraceWindowVM(listener) }.Show();
+            var traceListener = new CustomTraceListener();
+            System.Diagnostics.Trace.Listeners.Add(traceListener);
+            new TraceWindow { DataContext = new TraceWindowVM(traceListener) }.Show();
         }
 
         internal void CallFirstSpeedDialItem()
