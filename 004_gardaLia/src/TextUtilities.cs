@@ -37,7 +37,7 @@ namespace gardaLia
         }
 
         /// <summary>Digits get dashes (1-801-555-1234, 801-555-1234, 011-...); anything else is shown as is.</summary>
-        public static string FormatDialString(string dialString)
+        public static string FormatDialString(this string dialString)
         {
             if (string.IsNullOrWhiteSpace(dialString) || !IsPhoneLike(dialString))
                 return dialString ?? string.Empty;

@@ -15,7 +15,7 @@ namespace gardaLia
         private static extern bool EnableWindow(IntPtr hWnd, bool bEnable);
 
         /// <summary>Owns the window by the main window (when shown) and centres it there, else on the screen.</summary>
-        public static void CenterOnMainWindow(Window window)
+        public static void CenterOnMainWindow(this Window window)
         {
             if (window == null)
                 return;

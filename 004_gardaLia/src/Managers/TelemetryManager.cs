@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using gardaLia.Engine;
 
-namespace gardaLia
+namespace gardaLia.Managers
 {
     /// <summary>
     /// Records which features the user uses: one "Telemetry" event per use, sent to Core's remote

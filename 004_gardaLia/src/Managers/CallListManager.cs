@@ -1,6 +1,6 @@
 using gardaLia.ViewModels.Phonebook;
 
-namespace gardaLia
+namespace gardaLia.Managers
 {
     /// <summary>
     /// Holds the one instance of each call list the program keeps (contacts, history, blocked,
