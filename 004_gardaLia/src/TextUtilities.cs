@@ -30,7 +30,7 @@ namespace gardaLia
         }
 
         /// <summary>As CleanDialString; a ten-digit domestic number also gets its leading 1.</summary>
-        public static string FormatDialStringForCore(string dialString)
+        public static string FormatDialStringForCore(this string dialString)
         {
             string clean = CleanDialString(dialString);
             return clean.Length == 10 && clean.All(char.IsDigit) && clean[0] != '1' ? "1" + clean : clean;
