@@ -15,7 +15,7 @@ namespace gardaLia
         private static extern bool EnableWindow(IntPtr hWnd, bool bEnable);
 
         /// <summary>Owns the window by the main window (when shown) and centres it there, else on the screen.</summary>
-        public static void CenterOnMainWindow(Window window)
+        public static void CenterOnMainWindow(this Window window)
         {
             if (window == null)
                 return;
@@ -69,6 +69,35 @@ namespace gardaLia
         public static void Activate(this System.Windows.Application application)
         {
             (application as App)?.Activate();
+        }
+    }
+}
+
+namespace gardaLia
+{
+    /// <summary>
+    /// A text box where a phone number is typed shows it formatted as it is typed.
+    /// </summary>
+    public static class DialStringTextBoxEM
+    {
+        public static void FixAndRefreshDialString(this System.Windows.Controls.TextBox textBox, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            string text = textBox.Text ?? string.Empty;
+            string formatted = TextUtilities.FormatDialString(TextUtilities.CleanDialString(text));
+            if (formatted == text)
+                return;
+            // The caret stays after the same number of digits as before.
+            int digits = 0;
+            for (int i = 0; i < textBox.CaretIndex && i < text.Length; i++)
+                if (char.IsDigit(text[i]))
+                    digits++;
+            int caret = 0;
+            for (int seen = 0; caret < formatted.Length && seen < digits; caret++)
+                if (char.IsDigit(formatted[caret]))
+                    seen++;
+            textBox.Text = formatted;
+            textBox.CaretIndex = caret;
+            e.Handled = true;
         }
     }
 }
