@@ -504,7 +504,7 @@ namespace gardaLia.ViewModels.CallWindow
 			{
 				if (!_sendingSavedText && !string.IsNullOrEmpty(value) && ActiveCall != null)
 				{
-					ActiveCall.Call.SendText(value, SharedTextSource.Keyboard);
+					ActiveCall.Call.TextSend(value);
 				}
 			}
 		}
@@ -551,7 +551,7 @@ namespace gardaLia.ViewModels.CallWindow
 			}
 
 			TelemetryManager.Instance.InCallUsage("Saved text sent", "");
-			ActiveCall.Call.SendText(text, SharedTextSource.SavedText);
+			ActiveCall.Call.TextSend(text);
 			_sendingSavedText = true;
 			try
 			{
