@@ -28,7 +28,7 @@ namespace gardaLia.ViewModels.Phonebook
         /// </summary>
         public async Task<bool> SaveAndShowBlockedItem(CallListItem item)
         {
-            Action<string> blockedChanged = null;
+            BlockedListEvent blockedChanged = null;
             Action saveError = null;
             Action unsubscribe = () =>
             {
