@@ -2130,7 +2130,7 @@ namespace gardaLia
 
 			ShowError(Localize.GetString(LocalizationNames.SignMailNotAvailable));
 
-			var mediaElement = sender as DX11MediaElement;
+			var mediaElement = (sender as VideoPlayerUC)?.MediaElement;
 			if (mediaElement != null)
 			{
 				// Every player window showing the failed source is closed, along with the SignMail

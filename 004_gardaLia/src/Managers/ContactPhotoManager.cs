@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
 using Common;
-using Common.Threading;
 using gardaLia.Engine;
 using gardaLia.Models;
 using gardaLia.ViewModels;

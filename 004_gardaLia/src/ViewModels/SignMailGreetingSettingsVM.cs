@@ -1,9 +1,7 @@
 using Common;
 using Common.ViewModels;
-using gardaLia.Dialogs.MessageBox;
 using gardaLia.Engine;
 using gardaLia.Managers;
-using gardaLia.ViewModels.DialingRules;
 using gardaLia.ViewModels.Settings;
 using gardaLia.ViewModels.SignMail;
 using gardaLia.Views.Localization;

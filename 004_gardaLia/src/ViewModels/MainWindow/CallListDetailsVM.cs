@@ -1,5 +1,5 @@
 using gardaLia.ViewModels.Phonebook;
-using gardaLia.Common.ViewModels;
+using Common.ViewModels;
 
 namespace gardaLia.ViewModels.MainWindow
 {

@@ -1,4 +1,4 @@
-using gardaLia.Common.ViewModels;
+using Common.ViewModels;
 using gardaLia.Engine;
 using gardaLia.ViewModels.Phonebook;
 using gardaLia.ViewModels.Phonebook.Items;

@@ -1,4 +1,4 @@
-using gardaLia.Common;
+using Common;
 using gardaLia.Engine;
 using gardaLia.Managers;
 using gardaLia.Models;

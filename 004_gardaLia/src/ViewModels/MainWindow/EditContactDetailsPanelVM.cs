@@ -10,8 +10,6 @@ using Common.ViewModels;
 using gardaLia.ViewModels.Settings;
 using gardaLia.ViewModels.Phonebook;
 using gardaLia.Views.Localization;
-using Common.Logic.Extensions;
-using gardaLia.DataModels.SpecializedTypes;
 using Localization = gardaLia.Views.Localization;
 
 namespace gardaLia.ViewModels.MainWindow

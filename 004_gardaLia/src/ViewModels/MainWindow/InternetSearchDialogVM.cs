@@ -1,5 +1,4 @@
 using gardaLia.Engine;
-using gardaLia.Handlers;
 using Common;
 using gardaLia.ViewModels.Interfaces;
 using System;

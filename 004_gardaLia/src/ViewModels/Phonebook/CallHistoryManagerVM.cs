@@ -4,7 +4,6 @@ namespace gardaLia.ViewModels.Phonebook
 
     using Common.ViewModels;
     using gardaLia.Engine;
-    using gardaLia.Engine.Calling;
     using gardaLia.Managers;
     using System;
     using System.Collections;

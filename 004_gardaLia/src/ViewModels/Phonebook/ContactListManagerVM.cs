@@ -4,8 +4,6 @@ namespace gardaLia.ViewModels.Phonebook
 
     using Common.ViewModels;
     using Engine;
-    using Engine.Calling;
-    using gardaLia.DataModels.Maps;
     using gardaLia.ViewModels.AddToExistingContact;
     using Settings;
     using System;

@@ -10,7 +10,6 @@ using System.Windows;
 using gardaLia.Views.Localization;
 using System.Text;
 using System.Windows.Controls;
-using gardaLia.Util;
 using gardaLia.ViewModels.Phonebook.Items;
 
 namespace gardaLia.ViewModels.Phonebook

@@ -10,7 +10,6 @@ using gardaLia.DataModels.Logging;
 using gardaLia.Engine;
 using gardaLia.Helpers;
 using gardaLia.Helpers.LDAP;
-using gardaLia.Helpers.Properties;
 using gardaLia.ViewModels.Settings;
 
 using System.DirectoryServices.Protocols;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Common;
 using Common.ViewModels;
 using gardaLia.Engine;
-using gardaLia.Logic.ContactManager;
 using gardaLia.Managers;
 using gardaLia.ViewModels.MainWindow;
 using gardaLia.ViewModels.Settings;
