@@ -1,7 +1,7 @@
 using Microsoft.WindowsAPICodePack.Shell;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using gardaLia.Common;
-using gardaLia.Common.ViewModels;
+using Common;
+using Common.ViewModels;
 using gardaLia.Engine;
 using gardaLia.Logic;
 using gardaLia.Managers;

@@ -1,4 +1,4 @@
-using gardaLia.Common.ViewModels;
+using Common.ViewModels;
 using gardaLia.ViewModels.CallWindow;
 using gardaLia.Views.Localization;
 
