@@ -63,13 +63,19 @@ namespace gardaLia.Engine
             pCall->DtmfToneSend(GetDtmfDigit(digit));
         }
 
-        /// <summary>Sends text to the shared-text area of both ends; typed text goes character by character.</summary>
+        /// <summary>Sends text to the shared-text area of both ends.</summary>
         public void SendText(string text, SharedTextSource source)
         {
             if (string.IsNullOrEmpty(text))
                 return;
             fixed (byte* bytes = System.Text.Encoding.UTF8.GetBytes(text + "\0"))
                 pCall->TextSend((sbyte*)bytes);
+        }
+
+        /// <summary>Sends typed text, as the native call's TextSend does.</summary>
+        public void TextSend(string text)
+        {
+            SendText(text, SharedTextSource.Keyboard);
         }
 
         /// <summary>Sends a contact card to the remote end.</summary>

@@ -26,6 +26,7 @@ Business = 11,
 Inaccessible = 12,
 LDAP = 13,
 PrivateContact = 14,
+RecentCall = Recent,
 }
 public enum LdapSearchScope
 {

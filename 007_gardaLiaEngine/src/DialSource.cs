@@ -54,6 +54,7 @@ Grid = 42,
 Normal = 43,
 UserInterface = UIButton,
 VideophoneProtocol = 44,
+SupportDialog = 45,
 }
 #pragma warning restore 1591
 }

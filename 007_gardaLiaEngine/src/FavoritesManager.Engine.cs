@@ -25,6 +25,11 @@ namespace gardaLia.Engine
             return favorite != null && Lists.RemoveFavorite(favorite.PhoneNumberPublicID);
         }
 
+        public bool RemoveFavorite(string phoneNumberPublicId)
+        {
+            return Lists.RemoveFavorite(phoneNumberPublicId);
+        }
+
         /// <summary>The favorites in their order.</summary>
         public List<Favorite> GetFavoriteList()
         {

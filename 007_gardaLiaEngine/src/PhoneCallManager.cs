@@ -26,6 +26,10 @@ WAIT = Connecting,
 CLOSE = Disconnecting,
 CimNotificationReceived = 1 << 13,
 CreatedCirCallSession = 1 << 14,
+OnHold = HoldLocal,
+RemoteOnHold = HoldRemote,
+LocalAndRemoteOnHold = HoldBoth,
+Finished = 1 << 15,
 }
 /// <summary>
 /// Bit 16 is unused: Unreachable is bit 15 and LocalHangup is bit 17.

@@ -15,6 +15,7 @@ WILL_PLACE = 6,
 IN_QUEUE = 7,
 CONNECTING = Connecting,
 Enabled = Capable,
+Disabled = NotAvailable,
 }
 public enum HearingCallStatus
 {
