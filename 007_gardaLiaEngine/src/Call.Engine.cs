@@ -19,6 +19,8 @@ namespace gardaLia.Engine
             disconnectedResetEvent = new AutoResetEvent(false);
             tcs = new TaskCompletionSource<bool>();
             Refresh();
+            // The native DHVI state signal feeds DhviStateChanged; removing a handler disposes it.
+            m_dhviCallStateCallback = new IntSignalHandler(state => dhviCallStateChanged((IstiCall.DhviState)state), pCall->DhviStateSignalGet());
         }
 
         /// <summary>Starts the hang-up; false when the engine has no such call to end.</summary>

@@ -22,6 +22,7 @@ namespace StandIn
         public CallResult Result = CallResult.Unknown;
         public readonly List<char> Dtmf = new List<char>();
         readonly std.fq* strings = (std.fq*)NativeMemory.AllocZeroed(24 * 4);
+        public readonly CstiSignal* DhviState = Signals.New();
 
         SimCall(string dialString, string name, bool incoming)
         {
@@ -119,6 +120,9 @@ namespace StandIn
             Notify(CCIAppNotifyEnum.CallInformationChanged);
         }
 
+        /// <summary>Test hook: the deaf-hearing interpreting service reports its state for this call.</summary>
+        public void DhviStateSet(IstiCall.DhviState state) { Signals.Raise(DhviState, (int)state); }
+
         /// <summary>Test hooks: the remote end holds, resumes or hangs up.</summary>
         public void RemoteHold()
         {
@@ -196,6 +200,7 @@ public unsafe partial struct IstiCall
         var c = C;
         if (c != null && c.Connected) c.SharedContacts.Add(new gardaLia.Engine.SharedContact(contact));
     }
+    public CstiSignal* DhviStateSignalGet() { var c = C; return c == null ? StandIn.Signals.New() : c.DhviState; }
     public void RemoteLightRingFlash() { var c = C; if (c != null && c.Connected) c.LightRingFlashes++; }
 }
 
