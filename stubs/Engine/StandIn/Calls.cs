@@ -154,8 +154,7 @@ namespace StandIn
         /// <summary>Ends the call: Disconnecting, the call-history entry, Disconnected.</summary>
         public bool End(CallResult result, bool notify = true)
         {
-            lock (All) { if (Ended) return false; Ended = true; All.Remove(this); }
-            Result = result;
+            lock (All) { if (Ended) return false; Result = result; Ended = true; All.Remove(this); }
             if (notify) Notify(CCIAppNotifyEnum.Disconnecting);
             Lists.AddHistory(this);
             if (LeftMessage)
