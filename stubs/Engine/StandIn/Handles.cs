@@ -68,12 +68,19 @@ namespace StandIn
             }
             s->_res = b.Length;
         }
-        /// <summary>Frees a std::string made with New, heap text included.</summary>
-        public static void Free(void* p)
+        /// <summary>Frees the heap text of a std::string; it reads empty afterwards.</summary>
+        public static void Release(void* p)
         {
             std.fq* s = (std.fq*)p;
             if (s->_res > 15)
                 lock (heap) { int h = *(int*)s->_buf; NativeMemory.Free((void*)heap[h]); heap[h] = IntPtr.Zero; }
+            *s = default(std.fq);
+        }
+
+        /// <summary>Frees a std::string made with New, heap text included.</summary>
+        public static void Free(void* p)
+        {
+            Release(p);
             NativeMemory.Free(p);
         }
         /// <summary>A new std::string in native memory (24 bytes), as a callback hands it over.</summary>

@@ -139,10 +139,11 @@ namespace StandIn
             Strings.Write(info + 296, a.Email);
             Strings.Write(info + 368, "1");
             RingGroupInfo group = a.RingGroup.FirstOrDefault(g => g.IsTheCreator);
-            if (group != null) { Strings.Write(info + 584, group.LocalNumber); Strings.Write(info + 664, group.Description); }
+            if (group != null) { Strings.Write(info + 584, group.LocalNumber); Strings.Write(info + 640, group.TollFreeNumber); Strings.Write(info + 664, group.Description); }
             IstiUser* user = Handles.New<IstiUser>((IntPtr)info);
             Signals.RaisePointer(Signals.UserAccountInfo, user);
             Handles.Free(user->_h);
+            foreach (int offset in new[] { 0, 48, 72, 152, 296, 368, 584, 640, 664 }) Strings.Release(info + offset);
             System.Runtime.InteropServices.NativeMemory.Free(info);
         }
 
@@ -157,6 +158,7 @@ namespace StandIn
             IstiEmergencyAddress* p = Handles.New<IstiEmergencyAddress>((IntPtr)address);
             Signals.RaisePointer(Signals.EmergencyAddress, p);
             Handles.Free(p->_h);
+            for (int i = 0; i < 5; i++) Strings.Release((std.fq*)address + i);
             System.Runtime.InteropServices.NativeMemory.Free(address);
             Signals.RaiseString(Signals.EmergencyAddressStatus, ((int)a.AddressStatus).ToString());
         }
