@@ -71,6 +71,7 @@ namespace gardaLia.Engine
             PropertyManager.HasSuccessfulLogin.Value = true;
             HandleLoginSuccessful();
             Core.AgreementStatusGet();
+            Core.UpdateVersionCheck();
         }
 
         private static void userAccountInfoReceivedHandle(IstiUser* rsUser)
@@ -323,6 +324,9 @@ namespace gardaLia.Engine
                     raise_AgreementStatusReceived(agreements);
                     foreach (AgreementInfo agreement in agreements.Where(a => a.Status == AgreementStatus.NeedsAcceptance))
                         raise_AgreementReceived(agreement.AgreementPublicId, agreement.AgreementContent);
+                    break;
+                case CoreResponseEnum.UpdateVersionCheckResult:
+                    raise_ReceivedApplicationUpdateInfo((ApplicationUpdate)result);
                     break;
                 case CoreResponseEnum.AgreementStatusSetResult:
                     raise_AgreementStatusSetResult((bool)result);

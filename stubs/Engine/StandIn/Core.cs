@@ -89,6 +89,18 @@ namespace StandIn
 
         public static void Log(string text) { lock (RemoteLog) RemoteLog.Add(text); }
 
+        /// <summary>The newest installer in the data folder's Updates directory (named by its version) is the downloaded update.</summary>
+        public static void UpdateVersionCheck()
+        {
+            string folder = System.IO.Path.Combine(PropertyStore.DataFolder, "Updates");
+            if (!System.IO.Directory.Exists(folder)) return;
+            var newest = System.IO.Directory.GetFiles(folder)
+                .Select(f => new { File = f, Version = Version.TryParse(System.IO.Path.GetFileNameWithoutExtension(f), out Version v) ? v : null })
+                .Where(x => x.Version != null).OrderByDescending(x => x.Version).FirstOrDefault();
+            if (newest != null)
+                Respond(CoreResponseEnum.UpdateVersionCheckResult, new ApplicationUpdate { Version = newest.Version, DownloadPath = newest.File });
+        }
+
         // Ring group (myPhone): the members of the signed-in account's group.
         static void RingGroupNotify(CCIAppNotifyEnum code, uint error, string number)
         {
