@@ -246,8 +246,11 @@ namespace gardaLia.Engine
         {
             get
             {
+                int calls;
+                lock (SimCall.All)
+                    calls = SimCall.All.Count;
                 using (new ScopeLock(incomingCallBlockingObjects))
-                    return autoReject || incomingCallBlockingObjects.Count > 0 || SimCall.All.Count > maxCalls;
+                    return autoReject || incomingCallBlockingObjects.Count > 0 || calls > maxCalls;
             }
         }
 

@@ -33,6 +33,7 @@ namespace StandIn
             lock (All) All.Add(this);
         }
 
+        public static List<SimCall> Active() { lock (All) return All.ToList(); }
         public uint H { get { return Handles.Of(Ptr); } }
         public static SimCall Of(int h) { return Handles.Get<SimCall>(h); }
         void Notify(CCIAppNotifyEnum code, uint ev = 0) { Host.Notify(code, ev, H); }

@@ -81,7 +81,7 @@ namespace StandIn
         public static void Destroy(IstiVideophoneEngine* p)
         {
             if (p == null) return;
-            foreach (SimCall c in SimCall.All.ToList()) c.End(CallResult.LocalHangup, false);
+            foreach (SimCall c in SimCall.Active()) c.End(CallResult.LocalHangup, false);
             Handles.Free(p->_h);
             if (p == engine) { engine = null; callback = null; }
         }
@@ -122,7 +122,7 @@ namespace StandIn
 
         public static void Logout()
         {
-            foreach (SimCall c in SimCall.All.ToList()) c.End(CallResult.LocalHangup, false);
+            foreach (SimCall c in SimCall.Active()) c.End(CallResult.LocalHangup, false);
             Current = null;
         }
 
