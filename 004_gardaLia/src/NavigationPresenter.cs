@@ -2115,7 +2115,7 @@ namespace gardaLia
 				// not loop back here.
 				AllowHEVC = false;
 				signMailPlayerWindow.MediaFailed -= HEVC_MediaFailed;
-				MessageUrl reconfiguredMessageUrl = signMailPlayerWindow.MessageListItem.GetMessageUrl();
+				MessageUrl reconfiguredMessageUrl = signMailPlayerWindow.MessageListItem.GetMessageUrl(AllowHEVC);
 				ShowSignMail(signMailPlayerWindow.MessageListItem, reconfiguredMessageUrl);
 			}
 		}

@@ -109,6 +109,32 @@ namespace gardaLia
         public static string GetDateDividerBarText(DateTime time) =>
             GetDateDividerBarText((int)(DateTime.Today.AddDays(1) - time).TotalDays);
 
+        /// <summary>"Today", "Yesterday" or the short date.</summary>
+        public static string GetDateTodayYesterdayString(this DateTime time)
+        {
+            if (time.Date == DateTime.Today)
+                return Localize.GetString(LocalizationNames.RelativeDayToday);
+            if (time.Date == DateTime.Today.AddDays(-1))
+                return Localize.GetString(LocalizationNames.RelativeDayYesterday);
+            return time.ToShortDateString();
+        }
+
+        public static string GetTimeString(this DateTime time) => time.ToShortTimeString();
+
+        /// <summary>The name of a call list (dialed, missed, ...) as shown with a call.</summary>
+        public static string CallListTypeText(this CallListType type)
+        {
+            switch (type)
+            {
+                case CallListType.Answered: return Localize.GetString(LocalizationNames.CallListTypeAnswered);
+                case CallListType.Missed: return Localize.GetString(LocalizationNames.CallListTypeMissed);
+                case CallListType.Dialed: return Localize.GetString(LocalizationNames.CallListTypeDialed);
+                case CallListType.Contact: return Localize.GetString(LocalizationNames.CallListTypeContact);
+                case CallListType.Blocked: return Localize.GetString(LocalizationNames.CallListTypeBlocked);
+                default: return type.ToString();
+            }
+        }
+
         /// <summary>
         /// Relay language both ways: an engine value ("Spanish", "English", none) gives the text shown,
         /// a shown text gives the engine value.

@@ -72,32 +72,3 @@ namespace gardaLia
         }
     }
 }
-
-namespace gardaLia
-{
-    /// <summary>
-    /// A text box where a phone number is typed shows it formatted as it is typed.
-    /// </summary>
-    public static class DialStringTextBoxEM
-    {
-        public static void FixAndRefreshDialString(this System.Windows.Controls.TextBox textBox, System.Windows.Controls.TextChangedEventArgs e)
-        {
-            string text = textBox.Text ?? string.Empty;
-            string formatted = TextUtilities.FormatDialString(TextUtilities.CleanDialString(text));
-            if (formatted == text)
-                return;
-            // The caret stays after the same number of digits as before.
-            int digits = 0;
-            for (int i = 0; i < textBox.CaretIndex && i < text.Length; i++)
-                if (char.IsDigit(text[i]))
-                    digits++;
-            int caret = 0;
-            for (int seen = 0; caret < formatted.Length && seen < digits; caret++)
-                if (char.IsDigit(formatted[caret]))
-                    seen++;
-            textBox.Text = formatted;
-            textBox.CaretIndex = caret;
-            e.Handled = true;
-        }
-    }
-}
