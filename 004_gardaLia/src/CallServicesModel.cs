@@ -5,7 +5,6 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Forms;
 using Common;
 using Common.Managers;
 using Common.USBLight;
@@ -826,7 +825,7 @@ namespace gardaLia
 					// Here item may still be null if no contact matched, and then this line
 					// throws.
 					item.Name = CoreServicesModel.UserAccountInfo.RingGroupName;
-					myphoneEndpointDeallOnCalled = CoreServicesModel.LookupMyPhonePrivateNumberByDescription(dialString, out tempDialString);
+					myphoneEndpointDeallOnCalled = CoreServicesModel.LookupMyPhonePrivateNumberByDescription(dialString, ref tempDialString);
 				}
 
 				if (!myphoneEndpointDeallOnCalled)

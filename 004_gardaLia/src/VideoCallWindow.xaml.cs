@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.Caching;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -13,7 +12,6 @@ using System.Windows.Threading;
 using Common;
 using Common.Managers;
 using Common.Settings;
-using gardaLia.Devices.Codec;
 using gardaLia.Dialogs;
 using gardaLia.Engine;
 using gardaLia.Managers;

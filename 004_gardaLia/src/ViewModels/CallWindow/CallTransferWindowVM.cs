@@ -62,7 +62,7 @@ namespace gardaLia.ViewModels.CallWindow
 		}
 
 		/// <summary>
-		/// Returns whether the transfer was handed to the engine.
+		/// Returns whether the engine took the transfer.
 		/// </summary>
 		public bool Transfer()
 		{
@@ -84,7 +84,12 @@ namespace gardaLia.ViewModels.CallWindow
 			}
 
 			TelemetryManager.Instance.InCallUsage("Transfer requested", "");
-			_call.Transfer(dialString);
+			if (!_call.Transfer(dialString))
+			{
+				NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.NavigationPresenterTransferError));
+				return false;
+			}
+
 			CloseRequested?.Invoke();
 			return true;
 		}

@@ -34,7 +34,7 @@ namespace gardaLia.ViewModels.CallWindow
 
 		public bool IsOnHold
 		{
-			get { return Call.State == CallState.OnHold || Call.State == CallState.LocalAndRemoteOnHold; }
+			get { return Call.State == CallState.HoldLocal || Call.State == CallState.HoldBoth; }
 		}
 
 		public string HoldResumeText

@@ -20,7 +20,7 @@ namespace gardaLia.ViewModels.CallWindow
 	/// <summary>
 	/// View model of the in-call window. It follows the calls CallServicesModel holds (the active
 	/// or dialing call and the call on hold), the video layout and self view, shared text, and the
-	/// in-call menu: switch and join calls, transfer, add call, DTMF keypad, saved texts and share
+	/// in-call menu: switch calls, transfer, add call, DTMF keypad, saved texts and share
 	/// contact. A SharedContactPresenter lives as long as the window, so contacts the other party
 	/// shares are shown over it.
 	/// </summary>
@@ -62,7 +62,7 @@ namespace gardaLia.ViewModels.CallWindow
 		private string _localSharedText = string.Empty;
 		private string _remoteSharedText = string.Empty;
 		private CallerIDButtonVM _callWaitingCallerID;
-		private List<string> _savedTexts;
+		private IList<string> _savedTexts;
 		private SelectContactVM _selectContactVM;
 
 		public VideoCallWindowVM(Call call)
@@ -83,7 +83,6 @@ namespace gardaLia.ViewModels.CallWindow
 			SideBySideViewCmd = new RelayCommand(x => ChangeViewMode(ViewModes.SideBySide));
 			FullViewCmd = new RelayCommand(x => ChangeViewMode(ViewModes.Full));
 			SwitchCallsCmd = new RelayCommand(x => SwitchCalls(), x => CallOnHold != null);
-			JoinCallsCmd = new RelayCommand(x => JoinCalls(), x => CanJoinCalls);
 			TransferCmd = new RelayCommand(x => Transfer(), x => CanTransfer);
 			AddCallCmd = new RelayCommand(x => AddCall(), x => CanAddCall);
 			ToggleDtmfKeypadCmd = new RelayCommand(x => IsDtmfKeypadDisplayed = !IsDtmfKeypadDisplayed, x => IsDtmfEnabled);
@@ -100,7 +99,6 @@ namespace gardaLia.ViewModels.CallWindow
 			CallServicesModel.CallOnHoldChanged += OnCallSlotChanged;
 			CallServicesModel.CallCountChanged += OnCallCountChanged;
 			CallServicesModel.AnnounceRemoteVideoPrivacy += OnRemoteVideoPrivacy;
-			ConferenceManager.GvcCreateRoomFailed += OnGvcCreateRoomFailed;
 			_sharedContactPresenter = new SharedContactPresenter();
 		}
 
@@ -112,7 +110,6 @@ namespace gardaLia.ViewModels.CallWindow
 		public ICommand SideBySideViewCmd { get; private set; }
 		public ICommand FullViewCmd { get; private set; }
 		public ICommand SwitchCallsCmd { get; private set; }
-		public ICommand JoinCallsCmd { get; private set; }
 		public ICommand TransferCmd { get; private set; }
 		public ICommand AddCallCmd { get; private set; }
 		public ICommand ToggleDtmfKeypadCmd { get; private set; }
@@ -148,7 +145,7 @@ namespace gardaLia.ViewModels.CallWindow
 					if (_activeCall != null)
 					{
 						SubscribeCall(_activeCall.Call);
-						RemoteSharedText = _activeCall.Call.RemoteSharedText ?? string.Empty;
+						RemoteSharedText = Displayed(_activeCall.Call.RemoteSharedText);
 					}
 
 					OnPropertyChanged(nameof(ActiveCall));
@@ -167,7 +164,6 @@ namespace gardaLia.ViewModels.CallWindow
 					_callOnHold = value;
 					OnPropertyChanged(nameof(CallOnHold));
 					OnPropertyChanged(nameof(IsCallOnHold));
-					OnPropertyChanged(nameof(CanJoinCalls));
 				}
 			}
 		}
@@ -201,11 +197,6 @@ namespace gardaLia.ViewModels.CallWindow
 					OnPropertyChanged(nameof(IsJoining));
 				}
 			}
-		}
-
-		public bool CanJoinCalls
-		{
-			get { return ActiveCall != null && CallOnHold != null && !IsJoining && PropertyManager.IsGvcEnabled.Value; }
 		}
 
 		public bool CanTransfer
@@ -256,27 +247,12 @@ namespace gardaLia.ViewModels.CallWindow
 			{
 				CallOnHold = new VideoCallVM(held);
 			}
-
-			OnPropertyChanged(nameof(CanJoinCalls));
 		}
 
 		private void SwitchCalls()
 		{
 			TelemetryManager.Instance.InCallUsage("Switch calls", "");
 			CallServicesModel.PutCallOnHold_ResumeCallNowOnHold();
-		}
-
-		private void JoinCalls()
-		{
-			TelemetryManager.Instance.InCallUsage("Join calls", "");
-			IsJoining = true;
-			ActiveCall.Call.Join(CallOnHold.Call);
-		}
-
-		private void OnGvcCreateRoomFailed()
-		{
-			IsJoining = false;
-			NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.VideoCallWindowVMGroupCallFailed));
 		}
 
 		private void Transfer()
@@ -504,7 +480,7 @@ namespace gardaLia.ViewModels.CallWindow
 			{
 				if (!_sendingSavedText && !string.IsNullOrEmpty(value) && ActiveCall != null)
 				{
-					ActiveCall.Call.TextSend(value);
+					ActiveCall.Call.SendText(value, SharedTextSource.Keyboard);
 				}
 			}
 		}
@@ -551,7 +527,7 @@ namespace gardaLia.ViewModels.CallWindow
 			}
 
 			TelemetryManager.Instance.InCallUsage("Saved text sent", "");
-			ActiveCall.Call.TextSend(text);
+			ActiveCall.Call.SendText(text, SharedTextSource.SavedText);
 			_sendingSavedText = true;
 			try
 			{
@@ -576,11 +552,19 @@ namespace gardaLia.ViewModels.CallWindow
 		}
 
 		/// <summary>
-		/// Applies text from the other party: a backspace removes the last character shown.
+		/// The engine passes the other party's whole shared text so far.
 		/// </summary>
 		private void OnSharedTextReceived(string text)
 		{
-			StringBuilder shown = new StringBuilder(RemoteSharedText);
+			RemoteSharedText = Displayed(text);
+		}
+
+		/// <summary>
+		/// Shared text as it reads on screen: each backspace in it removes the character before it.
+		/// </summary>
+		private static string Displayed(string text)
+		{
+			StringBuilder shown = new StringBuilder();
 			foreach (char c in text ?? string.Empty)
 			{
 				if (c == '\b')
@@ -596,14 +580,12 @@ namespace gardaLia.ViewModels.CallWindow
 				}
 			}
 
-			RemoteSharedText = shown.ToString();
-			ActiveCall.Call.RemoteSharedText = RemoteSharedText;
+			return shown.ToString();
 		}
 
 		private void OnClearSharedText()
 		{
 			RemoteSharedText = string.Empty;
-			ActiveCall.Call.RemoteSharedText = string.Empty;
 		}
 
 		#endregion
@@ -648,7 +630,6 @@ namespace gardaLia.ViewModels.CallWindow
 			CallServicesModel.CallOnHoldChanged -= OnCallSlotChanged;
 			CallServicesModel.CallCountChanged -= OnCallCountChanged;
 			CallServicesModel.AnnounceRemoteVideoPrivacy -= OnRemoteVideoPrivacy;
-			ConferenceManager.GvcCreateRoomFailed -= OnGvcCreateRoomFailed;
 			_sharedContactPresenter.Dispose();
 
 			if (_selectContactVM != null)

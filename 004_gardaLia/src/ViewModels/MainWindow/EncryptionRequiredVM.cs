@@ -1,5 +1,5 @@
-using gardaLia.Common;
-using gardaLia.Common.ViewModels;
+using Common;
+using Common.ViewModels;
 using gardaLia.Engine;
 using System;
 using System.Windows.Input;

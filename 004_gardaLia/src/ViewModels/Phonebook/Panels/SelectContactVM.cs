@@ -13,7 +13,7 @@ namespace gardaLia.ViewModels.Phonebook.Panels
     {
         public SelectContactVM()
         {
-            ContactList = new ContactListUngroupedVM(pickerMode: false);
+            ContactList = new ContactListUngroupedVM(doubleClickToCall: false);
         }
 
         public event Action CloseRequested;
