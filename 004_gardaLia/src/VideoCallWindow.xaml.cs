@@ -54,6 +54,8 @@ namespace gardaLia
 		private FlashRinger callWaitingRinger;
 		private DispatcherTimer hideControlsTimer;
 		private VideoCallWindowVM ViewModel;
+		// Shows contacts the other party shares, over this window, for as long as the call lasts.
+		private readonly Presenters.SharedContactPresenter sharedContactPresenter = new Presenters.SharedContactPresenter();
 
 		NudgeWindow nudgeWindow;
 
@@ -613,6 +615,7 @@ namespace gardaLia
 			IsVisibleChanged -= VideoCallWindow_IsVisibleChanged;
 			NavigationPresenter.CloseSelectContactWindow();
 			ViewModel.Dispose();
+			sharedContactPresenter.Dispose();
 			hideControlsTimer.Stop();
 			hideControlsTimer = null;
 			NavigationPresenter.AnnounceCallTerminated -= NavigationPresenter_AnnounceCallTerminated;

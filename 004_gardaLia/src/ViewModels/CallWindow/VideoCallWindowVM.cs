@@ -8,7 +8,6 @@ using Common.ViewModels;
 using gardaLia.Engine;
 using gardaLia.Managers;
 using gardaLia.Models;
-using gardaLia.Presenters;
 using gardaLia.ViewModels.Phonebook;
 using gardaLia.ViewModels.Phonebook.Panels;
 using gardaLia.ViewModels.Settings;
@@ -21,8 +20,7 @@ namespace gardaLia.ViewModels.CallWindow
 	/// View model of the in-call window. It follows the calls CallServicesModel holds (the active
 	/// or dialing call and the call on hold), the video layout and self view, shared text, and the
 	/// in-call menu: switch calls, transfer, add call, DTMF keypad, saved texts and share
-	/// contact. A SharedContactPresenter lives as long as the window, so contacts the other party
-	/// shares are shown over it.
+	/// contact.
 	/// </summary>
 	public class VideoCallWindowVM : ViewModelBase
 	{
@@ -47,7 +45,6 @@ namespace gardaLia.ViewModels.CallWindow
 		private const string NormalPerspectiveProperty = "VideoCallWindowNormalPerspective";
 
 		private readonly Call _firstCall;
-		private readonly SharedContactPresenter _sharedContactPresenter;
 		private VideoCallVM _activeCall;
 		private VideoCallVM _callOnHold;
 		private ViewModes _viewMode;
@@ -99,7 +96,6 @@ namespace gardaLia.ViewModels.CallWindow
 			CallServicesModel.CallOnHoldChanged += OnCallSlotChanged;
 			CallServicesModel.CallCountChanged += OnCallCountChanged;
 			CallServicesModel.AnnounceRemoteVideoPrivacy += OnRemoteVideoPrivacy;
-			_sharedContactPresenter = new SharedContactPresenter();
 		}
 
 		#region Commands
@@ -630,7 +626,6 @@ namespace gardaLia.ViewModels.CallWindow
 			CallServicesModel.CallOnHoldChanged -= OnCallSlotChanged;
 			CallServicesModel.CallCountChanged -= OnCallCountChanged;
 			CallServicesModel.AnnounceRemoteVideoPrivacy -= OnRemoteVideoPrivacy;
-			_sharedContactPresenter.Dispose();
 
 			if (_selectContactVM != null)
 			{
