@@ -30,14 +30,14 @@ namespace gardaLia
         }
 
         /// <summary>As CleanDialString; a ten-digit domestic number also gets its leading 1.</summary>
-        public static string FormatDialStringForCore(string dialString)
+        public static string FormatDialStringForCore(this string dialString)
         {
             string clean = CleanDialString(dialString);
             return clean.Length == 10 && clean.All(char.IsDigit) && clean[0] != '1' ? "1" + clean : clean;
         }
 
         /// <summary>Digits get dashes (1-801-555-1234, 801-555-1234, 011-...); anything else is shown as is.</summary>
-        public static string FormatDialString(string dialString)
+        public static string FormatDialString(this string dialString)
         {
             if (string.IsNullOrWhiteSpace(dialString) || !IsPhoneLike(dialString))
                 return dialString ?? string.Empty;
