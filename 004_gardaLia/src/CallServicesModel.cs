@@ -1224,6 +1224,7 @@ namespace gardaLia
 			Call.CallConnecting -= ConferenceManager_Conferencing; //OK was pressed on incoming
 
 			VideoLink.RemoteVideoPrivacyEvent -= ConferenceManager_RemoteVideoPrivacyChanged;
+			VideoLink.LocalVideoPrivacyEvent -= ConferenceManager_LocalVideoPrivacyChanged;
 			Call.CallResumedLocally -= ConferenceManager_CallLocalResumed;
 			Call.CallDisconnected -= ConferenceManager_CallDisconnected;
 			Call.CallLeaveMessage -= ConferenceManager_LeaveMessage;
