@@ -1279,7 +1279,7 @@ namespace gardaLia
             }
 
             // If all the checks clear, save the item.
-            return CoreServicesModel.SaveCallListItem(item);
+            return CoreServicesModel.SaveCallListItem(item, true);
         }
 		#endregion StorePortion
 
@@ -2115,7 +2115,7 @@ namespace gardaLia
 				// not loop back here.
 				AllowHEVC = false;
 				signMailPlayerWindow.MediaFailed -= HEVC_MediaFailed;
-				MessageUrl reconfiguredMessageUrl = signMailPlayerWindow.MessageListItem.GetMessageUrl();
+				MessageUrl reconfiguredMessageUrl = signMailPlayerWindow.MessageListItem.GetMessageUrl(AllowHEVC);
 				ShowSignMail(signMailPlayerWindow.MessageListItem, reconfiguredMessageUrl);
 			}
 		}

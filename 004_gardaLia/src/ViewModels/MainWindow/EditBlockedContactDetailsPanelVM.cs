@@ -204,7 +204,7 @@ namespace gardaLia.ViewModels.MainWindow
                 Type = CallListType.BlockList,
                 Name = Description.Trim(),
                 DialString = PhoneNumber,
-				ItemId = CallListItem == null ? 0 : CallListItem.ItemId
+				ItemId = CallListItem == null ? 0 : (int)CallListItem.ItemId
             };
            await CallListManager.Instance.BlockedCallers.SaveAndShowBlockedItem(item);
         }

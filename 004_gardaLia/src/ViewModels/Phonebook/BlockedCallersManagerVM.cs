@@ -53,9 +53,7 @@ namespace gardaLia.ViewModels.Phonebook
             VideoPhoneEngine.Instance.BlockList.BlockedItemAddError += saveError;
             VideoPhoneEngine.Instance.BlockList.BlockedItemEditError += saveError;
 
-            bool saved = item.ItemId > 0
-                ? CoreServicesModel.SaveCallListItem(item, false)
-                : await NavigationPresenter.SaveCallListItem(item);
+            bool saved = await NavigationPresenter.SaveCallListItem(item);
             if (!saved)
                 unsubscribe();
             return saved;

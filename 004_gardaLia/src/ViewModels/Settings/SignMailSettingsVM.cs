@@ -1,7 +1,8 @@
 using System.Linq;
 using System.Threading.Tasks;
 using gardaLia.Engine;
-using gardaLia.Views;
+using Localization = gardaLia.Views.Localization;
+using Enumerations = gardaLia.Views.Enumerations;
 
 namespace gardaLia.ViewModels.Settings
 {
