@@ -1,6 +1,7 @@
 using System.Windows;
 using gardaLia.Engine;
 using System.Windows.Forms;
+using PropertyManager = gardaLia.Engine.PropertyManager;
 using gardaLia.Views;
 using gardaLia.Views.Localization;
 

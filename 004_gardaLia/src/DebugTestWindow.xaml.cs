@@ -10,15 +10,12 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Drawing.Imaging;
 using Common;
-using Common.Controls.Dialog;
 using Common.Managers;
-using Common.Service;
 using Common.USBLight;
 using gardaLia.DataModels;
 using gardaLia.Devices;
 using gardaLia.Dialogs;
 using gardaLia.ViewModels.Windows;
-using gardaLia.Devices.Controls;
 using gardaLia.Engine;
 
 namespace gardaLia

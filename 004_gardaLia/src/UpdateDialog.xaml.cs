@@ -1,4 +1,3 @@
-using gardaLia.Views.DialogEx;
 using gardaLia.Views.Localization;
 using System;
 using System.Text;

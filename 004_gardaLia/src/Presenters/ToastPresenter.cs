@@ -20,6 +20,9 @@ using gardaLia.Dialogs;
 
 namespace gardaLia.Presenters
 {
+	// The device stand-in declares a global IPropertyStore struct; this file means the shell's.
+	using IPropertyStore = Microsoft.WindowsAPICodePack.Shell.PropertySystem.IPropertyStore;
+
 	/// <summary>
 	/// Manages showing Windows 8.0 and above Toasts when events occur.
 	/// </summary>
@@ -246,7 +249,7 @@ namespace gardaLia.Presenters
         {
             XmlDocument XmlData = ToastNotificationManager.GetTemplateContent(template);
 
-            IXmlNodeList Text = XmlData.GetElementsByTagName("text");
+            XmlNodeList Text = XmlData.GetElementsByTagName("text");
             Text[0].AppendChild(XmlData.CreateTextNode(heading));
             Text[1].AppendChild(XmlData.CreateTextNode(callerName));
             Text[2].AppendChild(XmlData.CreateTextNode(callerDetails));
@@ -256,7 +259,7 @@ namespace gardaLia.Presenters
                 // The image src must be an absolute file URI, so a relative photo path is made
                 // absolute first.
                 string imageSource = @"file:///" + Path.GetFullPath(imageFilePath);
-                IXmlNodeList ImageData = XmlData.GetElementsByTagName("image");
+                XmlNodeList ImageData = XmlData.GetElementsByTagName("image");
                 ImageData[0].Attributes.GetNamedItem("src").NodeValue = imageSource;
             }
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Common;
 using Common.ViewModels;
-using Common.Utilities;
 using gardaLia.Engine;
 using gardaLia.Views.Localization;
 

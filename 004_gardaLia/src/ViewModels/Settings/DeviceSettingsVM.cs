@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Linq;
 using System.Windows.Input;
 using Common;
@@ -166,7 +167,7 @@ namespace gardaLia.ViewModels.Settings
 			gardaLia.Managers.TelemetryManager.Instance.SettingItemClicked("Camera Properties");
 			var cameraVM = new CameraPropertyWindowVM(SelectedCamera.Device);
 			var window = new CameraPropertyWindow { DataContext = cameraVM };
-			window.SetOwner(NavigationPresenter._settingsWindow ?? MainWindowPresenter.MainWindow);
+			window.SetOwner((Window)NavigationPresenter._settingsWindow ?? MainWindowPresenter.MainWindow);
 			cameraVM.SaveRequested += window.Save;
 			if (!window.ShowDialog().GetValueOrDefault())
 				cameraVM.Restore();

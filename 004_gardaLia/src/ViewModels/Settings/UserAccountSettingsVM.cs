@@ -4,6 +4,7 @@ using Common;
 using Common.ViewModels;
 using gardaLia.Engine;
 using gardaLia.Views;
+using Localization = gardaLia.Views.Localization;
 using gardaLia.Views.Localization;
 
 namespace gardaLia.ViewModels.Settings

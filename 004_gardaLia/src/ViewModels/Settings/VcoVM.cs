@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using gardaLia.Engine;
 using gardaLia.Managers;
 using gardaLia.Views;
+using Localization = gardaLia.Views.Localization;
 
 namespace gardaLia.ViewModels.Settings
 {
