@@ -92,6 +92,16 @@ namespace gardaLia.Presenters.Dialogs
       }
 
       /// <summary>
+      /// "Later": the reminder shows again at waitEndDate (local time); the recorded event time
+      /// is kept.
+      /// </summary>
+      internal void StartWaitTask( DateTime waitEndDate )
+      {
+         NextDisplayTime = waitEndDate;
+         base.OnProcessEventReceived();
+      }
+
+      /// <summary>
       /// Cancels the scheduled redisplay, removes it from the queue, and closes it if shown.
       /// </summary>
       internal void CallIsNoLongerNeeded()
