@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.Caching;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -13,7 +12,6 @@ using System.Windows.Threading;
 using Common;
 using Common.Managers;
 using Common.Settings;
-using gardaLia.Devices.Codec;
 using gardaLia.Dialogs;
 using gardaLia.Engine;
 using gardaLia.Managers;
@@ -56,6 +54,8 @@ namespace gardaLia
 		private FlashRinger callWaitingRinger;
 		private DispatcherTimer hideControlsTimer;
 		private VideoCallWindowVM ViewModel;
+		// Shows contacts the other party shares, over this window, for as long as the call lasts.
+		private readonly Presenters.SharedContactPresenter sharedContactPresenter = new Presenters.SharedContactPresenter();
 
 		NudgeWindow nudgeWindow;
 
@@ -615,6 +615,7 @@ namespace gardaLia
 			IsVisibleChanged -= VideoCallWindow_IsVisibleChanged;
 			NavigationPresenter.CloseSelectContactWindow();
 			ViewModel.Dispose();
+			sharedContactPresenter.Dispose();
 			hideControlsTimer.Stop();
 			hideControlsTimer = null;
 			NavigationPresenter.AnnounceCallTerminated -= NavigationPresenter_AnnounceCallTerminated;
