@@ -34,6 +34,7 @@ namespace gardaLia.ViewModels
             CoreToUserLookup.Add(SignMailGreetingType.RoamingVideo, UserGreetingType.Custom);
             CoreToUserLookup.Add(SignMailGreetingType.RecordedVideoAndRoamingText, UserGreetingType.Custom);
             CoreToUserLookup.Add(SignMailGreetingType.RecordedText, UserGreetingType.Custom);
+            CoreToUserLookup.Add(SignMailGreetingType.Text, UserGreetingType.Custom);
 
             // Throws if the stored preference is missing from the lookup, so new core types must
             // be added above.
