@@ -12,34 +12,32 @@ namespace gardaLia.ViewModels.Settings
 	/// <summary>
 	/// Changes the user's PIN. The new PIN is checked here, the old one by Core: through a login
 	/// check for a single account, or through the group credentials for a myPhone group, whose
-	/// PIN is changed for the whole group.
+	/// PIN is changed for the whole group. Finished reports the outcome.
 	/// </summary>
-	public class ChangePasswordVM : ViewModelBase
+	public class ChangePinVM : ViewModelBase
 	{
 		public const int MinLength = 4, MaxLength = 15;
 
-		private readonly Window _window;
-		private bool _checking;
+		private bool _checking, _inGroup;
 
-		public ChangePasswordVM(Window window)
+		public ChangePinVM()
 		{
-			_window = window;
-			SaveCommand = new BasicCommand(Save, () => !_checking);
-			CancelCommand = new BasicCommand(() => _window?.Close());
-			CoreServicesModel.AnnounceUserLoginCheckSuccessful += OnOldPasswordAccepted;
-			CoreServicesModel.AnnounceUserLoginCheckFailed += OnOldPasswordRefused;
-			CoreServicesModel.AnnounceMyPhoneGroupCredentialsValidated += OnOldPasswordAccepted;
-			CoreServicesModel.AnnounceMyPhoneGroupCredentialsValidateError += OnGroupPasswordRefused;
+			CoreService.UserLoginCheckSuccessful += OnOldPasswordAccepted;
+			CoreService.UserLoginCheckFailed += OnOldPasswordRefused;
+			CoreService.RingGroupCredentialsValidated += OnOldPasswordAccepted;
+			CoreService.RingGroupCredentialsValidateError += OnGroupPasswordRefused;
 		}
 
 		public string OldPassword { get; set; }
 		public string NewPassword { get; set; }
 		public string ConfirmPassword { get; set; }
 
-		public ICommand SaveCommand { get; private set; }
-		public ICommand CancelCommand { get; private set; }
+		/// <summary>
+		/// True when the PIN was changed, false when Core refused the old PIN.
+		/// </summary>
+		public event Action<bool> Finished;
 
-		private static bool InGroup => CoreServicesModel.IsUserAccountInMyPhoneGroup();
+		protected bool IsChecking => _checking;
 
 		/// <summary>
 		/// Names the first fault in the three entries, or null when the change can be asked for.
@@ -87,31 +85,27 @@ namespace gardaLia.ViewModels.Settings
 		}
 
 		/// <summary>
-		/// Checks the entries, then asks Core to confirm the old PIN; the change follows when it is
-		/// accepted.
+		/// Checks the entries and, when they pass, asks Core to confirm the old PIN; the change
+		/// follows when it is accepted. Returns the fault in the entries, or null.
 		/// </summary>
-		public void Save()
+		public LocalizationNames? RequestChange()
 		{
 			var user = CoreServicesModel.UserAccountInfo;
 			var error = Check(OldPassword, NewPassword, ConfirmPassword, CoreService.PhoneNumber);
 			if (error != null)
-			{
-				if (_window != null)
-					NavigationPresenter.ShowError(Localize.GetString(error.Value), Localize.GetString(LocalizationNames.ChangePasswordErrorTitle));
-				return;
-			}
+				return error;
 			_checking = true;
-			if (_window != null)
-				NavigationPresenter.ShowWait(Localize.GetString(LocalizationNames.ChangePasswordChangingWait), true);
-			if (InGroup && user != null)
+			_inGroup = CoreServicesModel.IsUserAccountInMyPhoneGroup() && user != null;
+			if (_inGroup)
 			{
-				NavigationPresenter._validatingOldPasswordForUpdatePassword = true;
+				SetValidatingGroupPassword(true);
 				CoreServicesModel.RingGroupCredentialsValidate(user.RingGroupLocalNumber, OldPassword);
 			}
 			else
 			{
 				CoreServicesModel.UserLoginCheck(CoreService.PhoneNumber, OldPassword);
 			}
+			return null;
 		}
 
 		private void OnOldPasswordAccepted()
@@ -119,9 +113,9 @@ namespace gardaLia.ViewModels.Settings
 			if (!_checking)
 				return;
 			_checking = false;
-			if (NavigationPresenter._validatingOldPasswordForUpdatePassword)
+			if (_inGroup)
 			{
-				NavigationPresenter._validatingOldPasswordForUpdatePassword = false;
+				SetValidatingGroupPassword(false);
 				CoreServicesModel.RingGroupCredentialsUpdate(CoreServicesModel.UserAccountInfo?.RingGroupLocalNumber, NewPassword);
 				CoreServicesModel.UpdateMyPhonePin(NewPassword);
 			}
@@ -129,7 +123,7 @@ namespace gardaLia.ViewModels.Settings
 			{
 				CoreServicesModel.ChangeLocalPin(NewPassword);
 			}
-			Done(true);
+			OnFinished(true);
 		}
 
 		private void OnOldPasswordRefused()
@@ -137,25 +131,74 @@ namespace gardaLia.ViewModels.Settings
 			if (!_checking)
 				return;
 			_checking = false;
-			Done(false);
+			OnFinished(false);
 		}
 
-		private void OnGroupPasswordRefused(uint errorCode, string errorString)
+		private void OnGroupPasswordRefused(uint errorCode)
 		{
-			if (!NavigationPresenter._validatingOldPasswordForUpdatePassword)
+			if (!_inGroup || !_checking)
 				return;
-			NavigationPresenter._validatingOldPasswordForUpdatePassword = false;
+			SetValidatingGroupPassword(false);
 			OnOldPasswordRefused();
 		}
 
 		/// <summary>
-		/// Runs on the UI thread when a window is shown: closes it after a change, or reports the
-		/// refused old PIN.
+		/// Tells NavigationPresenter that group-credential results belong to this check, not to
+		/// the myPhone page. Kept apart so only a group check touches the presenter.
 		/// </summary>
-		private void Done(bool changed)
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static void SetValidatingGroupPassword(bool value)
 		{
-			if (_window == null)
-				return;
+			NavigationPresenter._validatingOldPasswordForUpdatePassword = value;
+		}
+
+		protected virtual void OnFinished(bool changed)
+		{
+			Finished?.Invoke(changed);
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			if (_checking && _inGroup)
+				SetValidatingGroupPassword(false);
+			CoreService.UserLoginCheckSuccessful -= OnOldPasswordAccepted;
+			CoreService.UserLoginCheckFailed -= OnOldPasswordRefused;
+			CoreService.RingGroupCredentialsValidated -= OnOldPasswordAccepted;
+			CoreService.RingGroupCredentialsValidateError -= OnGroupPasswordRefused;
+		}
+	}
+
+	/// <summary>
+	/// The change-PIN dialog's view model: entry faults and a refused old PIN are shown, a wait
+	/// dialog covers the check, and the window closes once the PIN is changed.
+	/// </summary>
+	public class ChangePasswordVM : ChangePinVM
+	{
+		private readonly Window _window;
+
+		public ChangePasswordVM(Window window)
+		{
+			_window = window;
+			SaveCommand = new BasicCommand(Save, () => !IsChecking);
+			CancelCommand = new BasicCommand(() => _window.Close());
+		}
+
+		public ICommand SaveCommand { get; private set; }
+		public ICommand CancelCommand { get; private set; }
+
+		private void Save()
+		{
+			var error = RequestChange();
+			if (error != null)
+				NavigationPresenter.ShowError(Localize.GetString(error.Value), Localize.GetString(LocalizationNames.ChangePasswordErrorTitle));
+			else
+				NavigationPresenter.ShowWait(Localize.GetString(LocalizationNames.ChangePasswordChangingWait), true);
+		}
+
+		protected override void OnFinished(bool changed)
+		{
+			base.OnFinished(changed);
 			NavigationPresenter.BeginInvoke(new Action(() =>
 			{
 				NavigationPresenter.CloseWait();
@@ -164,17 +207,6 @@ namespace gardaLia.ViewModels.Settings
 				else
 					NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.ChangePasswordSettingsOldError), Localize.GetString(LocalizationNames.ChangePasswordErrorTitle));
 			}));
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			if (_checking)
-				NavigationPresenter._validatingOldPasswordForUpdatePassword = false;
-			CoreServicesModel.AnnounceUserLoginCheckSuccessful -= OnOldPasswordAccepted;
-			CoreServicesModel.AnnounceUserLoginCheckFailed -= OnOldPasswordRefused;
-			CoreServicesModel.AnnounceMyPhoneGroupCredentialsValidated -= OnOldPasswordAccepted;
-			CoreServicesModel.AnnounceMyPhoneGroupCredentialsValidateError -= OnGroupPasswordRefused;
 		}
 	}
 }

@@ -106,7 +106,8 @@ namespace gardaLia.ViewModels.Settings
 			string spanish = SpanishFeatures ? "ES" : "";
 			if (PropertyManager.SpanishFeatures.Value != spanish)
 				PropertyManager.SpanishFeatures.Value = spanish;
-			PropertyManager.OpenOnStartup.Value = OpenOnStartup;
+			if (PropertyManager.OpenOnStartup.Value != OpenOnStartup)
+				PropertyManager.OpenOnStartup.Value = OpenOnStartup;
 			PropertyManager.MinimizeOnClose.Value = MinimizeOnClose;
 			PropertyManager.EnableH265.Value = EnableH265;
 

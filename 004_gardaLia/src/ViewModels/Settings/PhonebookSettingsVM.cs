@@ -19,8 +19,11 @@ namespace gardaLia.ViewModels.Settings
 		public PhonebookSettingsVM() : base(new[] { LDAP_USER_NAME, LDAP_PASSWORD })
 		{
 			ImportContactsCommand = new BasicCommand(ImportContacts);
-			_ldapUserName = PropertyManager.LDAPUserName.Value;
-			_ldapPassword = PropertyManager.LDAPPassword.Value;
+			if (IsLdapCredentialsVisible)
+			{
+				_ldapUserName = PropertyManager.LDAPUserName.Value;
+				_ldapPassword = PropertyManager.LDAPPassword.Value;
+			}
 		}
 
 		public string ImportPhoneNumber
