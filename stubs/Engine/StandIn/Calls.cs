@@ -119,6 +119,23 @@ namespace StandIn
             Notify(CCIAppNotifyEnum.CallInformationChanged);
         }
 
+        /// <summary>Test hooks: the remote end holds, resumes or hangs up.</summary>
+        public void RemoteHold()
+        {
+            if (!Connected || HeldRemote) return;
+            HeldRemote = true;
+            Notify(CCIAppNotifyEnum.HeldCallRemote);
+        }
+
+        public void RemoteResume()
+        {
+            if (!HeldRemote) return;
+            HeldRemote = false;
+            Notify(CCIAppNotifyEnum.ResumedCallRemote);
+        }
+
+        public bool RemoteHangUp() { return End(Connected ? CallResult.RemoteHangup : CallResult.RemoteSystemRejected); }
+
         /// <summary>Test hook: the remote end shares a contact card.</summary>
         public void ReceiveContact(string name, string company, string number, PhoneNumberType type)
         {
@@ -191,10 +208,11 @@ public unsafe partial struct IstiVideophoneEngine
         s.ServiceOutage->Connect(serviceOutage);
         s.ExternalCameraUse->Connect(externalCameraUse);
     }
-    /// <summary>Reports start-up complete and the SIP transport connected.</summary>
+    /// <summary>Reports start-up complete, the core service and the SIP transport connected.</summary>
     public void Startup()
     {
         StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.ConferenceManagerStartupComplete, 0, 0);
+        StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.CoreServiceConnected, 0, 0);
         StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.RadvisionTcpConnectionStateChanged, (uint)RvSipTransportConnectionState.RVSIP_TRANSPORT_CONN_STATE_TCP_CONNECTED, 0);
     }
     public IstiCall* CallDial(string dialString, string calledName, bool directSignMail, bool encrypted)

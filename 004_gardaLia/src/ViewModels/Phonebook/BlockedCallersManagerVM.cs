@@ -28,7 +28,7 @@ namespace gardaLia.ViewModels.Phonebook
         /// </summary>
         public async Task<bool> SaveAndShowBlockedItem(CallListItem item)
         {
-            Action<string> blockedChanged = null;
+            BlockedListEvent blockedChanged = null;
             Action saveError = null;
             Action unsubscribe = () =>
             {
@@ -53,9 +53,7 @@ namespace gardaLia.ViewModels.Phonebook
             VideoPhoneEngine.Instance.BlockList.BlockedItemAddError += saveError;
             VideoPhoneEngine.Instance.BlockList.BlockedItemEditError += saveError;
 
-            bool saved = item.ItemId > 0
-                ? CoreServicesModel.SaveCallListItem(item, false)
-                : await NavigationPresenter.SaveCallListItem(item);
+            bool saved = await NavigationPresenter.SaveCallListItem(item);
             if (!saved)
                 unsubscribe();
             return saved;
