@@ -192,11 +192,11 @@ namespace gardaLia
             notifyIcon.DoubleClick += (s, e) => Current.Activate();
             notifyIcon.ContextMenuStrip = new Forms.ContextMenuStrip();
             notifyIcon.ContextMenuStrip.Items.Add("Open", null, (s, e) => Current.Activate());
-            notifyIcon.ContextMenuStrip.Items.Add("Exit", null, (s, e) => Exit());
+            notifyIcon.ContextMenuStrip.Items.Add("Exit", null, (s, e) => ExitFromTray());
         }
 
         /// <summary>Exit from the tray closes the main window for good (its close asks about calls).</summary>
-        private static void Exit()
+        private static void ExitFromTray()
         {
             var window = MainWindowPresenter.MainWindow;
             if (window != null)
