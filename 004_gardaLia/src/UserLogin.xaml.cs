@@ -130,6 +130,7 @@ namespace gardaLia
             {
                 string user = signingInUser ?? LoginHelpers.LastUser;
                 await MainWindowPresenter.Show(user);
+                NavigationPresenter.CloseWait();
                 Close();
             }), DispatcherPriority.Background);
         }
