@@ -130,6 +130,9 @@ namespace gardaLia
             {
                 string user = signingInUser ?? LoginHelpers.LastUser;
                 await MainWindowPresenter.Show(user);
+                // Held back by a dialog that must come first: made now, shown when that dialog ends.
+                if (MainWindowPresenter.MainWindow == null && CoreService.LoggedIn)
+                    MainWindowPresenter.InitializeMainWindow(user);
                 NavigationPresenter.CloseWait();
                 Close();
             }), DispatcherPriority.Background);
