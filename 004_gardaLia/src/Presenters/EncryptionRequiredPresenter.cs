@@ -60,7 +60,7 @@ namespace gardaLia.Presenters
 
             // Re-enables the main window natively after the modal dialog closes, then brings the
             // app forward.
-            WindowUtils.SetNativeEnabled(Presenters.MainWindowPresenter.MainWindow, true);
+            WindowUtils.SetNativeEnabled(MainWindowPresenter.MainWindow, true);
             System.Windows.Application.Current.Activate();
         }
     }
