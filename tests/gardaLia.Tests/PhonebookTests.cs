@@ -1,0 +1,124 @@
+using System;
+using LdapException = System.DirectoryServices.Protocols.LdapException;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using gardaLia.DataModels.Ldap;
+using gardaLia.Engine;
+using gardaLia.Helpers;
+using gardaLia.Helpers.LDAP;
+using gardaLia.Yelp;
+using gardaLia.Yelp.Models;
+using Xunit;
+
+namespace gardaLia.Tests
+{
+    [Collection("Engine")]
+    public class PhonebookTests
+    {
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Serves one request on 127.0.0.1 with the given status and body; returns the service
+        /// address and the query the client sent.
+        /// </summary>
+        private static (string url, Task<string> query) Serve(int status, string body)
+        {
+            string url = "http://127.0.0.1:" + FreePort() + "/search/";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Task<string> query = Task.Run(() =>
+            {
+                HttpListenerContext context = listener.GetContext();
+                byte[] bytes = Encoding.UTF8.GetBytes(body);
+                context.Response.StatusCode = status;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+                listener.Stop();
+                return WebUtility.UrlDecode(context.Request.Url.Query);
+            });
+            return (url, query);
+        }
+
+        [Fact]
+        public async Task BusinessSearchIsAnsweredByTheServiceTheSettingNames()
+        {
+            var (url, query) = Serve(200, "{\"total\":1,\"businesses\":[{\"name\":\"Pizza Place\",\"phone\":\"+18015550190\",\"rating\":4.5,\"review_count\":12," +
+                                          "\"location\":{\"display_address\":[\"1 Main St\",\"Springfield\"]}}]}");
+            Properties.Settings.Default.YelpClient = url;
+            YelpClient client = new YelpClient(Properties.Settings.Default.YelpClient);
+            SearchResponse answer = null;
+            client.SearchResponseReceived += r => answer = r;
+
+            await client.Search("pizza", "84101");
+
+            Assert.Equal("?term=pizza&location=84101", await query);
+            Business business = Assert.Single(answer.Businesses);
+            Assert.Equal("Pizza Place", business.Name);
+            Assert.Equal("+18015550190", business.Phone);
+            Assert.Equal(12, business.ReviewCount);
+            Assert.Equal(new[] { "1 Main St", "Springfield" }, business.Location.DisplayAddress);
+        }
+
+        [Fact]
+        public async Task BusinessSearchRefusedByTheServiceRaisesItsError()
+        {
+            var (url, query) = Serve(400, "{\"error\":{\"id\":\"UNAVAILABLE_FOR_LOCATION\",\"text\":\"Not here\",\"description\":\"No businesses near 00000\"}}");
+            YelpClient client = new YelpClient(url);
+            ErrorResponse error = null;
+            bool answered = false;
+            client.SearchResponseReceived += r => answered = true;
+            client.ErrorResponseReceived += e => error = e;
+
+            await client.Search("pizza", "00000");
+            await query;
+
+            Assert.False(answered);
+            Assert.Equal("Not here", error.Error.Text);
+            Assert.Equal("No businesses near 00000", error.Error.Description);
+        }
+
+        [Fact]
+        public void DirectorySearchWithNoServerFailsAsUnavailable()
+        {
+            EngineTests.StartEngine();
+            LdapProtocolsSearcher searcher = new LdapProtocolsSearcher("127.0.0.1", false, FreePort());
+            searcher.AddProperty("givenName");
+
+            LdapException error = Assert.Throws<LdapException>(() => searcher.Search("dc=example,dc=invalid", null, LdapSearchScope.Base, TimeSpan.FromSeconds(2)));
+
+            Assert.Equal(81, error.ErrorCode); // LDAP_SERVER_DOWN
+            Assert.Equal("The LDAP server is unavailable.", error.Message); // the text LdapContactsManagerVM reads as CouldNotConnect
+            Assert.Empty(searcher.Results);
+            searcher.TearDown();
+        }
+
+        [Fact]
+        public void DirectoryCacheKeepsLiveEntriesAcrossSessionsAndDropsExpiredOnes()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "gardaLia.PhonebookTests." + Guid.NewGuid().ToString("N"), "ldap.cache");
+            PersistedCache<LdapItem> cache = new PersistedCache<LdapItem>(path);
+            cache.Add(new PersistedCacheItem<LdapItem> { Key = "cn=Ann", ExpirationDateTime = DateTimeOffset.Now.AddMinutes(30), Value = new LdapItem { CommonName = "Ann", WorkNumber = "8015550111" } });
+            cache.Add(new PersistedCacheItem<LdapItem> { Key = "cn=Old", ExpirationDateTime = DateTimeOffset.Now.AddMinutes(-1), Value = new LdapItem { CommonName = "Old" } });
+            Assert.False(cache.Contains("cn=Old"));
+            cache.SaveToFile();
+
+            PersistedCache<LdapItem> next = new PersistedCache<LdapItem>(path);
+            next.LoadFromFile();
+
+            Assert.Equal("8015550111", next.GetPersistedItem("cn=Ann").Value.WorkNumber);
+            Assert.Null(next.GetPersistedItem("cn=Old"));
+            Assert.Null(next.GetPersistedItem("cn=Nobody"));
+        }
+    }
+}
