@@ -36,7 +36,6 @@ namespace gardaLia.ViewModels
 
         private async void ChangePicture(object param)
         {
-            TelemetryManager.Instance.SettingItemClicked("Contact Photo", param?.ToString());
             OpenFileDialog dialog = new OpenFileDialog
             {
                 Title = Localize.GetString(LocalizationNames.PhotoEditWindowContactVMFilePickerTitle),

@@ -62,8 +62,6 @@ namespace gardaLia.ViewModels.Phonebook
                 if (base.Filter != value)
                 {
                     base.Filter = value;
-                    if (!string.IsNullOrWhiteSpace(value))
-                        TelemetryManager.Instance.SignMailUsage("SignMail Search Used");
                     OnPropertyChanged("CallList");
                 }
             }

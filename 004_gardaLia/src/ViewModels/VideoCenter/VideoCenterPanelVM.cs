@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Common;
 using Common.ViewModels;
 using gardaLia.Engine;
-using gardaLia.Managers;
 using gardaLia.ViewModels.MainWindow;
 using gardaLia.Views.Enumerations;
 using gardaLia.Views.Localization;
@@ -51,8 +50,6 @@ namespace gardaLia.ViewModels.VideoCenter
                 if (_selectedChannel != value)
                 {
                     _selectedChannel = value;
-                    if (value != null)
-                        TelemetryManager.Instance.VideoCenterUsage("Channel selected", value.LongName);
                     OnPropertyChanged("SelectedChannel");
                 }
             }
