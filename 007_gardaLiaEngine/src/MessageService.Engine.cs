@@ -17,7 +17,7 @@ namespace gardaLia.Engine
             if (index != 0 || !CoreService.LoggedIn)
                 return null;
             List<Message> messages = Messages.List();
-            return new Channel((int)Messages.SignMailChannel, ChannelTypeEnum.SignMail, "SignMail", "SignMail") { UnviewedMessageCount = messages.Count(m => !m.Viewed) };
+            return new Channel((int)Messages.SignMailChannel, ChannelTypeEnum.UserChannel, "SignMail", "SignMail") { UnviewedMessageCount = messages.Count(m => !m.Viewed) };
         }
 
         public static int GetMessageCount(uint channelId)
@@ -99,6 +99,7 @@ namespace gardaLia.Engine
                 case MessageResponseEnum.MessageDeleteResult:
                 case MessageResponseEnum.MessageDeleteAllResult:
                 case MessageResponseEnum.MessageViewedResult:
+                case MessageResponseEnum.MessageListGetResult:
                     CoreService.RaiseVideoMessagesChanged((string)payload);
                     break;
                 case MessageResponseEnum.MessageDownloadURLGetResult:
@@ -170,7 +171,9 @@ namespace gardaLia.Engine
         }
 
         /// <summary>Asks for the default and personal greeting addresses; SignMailGreetingInfoReceived answers.</summary>
-        public static void GreetingInfoGet()
+        public static void GreetingInfoGet() { EventQueue.Instance.PostEvent(new Action(GreetingInfoAnswer), new object[0]); }
+
+        private static void GreetingInfoAnswer()
         {
             Account a = Host.Current;
             if (a == null)

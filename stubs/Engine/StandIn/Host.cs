@@ -118,6 +118,7 @@ namespace StandIn
             int status = a != null ? (int)CoreErrorEnum.NoErrorCore
                 : number != null && Accounts.ContainsKey(number) ? (int)CoreErrorEnum.InvalidPin : (int)CoreErrorEnum.UsernameOrPasswordInvalid;
             Signals?.RaiseString(Signals.ClientAuthenticate, status.ToString());
+            if (a != null) Messages.ListChanged("");
         }
 
         public static void Logout()

@@ -37,12 +37,18 @@ namespace StandIn
 
         public static Message Find(int id) { return List().FirstOrDefault(m => m.Id == id); }
 
-        /// <summary>A SignMail left by the signed-in account in the mailbox of <paramref name="toNumber"/>.</summary>
-        public static void Deliver(string toNumber, int seconds)
+        /// <summary>The signed-in account's message list is known (after sign-in) or has changed.</summary>
+        public static void ListChanged(string itemId) { Notify(MessageResponseEnum.MessageListGetResult, itemId); }
+
+        /// <summary>A SignMail left by <paramref name="from"/> (default: the signed-in account; a test may name another) in the mailbox of <paramref name="toNumber"/>.</summary>
+        public static void Deliver(string toNumber, int seconds, Account from = null)
         {
-            Account from = A, to;
+            Account to;
+            from = from ?? A;
             if (from == null || !Host.Accounts.TryGetValue(SimCall.Digits(toNumber), out to)) return;
-            lock (to) to.Messages.Add(new Message { Id = to.NextId++, FromNumber = from.Number, FromName = from.Name, Seconds = seconds, Time = DateTime.UtcNow });
+            var m = new Message { FromNumber = from.Number, FromName = from.Name, Seconds = seconds, Time = DateTime.UtcNow };
+            lock (to) { m.Id = to.NextId++; to.Messages.Add(m); }
+            if (to == A) ListChanged(m.Id.ToString());
         }
 
         public static bool Delete(int id)
