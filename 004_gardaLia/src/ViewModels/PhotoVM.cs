@@ -75,17 +75,14 @@ namespace gardaLia.ViewModels
                     _vectorIcon = null;
                 OnPropertyChanged("Photo");
                 OnPropertyChanged("VectorIcon");
-                OnPropertyChanged("HasPhoto");
             }
         }
 
         public IconSettingsVM VectorIcon
         {
             get { return _vectorIcon; }
-            set { _vectorIcon = value; OnPropertyChanged("VectorIcon"); OnPropertyChanged("HasPhoto"); }
+            set { _vectorIcon = value; OnPropertyChanged("VectorIcon"); }
         }
-
-        public bool HasPhoto => Photo != null;
 
         private static object LoadFile(string filename)
         {
