@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using gardaLia.Engine;
+using gardaLia.ViewModels;
+using gardaLia.ViewModels.CallWindow;
+using gardaLia.ViewModels.SharedText;
+using StandIn;
+using Xunit;
+
+namespace gardaLia.Tests
+{
+    /// <summary>
+    /// The call view models on the engine stand-in's calls. CallServicesModel cannot run here (its
+    /// static fields read localized strings from the WPF application), nor can the caller ID of the
+    /// ringing window (the call list manager it looks the caller up in handles engine events on the
+    /// WPF dispatcher), so the tests take the calls from the engine events the program's handlers use.
+    /// </summary>
+    public class CallTests : IDisposable
+    {
+        private const string Alex = "18015550101", Blair = "18015550102";
+
+        public CallTests()
+        {
+            EngineTests.SignIn(Alex, "1234");
+        }
+
+        public void Dispose()
+        {
+            foreach (SimCall c in SimCall.All.ToList())
+                c.End(CallResult.RemoteHangup, false);
+        }
+
+        private static Call Dial(string number)
+        {
+            return EngineTests.Await<Call>(h => Call.CallConnecting += h, h => Call.CallConnecting -= h,
+                () => ConferenceManager.DialCall(number, "", DialSource.DialPad, ""));
+        }
+
+        [Fact]
+        public void CallWindowCallFollowsHoldResumeAndHangUp()
+        {
+            var vm = new VideoCallVM(Dial(Blair));
+            var changed = new System.Collections.Generic.List<string>();
+            vm.PropertyChanged += (s, e) => { lock (changed) changed.Add(e.PropertyName); };
+
+            EngineTests.Wait(h => vm.Call.PlacedCallOnHold += h, h => vm.Call.PlacedCallOnHold -= h, vm.Call.Hold);
+            Assert.True(vm.IsOnHold);
+            EngineTests.Wait(h => vm.Call.Resumed += h, h => vm.Call.Resumed -= h, vm.Call.Resume);
+            Assert.False(vm.IsOnHold);
+            lock (changed) Assert.Contains(nameof(VideoCallVM.CallState), changed);
+
+            Assert.True(vm.HangUp().Result);
+            Assert.True(vm.HangingUp);
+            Assert.Equal(CallState.Terminated, vm.CallState);
+            Assert.Equal(CallResult.LocalHangup, vm.Call.Result);
+        }
+
+        [Fact]
+        public void TransferHandsTheCallToTheNumberTyped()
+        {
+            Call call = Dial(Blair);
+            SimCall sim = SimCall.All.Single(c => c.DialString == Blair);
+            var vm = new CallTransferWindowVM(call);
+            bool closed = false;
+            vm.CloseRequested += () => closed = true;
+            vm.DialString = "1 (801) 555-0199";
+            Assert.True(vm.CanTransfer);
+
+            EngineTests.Wait(h => call.Transferring += h, h => call.Transferring -= h, () => Assert.True(vm.Transfer()));
+
+            Assert.True(closed);
+            Assert.Equal("18015550199", sim.NewDialString);
+            Assert.Equal(CallResult.CallTransferring, sim.Result);
+        }
+
+        [Fact]
+        public void SavedTextEditorStoresTheTextsAndRefusesOneTooLong()
+        {
+            var editor = new SavedTextEditorVM();
+            var window = new ConfirmCancelWindowVM<SavedTextEditorVM>(editor);
+            int saved = 0, closed = 0;
+            editor.Saved += () => saved++;
+            editor.CloseRequested += () => closed++;
+            editor.SavedTexts.Clear();
+
+            editor.AddCommand.Execute(null);
+            editor.SavedTexts[0].Text = new string('x', editor.MaxTextLength + 1);
+            Assert.False(window.ConfirmCommand.CanExecute(null));
+
+            editor.SavedTexts[0].Text = "Please hold";
+            editor.AddCommand.Execute(null);
+            editor.AddCommand.Execute(null);
+            editor.SavedTexts[2].Text = "Thank you";
+            window.ConfirmCommand.Execute(null);
+
+            Assert.Equal(1, saved);
+            Assert.Equal(1, closed);
+            // Blank texts are dropped; the editor opened next reads the stored texts back.
+            Assert.Equal(new[] { "Please hold", "Thank you" }, new SavedTextEditorVM().SavedTexts.Select(t => t.Text));
+        }
+    }
+}
