@@ -86,5 +86,15 @@ namespace gardaLia.Tests
                 PropertyManager.MinimumDiskSpaceMB.Value = before;
             }
         }
+
+        [Fact]
+        public void DebugTraceLevelIsTheEnginePropertyOfItsName()
+        {
+            EngineTests.StartEngine();
+            var trace = new gardaLia.Trace.DebugTraceVM("NoticesTestsTrace") { Level = 3 };
+            Assert.Equal(3, PropertyManager.GetPropertyInt("NoticesTestsTrace", 0));
+            PropertyManager.SetPropertyValue("NoticesTestsTrace", 1);
+            Assert.Equal(1, trace.Level);
+        }
     }
 }
