@@ -74,12 +74,6 @@ namespace gardaLia.Engine
                 pCall->TextSend((sbyte*)bytes);
         }
 
-        /// <summary>Sends typed text, as the native call's TextSend does.</summary>
-        public void TextSend(string text)
-        {
-            SendText(text, SharedTextSource.Keyboard);
-        }
-
         /// <summary>Sends a contact card to the remote end.</summary>
         public void ShareContact(SharedContact contact)
         {
