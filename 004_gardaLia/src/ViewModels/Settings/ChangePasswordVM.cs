@@ -149,7 +149,11 @@ namespace gardaLia.ViewModels.Settings
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static void SetValidatingGroupPassword(bool value)
 		{
-			NavigationPresenter._validatingOldPasswordForUpdatePassword = value;
+			// NavigationPresenter reads the flag in its own dispatcher post of the same result, so it is cleared after that post.
+			if (value)
+				NavigationPresenter._validatingOldPasswordForUpdatePassword = true;
+			else
+				NavigationPresenter.BeginInvoke(new Action(() => NavigationPresenter._validatingOldPasswordForUpdatePassword = false));
 		}
 
 		protected virtual void OnFinished(bool changed)
