@@ -212,9 +212,9 @@ namespace gardaLia.Presenters.Dialogs
         private void Display()
         {
             View = CreateView();
+            AffectOtherWindows();
             State = PresenterStates.Displayed;
             View.Closed += OnViewClosed;
-            AffectOtherWindows();
             View.Show();
             View.Activate();
         }
