@@ -198,7 +198,7 @@ namespace gardaLia.Presenters.Dialogs
             }
         }
 
-        /// <summary>The view asked to close (or the dialog is no longer wanted).</summary>
+        /// <summary>The view asked to close (or the dialog is no longer wanted): closed quietly.</summary>
         protected void OnCloseRequested()
         {
             if (NavigationPresenter.IsInvokeRequired)
@@ -206,7 +206,8 @@ namespace gardaLia.Presenters.Dialogs
                 NavigationPresenter.BeginInvoke(new Action(OnCloseRequested));
                 return;
             }
-            View?.Close();
+            if (View != null)
+                CloseQuietly();
         }
 
         private void Display()
