@@ -37,6 +37,7 @@ namespace gardaLia.Presenters.Dialogs
       protected override System.Windows.Window CreateView()
       {
          var window = new CallCIRDismissibleDialog( );
+         closingNoLongerNeeded = false;
          return window;
       }
 
@@ -97,6 +98,9 @@ namespace gardaLia.Presenters.Dialogs
       /// </summary>
       internal void StartWaitTask( DateTime waitEndDate )
       {
+         // A close asked for by CallIsNoLongerNeeded is no "Later".
+         if ( closingNoLongerNeeded )
+            return;
          NextDisplayTime = waitEndDate;
          base.OnProcessEventReceived();
       }
@@ -110,7 +114,12 @@ namespace gardaLia.Presenters.Dialogs
          Unenqueue();
 
          if ( View != null )
+         {
+            closingNoLongerNeeded = true;
             OnCloseRequested();
+         }
       }
+
+      private bool closingNoLongerNeeded;
    }
 }
