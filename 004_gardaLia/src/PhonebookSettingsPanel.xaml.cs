@@ -21,6 +21,8 @@ namespace gardaLia
                 _stackPanelLdap.Visibility = vm.IsLdapCredentialsVisible ? Visibility.Visible : Visibility.Collapsed;
                 _passwordBoxLdap.Password = vm.LdapPassword ?? "";
                 _passwordBoxImport.Password = vm.ImportPassword ?? "";
+                // The view model clears the import password after an import; the box follows.
+                vm.PropertyChanged += (s2, e2) => { if (e2.PropertyName == nameof(vm.ImportPassword) && _passwordBoxImport.Password != (vm.ImportPassword ?? "")) _passwordBoxImport.Password = vm.ImportPassword ?? ""; };
             };
         }
 
