@@ -52,6 +52,7 @@ namespace gardaLia.Managers
             Instance.CallHistory.Update(dialString);
             Instance.BlockedCallers.Update(dialString);
             Instance.LdapContacts.Update(dialString);
+            Instance.SignMailMessageList.Update(dialString);
         }
     }
 }

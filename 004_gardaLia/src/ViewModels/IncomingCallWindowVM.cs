@@ -55,7 +55,7 @@ namespace gardaLia.ViewModels
 		private void Answer(bool withPrivacy)
 		{
 			TelemetryManager.Instance.InCallUsage("Answer incoming call", withPrivacy ? "With privacy" : "");
-			CallServicesModel.AnswerIncomingCall(Call, withPrivacy);
+			NavigationPresenter.AnswerIncomingCall(Call, withPrivacy);
 			CloseRequested?.Invoke(false);
 		}
 
