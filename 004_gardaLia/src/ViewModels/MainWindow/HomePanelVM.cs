@@ -157,6 +157,7 @@ namespace gardaLia.ViewModels.MainWindow
             // Static sources hold these handlers, so Dispose must unhook them or this panel stays
             // alive.
             PropertyManager.SpanishFeatures.PropertyChanged += SpanishFeatures_PropertyChanged;
+            SpanishFeatures_PropertyChanged(null, null);
 
             EnabledUserSettings.UserInterfaceModeChanged += OnUserInterfaceModeChanged;
         }
