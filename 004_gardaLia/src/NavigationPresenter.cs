@@ -557,6 +557,7 @@ namespace gardaLia
 					{
 						CallServicesModel.SetLocalVideoPrivacy(CallServicesModel.VideoPrivacyPreLockState.Value);
 					}
+					CallServicesModel.VideoPrivacyPreLockState = null;
 
 					break;
 			}
