@@ -1942,6 +1942,7 @@ namespace gardaLia
 			else
 			{
 				signMailPlayerWindow.MessageListItem = messageListItem;
+				signMailPlayerWindow.MessageUrl = messageUrl;
 
 				if (signMailPlayerWindow.VideoPlayer.VideoSourceUri.OriginalString != messageUrl.Url)
 					signMailPlayerWindow.VideoPlayer.VideoSourceUri = new Uri(messageUrl.Url);
