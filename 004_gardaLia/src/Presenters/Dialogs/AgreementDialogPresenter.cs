@@ -42,7 +42,6 @@ namespace gardaLia.Presenters.Dialogs
             viewModel.Accepted += () => AgreementsLogic.Accept(agreement);
             viewModel.Rejected += () => AgreementsLogic.Reject(agreement);
             viewModel.Dismissed += SignOut;
-            viewModel.CloseRequested += window.Close;
             window.DataContext = viewModel;
             return window;
         }
@@ -109,12 +108,12 @@ namespace gardaLia.Presenters.Dialogs
 
         private void OnAgreementRejected(AgreementInfo agreement) => SignOut();
 
-        /// <summary>Core did not take the answer: the user is told, and the agreement is asked again.</summary>
+        /// <summary>Core did not take the answer: the user is told, and the window closes to ask the agreement again.</summary>
         private void OnFailedToSave()
         {
             NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.AgreementDialogPresenterSendFailedMessage),
                 Localize.GetString(LocalizationNames.AgreementDialogPresenterSendFailedTitle));
-            ProcessItem();
+            OnCloseRequested();
         }
 
         private void SignOut()
