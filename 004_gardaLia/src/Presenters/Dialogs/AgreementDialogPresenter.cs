@@ -87,6 +87,14 @@ namespace gardaLia.Presenters.Dialogs
                 agreements.Clear();
         }
 
+        /// <summary>A quiet close (sign-out, incoming call) is no dismissal, so it does not sign out.</summary>
+        protected override void CloseQuietly()
+        {
+            if (viewModel != null)
+                viewModel.Dismissed -= SignOut;
+            base.CloseQuietly();
+        }
+
         protected override void OnViewClosed(object sender, System.EventArgs e)
         {
             base.OnViewClosed(sender, e);
