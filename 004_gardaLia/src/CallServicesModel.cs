@@ -493,7 +493,7 @@ namespace gardaLia
 				else
 				{
 					var message = Localize.GetString(LocalizationNames.UPLOAD_OFFLINE_PROMPT);
-					NavigationPresenter.ShowError("", message);
+					NavigationPresenter.ShowError(message, "");
 				}
 			}
 		}
