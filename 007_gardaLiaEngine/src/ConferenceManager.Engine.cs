@@ -77,6 +77,12 @@ namespace gardaLia.Engine
                     Call call = Call.GetCall(Handles.Ptr<IstiCall>((int)pParam));
                     if (call != null)
                         call.OnAppNotify(message, eventParam);
+                    // A SignMail call hung up: recording has stopped and the message is sent.
+                    if (message == CCIAppNotifyEnum.Disconnecting && call != null && call.IsSignMailInitiated)
+                        SignMailHangUp?.Invoke();
+                    break;
+                case CCIAppNotifyEnum.RecordMessage:
+                    StartVideoRecord?.Invoke(new VideoSettings());
                     break;
                 case CCIAppNotifyEnum.RemoteRingCount:
                     Call.OnRemoteRingCountChanged((int)eventParam);
@@ -162,6 +168,12 @@ namespace gardaLia.Engine
             Call call = Call.GetCall(pCall);
             call.Dialed(dialString, nameFromCallList, relayLanguage);
             return call;
+        }
+
+        /// <summary>The message service's answer to sending the SignMail recorded on a call.</summary>
+        internal static void OnSignMailSendResult(bool sent)
+        {
+            (sent ? SignMailSentSuccessfully : SignMailMessageSendFailed)?.Invoke();
         }
 
         public static bool IsPhoneNumberValid(string phoneNumber)

@@ -116,6 +116,9 @@ namespace gardaLia.Engine
                     }
                     MessageUrlListReceived?.Invoke(item, new List<MessageUrl> { messageUrl });
                     break;
+                case MessageResponseEnum.SignMailSendResult:
+                    ConferenceManager.OnSignMailSendResult((bool)payload);
+                    break;
                 case MessageResponseEnum.SignMailUploadURLGetResult:
                     FireSignMailUploadURLReceived((bool)url[0], (string)url[1]);
                     break;

@@ -244,5 +244,26 @@ namespace gardaLia.Tests
             Await<string>(h => CoreService.VideoMessagesChanged += h, h => CoreService.VideoMessagesChanged -= h, () => MessageService.DeleteMessage(message));
             Assert.Equal(count - 1, MessageService.GetSignMailCount());
         }
+
+        [Fact]
+        public void SignMailCallRecordsAfterTheGreetingAndIsSentOnHangUp()
+        {
+            SignIn(Blair, BlairPin);
+            int count = MessageService.GetSignMailCount();
+            SignIn(Alex, AlexPin);
+            Call call = null;
+            Assert.NotNull(Await<VideoSettings>(h => ConferenceManager.StartVideoRecord += h, h => ConferenceManager.StartVideoRecord -= h,
+                () => call = MessageViewer.SendSignMail(Blair, "Blair", DialSource.SignMail)));
+            bool hungUp = false;
+            Action onHangUp = () => hungUp = true;
+            ConferenceManager.SignMailHangUp += onHangUp;
+            Wait(h => ConferenceManager.SignMailSentSuccessfully += h, h => ConferenceManager.SignMailSentSuccessfully -= h, () => Assert.True(call.HangUp().Result));
+            ConferenceManager.SignMailHangUp -= onHangUp;
+            Assert.True(hungUp);
+
+            SignIn(Blair, BlairPin);
+            Assert.Equal(count + 1, MessageService.GetSignMailCount());
+            Assert.Equal(Alex, MessageService.GetMessageListItemByIndex(MessageService.GetChannelByIndex(0).ItemId, 0).DialString);
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the native IstiCall objects: a placed call rings and connects, an incoming call rings
 // until answered or rejected; hold, resume, transfer, DTMF, shared text and hang-up report the
-// AppNotify messages the engine sends, and a finished call is added to the account's call history.
+// AppNotify messages the engine sends (a SignMail call records after the greeting and is sent on hang-up, unless the viewer was closed), and a finished call is added to the account's call history.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,6 +58,7 @@ namespace StandIn
             {
                 c.LeftMessage = Host.Media.Recording = true;
                 c.Notify(CCIAppNotifyEnum.LeaveMessage);
+                c.Notify(CCIAppNotifyEnum.RecordMessage);
             }
             return c.Ptr;
         }
@@ -158,10 +159,11 @@ namespace StandIn
             lock (All) { if (Ended) return false; Result = result; Ended = true; All.Remove(this); }
             if (notify) Notify(CCIAppNotifyEnum.Disconnecting);
             Lists.AddHistory(this);
-            if (LeftMessage)
+            if (LeftMessage && Host.Media.Recording)
             {
                 Host.Media.Recording = false;
-                Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+                bool sent = Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+                if (notify) Host.Notify(CCIAppNotifyEnum.MessageResponse, (uint)MessageResponseEnum.SignMailSendResult, Host.Post(sent));
             }
             if (notify) Notify(CCIAppNotifyEnum.Disconnected);
             return true;

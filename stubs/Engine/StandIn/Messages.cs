@@ -40,15 +40,16 @@ namespace StandIn
         /// <summary>The signed-in account's message list is known (after sign-in) or has changed.</summary>
         public static void ListChanged(string itemId) { Notify(MessageResponseEnum.MessageListGetResult, itemId); }
 
-        /// <summary>A SignMail left by <paramref name="from"/> (default: the signed-in account; a test may name another) in the mailbox of <paramref name="toNumber"/>.</summary>
-        public static void Deliver(string toNumber, int seconds, Account from = null)
+        /// <summary>A SignMail left by <paramref name="from"/> (default: the signed-in account; a test may name another) in the mailbox of <paramref name="toNumber"/>; false when that number has no mailbox or it is full.</summary>
+        public static bool Deliver(string toNumber, int seconds, Account from = null)
         {
             Account to;
             from = from ?? A;
-            if (from == null || !Host.Accounts.TryGetValue(SimCall.Digits(toNumber), out to)) return;
+            if (from == null || !Host.Accounts.TryGetValue(SimCall.Digits(toNumber), out to)) return false;
             var m = new Message { FromNumber = from.Number, FromName = from.Name, Seconds = seconds, Time = DateTime.UtcNow };
-            lock (to) { m.Id = to.NextId++; to.Messages.Add(m); }
+            lock (to) { if (to.Messages.Count >= MaxSignMail) return false; m.Id = to.NextId++; to.Messages.Add(m); }
             if (to == A) ListChanged(m.Id.ToString());
+            return true;
         }
 
         public static bool Delete(int id)
