@@ -12,6 +12,10 @@ namespace StandIn
     public class Account
     {
         public string Number, Pin, Name, TollFree, Email;
+        /// <summary>The Core settings the provider keeps for the account (accounts.txt, column 7).</summary>
+        public readonly Dictionary<string, string> CoreSettings = new Dictionary<string, string>();
+        /// <summary>Server-side state that is no setting (accounts.txt, column 8), such as "mustcallcir".</summary>
+        public readonly HashSet<string> Marks = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         public readonly Dictionary<string, string> UserSettings = new Dictionary<string, string>();
         public readonly Dictionary<string, string> PhoneSettings = new Dictionary<string, string>();
         public readonly List<CallListItem> Contacts = new List<CallListItem>();
@@ -58,6 +62,10 @@ namespace StandIn
                             Account a = accounts[f[0]] = new Account { Number = f[0], Pin = f[1], Name = f.ElementAtOrDefault(2) ?? "", TollFree = f.ElementAtOrDefault(3) ?? "", Email = f.ElementAtOrDefault(4) ?? "" };
                             foreach (string agreement in (f.ElementAtOrDefault(5) ?? "").Split(';').Where(x => x.Contains("=")))
                                 a.Agreements.Add(new AgreementInfo { AgreementPublicId = agreement.Split('=')[0], AgreementType = agreement.Split('=')[0], AgreementContent = agreement.Substring(agreement.IndexOf('=') + 1) });
+                            foreach (string setting in (f.ElementAtOrDefault(6) ?? "").Split(';').Where(x => x.Contains("=")))
+                                a.CoreSettings[setting.Substring(0, setting.IndexOf('='))] = setting.Substring(setting.IndexOf('=') + 1);
+                            foreach (string mark in (f.ElementAtOrDefault(7) ?? "").Split(';').Where(x => x.Trim().Length > 0))
+                                a.Marks.Add(mark.Trim());
                         }
                     return accounts;
                 }
