@@ -52,7 +52,7 @@ namespace StandIn
                 lock (sync)
                 {
                     if (accounts != null) return accounts;
-                    accounts = new Dictionary<string, Account>();
+                    accounts = new Dictionary<string, Account>(new NumberComparer());
                     using (Stream s = typeof(Host).Assembly.GetManifestResourceStream("StandIn.accounts.txt"))
                     using (var r = new StreamReader(s))
                         for (string line; (line = r.ReadLine()) != null;)
@@ -111,6 +111,19 @@ namespace StandIn
             Account a = Current;
             if (a == null) return;
             lock (a) (type == (int)PropertyType.User ? a.UserSettings : a.PhoneSettings)[name] = value;
+        }
+
+        /// <summary>A number in its 11-digit form: a 10-digit number is given its leading 1.</summary>
+        public static string Normal(string number)
+        {
+            return number != null && number.Length == 10 && number.All(char.IsDigit) ? "1" + number : number;
+        }
+
+        /// <summary>Matches a number in its 10- and 11-digit forms.</summary>
+        class NumberComparer : IEqualityComparer<string>
+        {
+            public bool Equals(string x, string y) { return Normal(x) == Normal(y); }
+            public int GetHashCode(string s) { return (Normal(s) ?? "").GetHashCode(); }
         }
 
         public static Account Find(string number, string pin)
