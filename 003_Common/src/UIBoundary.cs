@@ -35,6 +35,36 @@ namespace Common
             }
         }
 
+        /// <summary>
+        /// Raises the handler on the application's dispatcher when there is one and the caller is off
+        /// its thread (WPF's command listeners are no DispatcherObject), else as SafeInvoke does.
+        /// </summary>
+        public static void InvokeOnApplicationThread(Delegate handler, params object[] args)
+        {
+            if (handler == null)
+                return;
+            try
+            {
+                if (!_noWpf && ApplicationDispatcherBeginInvoke(handler, args))
+                    return;
+            }
+            catch (FileNotFoundException)
+            {
+                _noWpf = true;
+            }
+            SafeInvoke(handler, args);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool ApplicationDispatcherBeginInvoke(Delegate handler, object[] args)
+        {
+            System.Windows.Threading.Dispatcher dispatcher = System.Windows.Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+                return false;
+            dispatcher.BeginInvoke(handler, args);
+            return true;
+        }
+
         private static bool NeedsDispatcher(object target)
         {
             if (target == null || _noWpf)

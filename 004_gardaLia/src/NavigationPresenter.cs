@@ -1990,6 +1990,7 @@ namespace gardaLia
 				// The pause point reached in the player is saved to the message so a later viewing
 				// can resume there.
 				window.MessageListItem.PausePoint = window.PausePoint;
+				window.MessageListItem.Model.PausePoint = window.PausePoint;
 				window.MessageListItem.Model.ViewID = window.MessageUrl.ViewID;
 				MessageService.UpdatePausePoint(window.MessageListItem.Model);
 			}

@@ -220,9 +220,9 @@ namespace gardaLia.Engine
 		[Category("Network")]
 		public static readonly StringProperty TurnServer = new StringProperty("cmTurnServer", PropertyType.System);
 
-		public static readonly BoolProperty ShowLowDiskSpaceWarning = new BoolProperty("ShowLowDiskSpaceWarning", PropertyType.Implementation);
+		public static readonly BoolProperty ShowLowDiskSpaceWarning = new BoolProperty("ShowLowDiskSpaceWarning", PropertyType.Implementation, true);
 
-		public static readonly IntProperty MinimumDiskSpaceMB = new IntProperty("MinimumDiskSpaceMB", PropertyType.Implementation);
+		public static readonly IntProperty MinimumDiskSpaceMB = new IntProperty("MinimumDiskSpaceMB", 500, PropertyType.Implementation);
 
 		/// <summary>
 		/// The default is one second past the epoch, which stores as 1, so it is a non-zero value

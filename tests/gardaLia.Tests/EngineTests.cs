@@ -265,5 +265,27 @@ namespace gardaLia.Tests
             Assert.Equal(count + 1, MessageService.GetSignMailCount());
             Assert.Equal(Alex, MessageService.GetMessageListItemByIndex(MessageService.GetChannelByIndex(0).ItemId, 0).DialString);
         }
+
+        [Fact]
+        public void SignMailPausePointSentIsWhereTheNextViewingResumes()
+        {
+            SignIn(Alex, AlexPin);
+            string id = Await<string>(h => CoreService.VideoMessagesChanged += h, h => CoreService.VideoMessagesChanged -= h, () => Messages.Deliver(Alex, 12, Host.Accounts[Blair]));
+            Channel inbox = MessageService.GetChannelByIndex(0);
+            Func<MessageListItem> get = () => Enumerable.Range(0, MessageService.GetMessageCount(inbox.ItemId))
+                .Select(i => MessageService.GetMessageListItemByIndex(inbox.ItemId, i)).Single(m => m.ItemId.ToString() == id);
+            MessageListItem message = get();
+            message.PausePoint = TimeSpan.FromSeconds(5);
+            MessageService.UpdatePausePoint(message);
+            Assert.Equal(TimeSpan.FromSeconds(5), get().PausePoint);
+        }
+
+        [Fact]
+        public void LowDiskWarningIsShownBelowAMinimumByDefault()
+        {
+            StartEngine();
+            Assert.True(PropertyManager.ShowLowDiskSpaceWarning.Value);
+            Assert.InRange(PropertyManager.MinimumDiskSpaceMB.Value, 100, 10000);
+        }
     }
 }

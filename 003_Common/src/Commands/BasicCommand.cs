@@ -21,7 +21,7 @@ namespace Common
 
         public void RaiseCanExecuteChanged()
         {
-            UIBoundary.SafeInvoke(CanExecuteChanged, this, EventArgs.Empty);
+            UIBoundary.InvokeOnApplicationThread(CanExecuteChanged, this, EventArgs.Empty);
         }
 
         public virtual bool CanExecute(object parameter)
