@@ -26,7 +26,7 @@ namespace StandIn
         {
             Account a = A;
             if (a == null) return;
-            lock (a) Respond(CoreResponseEnum.UserSettingsGetResult, new Dictionary<string, string>(a.UserSettings));
+            Respond(CoreResponseEnum.UserSettingsGetResult, Host.UserSettingsOf(a));
             lock (a) Respond(CoreResponseEnum.PhoneSettingsGetResult, new Dictionary<string, string>(a.PhoneSettings));
         }
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using gardaLia.Engine;
 
 namespace StandIn
@@ -138,8 +139,51 @@ namespace StandIn
             Current = a;
             int status = a != null ? (int)CoreErrorEnum.NoErrorCore
                 : number != null && Accounts.ContainsKey(number) ? (int)CoreErrorEnum.InvalidPin : (int)CoreErrorEnum.UsernameOrPasswordInvalid;
+            if (a != null) SendUserSettings(a);
             Signals?.RaiseString(Signals.ClientAuthenticate, status.ToString());
+            if (a != null) Notify(CCIAppNotifyEnum.RingGroupModeChanged, 0, 0);
             if (a != null) Messages.ListChanged("");
+        }
+
+        /// <summary>
+        /// The user settings the core keeps for the account: its Core settings (accounts.txt), then what
+        /// the program has sent since, for those and its own user settings.
+        /// </summary>
+        public static Dictionary<string, string> UserSettingsOf(Account a)
+        {
+            lock (a)
+            {
+                var settings = new Dictionary<string, string>(a.CoreSettings);
+                foreach (KeyValuePair<string, string> s in a.PhoneSettings.Where(s => a.CoreSettings.ContainsKey(s.Key)).Concat(a.UserSettings))
+                    settings[s.Key] = s.Value;
+                return settings;
+            }
+        }
+
+        /// <summary>
+        /// Hands the account's user settings over as the engine does with what the core sends: each is
+        /// written into the property store as a user setting (dropped again at sign-out), and the
+        /// PropertyManager properties of its name raise their change when the stored value changed.
+        /// </summary>
+        static void SendUserSettings(Account a)
+        {
+            var properties = typeof(PropertyManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .Select(f => f.GetValue(null) as CoreProperty).Where(p => p != null).ToList();
+            MethodInfo raise = typeof(CoreProperty).GetMethod("raiseLocalPropertyChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (KeyValuePair<string, string> s in UserSettingsOf(a))
+            {
+                List<CoreProperty> named = properties.Where(p => p.Name == s.Key).ToList();
+                bool wide = named.Any(p => p is DateTimeProperty);
+                long number = 0;
+                bool text = named.Any(p => p is StringProperty) || !long.TryParse(s.Value, out number) || !wide && number != (int)number;
+                string before = text ? PropertyStore.GetString(s.Key, null, out bool existed)
+                    : wide ? PropertyStore.GetInt64(s.Key, 0, out existed).ToString() : PropertyStore.GetInt(s.Key, 0, out existed).ToString();
+                if (text) PropertyStore.SetString(s.Key, s.Value, (int)PropertyType.User, (int)PropertyManager.EStorageLocation.User);
+                else if (wide) PropertyStore.SetInt64(s.Key, number, (int)PropertyType.User, (int)PropertyManager.EStorageLocation.User);
+                else PropertyStore.SetInt(s.Key, (int)number, (int)PropertyType.User, (int)PropertyManager.EStorageLocation.User);
+                if (!existed || before != (text ? s.Value : number.ToString()))
+                    foreach (CoreProperty p in named) raise.Invoke(p, null);
+            }
         }
 
         public static void Logout()
