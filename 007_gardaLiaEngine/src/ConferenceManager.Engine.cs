@@ -40,6 +40,8 @@ namespace gardaLia.Engine
             PropertyManager.CallWaitingEnabled.PropertyChanged += hCallWaitingEnabledChanged;
             CoreService.ReceivedAllUserSettings -= OnReceivedAllUserSettings;
             CoreService.ReceivedAllUserSettings += OnReceivedAllUserSettings;
+            CoreService.UserLoggedIn -= OnUserLoggedIn;
+            CoreService.UserLoggedIn += OnUserLoggedIn;
             Initialized = true;
             VideoPhoneEngine.Pointer()->Startup();
         }
@@ -371,6 +373,12 @@ namespace gardaLia.Engine
         private static void OnCallWaitingEnabledChanged(object sender, PropertyChangedEventArgs e)
         {
             maxCalls = PropertyManager.CallWaitingEnabled.Value ? 2 : 1;
+        }
+
+        /// <summary>At sign-in the account's call-waiting setting decides the number of calls too.</summary>
+        private static void OnUserLoggedIn()
+        {
+            OnCallWaitingEnabledChanged(null, null);
         }
 
         private static unsafe void HandleServiceOutageMessage(std_string* message)

@@ -105,15 +105,12 @@ namespace gardaLia.Engine
             return info != null && !string.IsNullOrEmpty(info.RingGroupLocalNumber);
         }
 
-        /// <summary>The creator edits the group, members see it, others do not.</summary>
+        /// <summary>The display mode the account's Core settings give (RingGroupEnabled, RingGroupMode); Disabled when off or signed out.</summary>
         public static RingGroupDisplayMode ModeGet()
         {
-            if (!CoreService.LoggedIn)
+            if (!CoreService.LoggedIn || PropertyManager.GetPropertyInt("RingGroupEnabled", 0) != 1)
                 return RingGroupDisplayMode.Disabled;
-            List<RingGroupInfo> items = CoreService.RingGroupItemsGetAll();
-            if (items.Count == 0)
-                return RingGroupDisplayMode.Hidden;
-            return items.Any(i => i.IsTheCreator && i.LocalNumber == CoreService.PhoneNumber) ? RingGroupDisplayMode.ReadWrite : RingGroupDisplayMode.ReadOnly;
+            return (RingGroupDisplayMode)PropertyManager.GetPropertyInt("RingGroupMode", (int)RingGroupDisplayMode.Disabled);
         }
     }
 

@@ -10,7 +10,7 @@ Disabled = -1,
 Hidden = 0,
 ReadOnly = 1,
 ReadWrite = 2,
-None = Hidden,
+None = Disabled,
 Conference = 3,
 }
 }
