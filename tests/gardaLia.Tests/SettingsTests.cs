@@ -159,6 +159,20 @@ namespace gardaLia.Tests
         }
 
         [Fact]
+        public void AccountsCoreSettingArrivesInItsPropertyAtSignInAndCallHistoryIsKept()
+        {
+            EngineTests.StartEngine();
+            ConferenceManager.Logout();
+            Assert.False(PropertyManager.VideoMessageEnabled.Value);
+
+            bool enabled = EngineTests.Await<bool>(h => EnabledUserSettingsVM.Instance.VideoMessageEnabledChanged += h,
+                h => EnabledUserSettingsVM.Instance.VideoMessageEnabledChanged -= h, () => CoreService.Login("18015550101", "1234"));
+
+            Assert.True(enabled);
+            Assert.True(new gardaLia.ViewModels.Phonebook.CallHistoryManagerVM().AllowedByInterfaceMode);
+        }
+
+        [Fact]
         public void MyPhoneGroupIsCreatedAndAPhoneAddedAndRemoved()
         {
             SignedIn();
