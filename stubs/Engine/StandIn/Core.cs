@@ -131,7 +131,7 @@ namespace StandIn
             Account a = A;
             if (a == null) return;
             bool ok;
-            lock (a) ok = a.RingGroup.Count > 0 && !a.RingGroup.Any(g => g.LocalNumber == number) && Host.Accounts.ContainsKey(number ?? "");
+            lock (a) ok = a.RingGroup.Count > 0 && !a.RingGroup.Any(g => Host.Normal(g.LocalNumber) == Host.Normal(number)) && Host.Accounts.ContainsKey(number ?? "");
             if (!ok) { RingGroupNotify(CCIAppNotifyEnum.RingGroupItemAddError, (uint)CoreErrorEnum.PhoneNumberNotFound, null); return; }
             lock (a) a.RingGroup.Add(new RingGroupInfo { Description = description, LocalNumber = number, TollFreeNumber = Host.Accounts[number].TollFree, State = RingGroupMemberState.Pending });
             RingGroupNotify(CCIAppNotifyEnum.RingGroupItemAdded, 0, number);
@@ -142,7 +142,7 @@ namespace StandIn
         {
             Account a = A;
             RingGroupInfo g = null;
-            if (a != null) lock (a) g = a.RingGroup.FirstOrDefault(x => x.LocalNumber == number);
+            if (a != null) lock (a) g = a.RingGroup.FirstOrDefault(x => Host.Normal(x.LocalNumber) == Host.Normal(number));
             if (g == null) { RingGroupNotify(CCIAppNotifyEnum.RingGroupItemEditError, (uint)CoreErrorEnum.PhoneNumberNotFound, null); return; }
             g.Description = description;
             RingGroupNotify(CCIAppNotifyEnum.RingGroupItemEdited, 0, number);
@@ -153,7 +153,7 @@ namespace StandIn
         {
             Account a = A;
             int removed = 0;
-            if (a != null) lock (a) removed = a.RingGroup.RemoveAll(x => x.LocalNumber == number && !x.IsTheCreator);
+            if (a != null) lock (a) removed = a.RingGroup.RemoveAll(x => Host.Normal(x.LocalNumber) == Host.Normal(number) && !x.IsTheCreator);
             if (removed == 0) { RingGroupNotify(CCIAppNotifyEnum.RingGroupItemDeleteError, (uint)CoreErrorEnum.PhoneNumberNotFound, null); return; }
             RingGroupNotify(CCIAppNotifyEnum.RingGroupItemDeleted, 0, number);
             RingGroupNotify(CCIAppNotifyEnum.RingGroupInfoChanged, 0, null);
@@ -182,7 +182,7 @@ namespace StandIn
         static Account Inviter()
         {
             Account a = A;
-            return a == null ? null : Host.Accounts.Values.FirstOrDefault(o => o != a && o.RingGroup.Any(g => g.LocalNumber == a.Number && g.State == RingGroupMemberState.Pending));
+            return a == null ? null : Host.Accounts.Values.FirstOrDefault(o => o != a && o.RingGroup.Any(g => Host.Normal(g.LocalNumber) == Host.Normal(a.Number) && g.State == RingGroupMemberState.Pending));
         }
 
         public static void RingGroupInviteInfoGet()
@@ -195,12 +195,12 @@ namespace StandIn
         public static void RingGroupInviteAnswer(string groupNumber, bool accept)
         {
             Account o = Inviter(), a = A;
-            bool ok = o != null && o.RingGroup.Any(g => g.IsTheCreator && g.LocalNumber == groupNumber);
+            bool ok = o != null && o.RingGroup.Any(g => g.IsTheCreator && Host.Normal(g.LocalNumber) == Host.Normal(groupNumber));
             if (ok)
             {
                 lock (o)
                 {
-                    RingGroupInfo me = o.RingGroup.First(g => g.LocalNumber == a.Number);
+                    RingGroupInfo me = o.RingGroup.First(g => Host.Normal(g.LocalNumber) == Host.Normal(a.Number));
                     if (accept) { me.State = RingGroupMemberState.Active; a.RingGroup.Clear(); a.RingGroup.AddRange(o.RingGroup); }
                     else o.RingGroup.Remove(me);
                 }
