@@ -220,6 +220,8 @@ namespace gardaLia
 			}
 			if (StartupLogic.Instance.InstantLogIn)
 			{
+				// Signed in from the cache: the restart credentials are spent (the login window clears them otherwise).
+				LoginHelpers.RestartUserID = LoginHelpers.RestartPassword = string.Empty;
 				StartupLogic.Instance.LoginStartTime = DateTime.Now;
 				MainWindowPresenter.InitializeMainWindow(LoginHelpers.LastUser);
 				await MainWindowPresenter.Show(LoginHelpers.LastUser);

@@ -25,6 +25,7 @@ namespace gardaLia
             LoadUsers();
             UserAuthorization.Authorized += OnAuthorized;
             CoreService.LoginFailed += OnLoginFailed;
+            CoreService.UserLoggedOut += OnUserLoggedOut;
             Loaded += OnLoaded;
         }
 
@@ -151,10 +152,26 @@ namespace gardaLia
             }));
         }
 
+        /// <summary>
+        /// A sign-out that ends the sign-in (an agreement rejected, a required window closed) gives the
+        /// controls back; a refused sign-in is left to OnLoginFailed.
+        /// </summary>
+        private void OnUserLoggedOut(UserLoggedOutReason reason)
+        {
+            if (reason == UserLoggedOutReason.InvalidCredentials)
+                return;
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                NavigationPresenter.CloseWait();
+                SetState_NotLoggedIn();
+            }));
+        }
+
         protected override void OnClosed(EventArgs e)
         {
             UserAuthorization.Authorized -= OnAuthorized;
             CoreService.LoginFailed -= OnLoginFailed;
+            CoreService.UserLoggedOut -= OnUserLoggedOut;
             viewModel.Dispose();
             base.OnClosed(e);
             // Closed by the user before signing in: nothing is left to show, so the program ends.
