@@ -42,10 +42,13 @@ namespace gardaLia.Engine
             Login(number, accountPin);
         }
 
-        /// <summary>Signs in with the remembered credentials; false when there are none or they are refused.</summary>
+        /// <summary>
+        /// Signs in with the remembered credentials when they are those of the last successful sign-in
+        /// the engine kept; false, without a sign-in, when they are not, or when they are refused.
+        /// </summary>
         public static bool LogInUsingCache(string number, string pin)
         {
-            if (string.IsNullOrEmpty(number) || string.IsNullOrEmpty(pin))
+            if (string.IsNullOrEmpty(number) || string.IsNullOrEmpty(pin) || !Host.IsKeptSignIn(number, pin))
                 return false;
             Login(number, pin);
             return m_loggedIn;
@@ -60,7 +63,14 @@ namespace gardaLia.Engine
         private static void clientAuthenticateHandle(global::std.istring* statusCode)
         {
             int status;
-            if (!int.TryParse(Strings.Read(statusCode), out status) || status != (int)CoreErrorEnum.NoErrorCore)
+            bool parsed = int.TryParse(Strings.Read(statusCode), out status);
+            if (parsed && status == (int)CoreErrorEnum.CannotDetermineWhichLogin)
+            {
+                // The number is shared by several accounts: the user picks one, and LoginAs signs it in.
+                raise_CannotDetermineWhichLogin(Host.LoginChoices);
+                return;
+            }
+            if (!parsed || status != (int)CoreErrorEnum.NoErrorCore)
             {
                 HandleLoginFailed(LoginFailureReason.InvalidCredentials);
                 return;
@@ -72,6 +82,7 @@ namespace gardaLia.Engine
             HandleLoginSuccessful();
             Core.AgreementStatusGet();
             Core.UpdateVersionCheck();
+            Host.SendEmergencyAddress();
         }
 
         private static void userAccountInfoReceivedHandle(IstiUser* rsUser)
@@ -234,19 +245,16 @@ namespace gardaLia.Engine
             PropertyManager.SendUserSetting("RingsBeforeGreeting");
         }
 
+        /// <summary>Core keeps the settings; the user record brings them back.</summary>
         public static void SetSignMailEmailPreferences(bool enabled, string email, string secondaryEmail, bool setEmail)
         {
-            PropertyManager.SetPropertyValue("SignMailEmailNotify", enabled);
-            if (setEmail)
-            {
-                PropertyManager.SetPropertyValue("SignMailEmailMain", email ?? "");
-                PropertyManager.SetPropertyValue("SignMailEmailPager", secondaryEmail ?? "");
-            }
+            Core.SignMailEmailSet(enabled, email, secondaryEmail, setEmail);
         }
 
+        /// <summary>Core keeps the data and clears the requirement; none of it is logged.</summary>
         public static void SetUserRegistrationInfo(DateTime birthday, string lastFourSsn, bool hasSsn)
         {
-            Core.Log(string.Format("UserRegistration {0:yyyy-MM-dd} {1}", birthday, hasSsn ? lastFourSsn : ""));
+            Core.UserRegistrationSet(birthday, hasSsn ? lastFourSsn : null);
         }
         #endregion
 

@@ -67,6 +67,57 @@ namespace gardaLia.Tests
         }
 
         [Fact]
+        public void TenDigitNumberTypedInTheLoginWindowSignsIn()
+        {
+            Start();
+            // UserLogin sends the number as CleanDialString leaves it: without its leading 1.
+            string number = TextUtilities.CleanDialString("(801) 555-0101");
+            EngineTests.Wait(h => UserAuthorization.Authorized += h, h => UserAuthorization.Authorized -= h, () => CoreServicesModel.SignIn(number, AlexPin));
+            Assert.Equal(Alex, CoreService.AccountInfo.LocalNumber);
+        }
+
+        [Fact]
+        public void StartWithNoPinRememberedMakesNoFailedSignIn()
+        {
+            Start();
+            EngineTests.SignIn(Alex, AlexPin);
+            ConferenceManager.Logout();
+            // Signed in before without Remember me: the user is kept, its PIN is the INVALID marker.
+            LoginHelpers.ClearUserPasswordProperties();
+            LoginHelpers.AddOrUpdateUser(new User(Alex, LoginHelpers.INVALID));
+            LoginHelpers.LastUser = Alex;
+            int failed = 0;
+            Action<LoginFailureReason> onFailed = r => failed++;
+            CoreService.LoginFailed += onFailed;
+            try
+            {
+                Assert.False(CoreService.LogInUsingCache(LoginHelpers.LastUser, LoginHelpers.LastUserPassword));
+            }
+            finally
+            {
+                CoreService.LoginFailed -= onFailed;
+            }
+            Assert.Equal(0, failed);
+        }
+
+        [Fact]
+        public void RegistrationDataClearsTheRequirementAndIsNotLogged()
+        {
+            Start();
+            EngineTests.SignIn("18015550191", "1357");
+            Assert.Equal("true", CoreService.AccountInfo.UserRegistrationDataRequired);
+
+            // UserRegistrationWindowVM's submit, with the birthday and last four digits it validated.
+            UserAccountInfo info = EngineTests.Await<UserAccountInfo>(h => CoreService.UserAccountInfoReceived += new UserAccountInfoEvent(h),
+                h => CoreService.UserAccountInfoReceived -= new UserAccountInfoEvent(h),
+                () => CoreService.SetUserRegistrationInfo(new DateTime(1971, 2, 3), "6789", true));
+            Assert.Equal("false", info.UserRegistrationDataRequired);
+            lock (StandIn.Core.RemoteLog)
+                Assert.DoesNotContain(StandIn.Core.RemoteLog, line => line.Contains("6789") || line.Contains("1971"));
+            ConferenceManager.Logout();
+        }
+
+        [Fact]
         public void NumberTypedOnTheHomeDialPadReachesTheEngine()
         {
             Start();

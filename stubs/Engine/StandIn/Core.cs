@@ -8,7 +8,7 @@ using gardaLia.Engine;
 
 namespace StandIn
 {
-    public static class Core
+    public static partial class Core
     {
         static uint nextRequest = 1;
         public static readonly List<string> RemoteLog = new List<string>();
@@ -37,6 +37,7 @@ namespace StandIn
             Account a = A;
             if (a == null || string.IsNullOrEmpty(pin)) return false;
             a.Pin = pin;
+            Host.KeepSignIn(a.Number, pin);
             return true;
         }
 

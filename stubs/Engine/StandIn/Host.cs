@@ -9,7 +9,7 @@ using gardaLia.Engine;
 
 namespace StandIn
 {
-    public class Account
+    public partial class Account
     {
         public string Number, Pin, Name, TollFree, Email;
         /// <summary>The Core settings the provider keeps for the account (accounts.txt, column 7).</summary>
@@ -134,8 +134,10 @@ namespace StandIn
         /// <summary>Authenticates; the result goes out on the client-authenticate signal ("0" or the error code).</summary>
         public static void Login(string number, string pin)
         {
+            if (SharedLogin(number, pin)) return;
             Account a = Find(number, pin);
             Current = a;
+            if (a != null) SigningIn(a, number, pin);
             int status = a != null ? (int)CoreErrorEnum.NoErrorCore
                 : number != null && Accounts.ContainsKey(number) ? (int)CoreErrorEnum.InvalidPin : (int)CoreErrorEnum.UsernameOrPasswordInvalid;
             Signals?.RaiseString(Signals.ClientAuthenticate, status.ToString());
@@ -159,13 +161,14 @@ namespace StandIn
             Strings.Write(info + 72, a.Number);
             Strings.Write(info + 152, a.Number);
             Strings.Write(info + 296, a.Email);
-            Strings.Write(info + 368, "1");
             RingGroupInfo group = a.RingGroup.FirstOrDefault(g => g.IsTheCreator);
             if (group != null) { Strings.Write(info + 584, group.LocalNumber); Strings.Write(info + 640, group.TollFreeNumber); Strings.Write(info + 664, group.Description); }
+            WriteSignInFields(a, info);
             IstiUser* user = Handles.New<IstiUser>((IntPtr)info);
             Signals.RaisePointer(Signals.UserAccountInfo, user);
             Handles.Free(user->_h);
             foreach (int offset in new[] { 0, 48, 72, 152, 296, 368, 584, 640, 664 }) Strings.Release(info + offset);
+            ReleaseSignInFields(info);
             System.Runtime.InteropServices.NativeMemory.Free(info);
         }
 
