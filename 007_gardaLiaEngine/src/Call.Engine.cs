@@ -42,19 +42,25 @@ namespace gardaLia.Engine
 
         public void Resume() { pCall->Resume(); }
 
-        /// <summary>Transfers the remote party to another number; false when this call cannot be transferred.</summary>
+        /// <summary>Transfers the remote party to another number; false when this call cannot be transferred (a transfer the engine refuses leaves the call in its previous state).</summary>
         public bool Transfer(string dialString)
         {
             if (!CanTransfer || string.IsNullOrEmpty(dialString))
                 return false;
+            CallState previous = State;
             State = CallState.InitiatingTransfer;
+            bool started;
             fixed (byte* text = System.Text.Encoding.UTF8.GetBytes(dialString + "\0"))
-                return pCall->Transfer((sbyte*)text);
+                started = pCall->Transfer((sbyte*)text);
+            if (!started)
+                State = previous;
+            return started;
         }
 
-        /// <summary>Lets a call the user confirmed go on dialing.</summary>
+        /// <summary>Lets a call the user confirmed at a dialing prompt go on dialing.</summary>
         public void ContinueDial()
         {
+            pCall->ContinueDial();
             Action<Call> action = CallContinueDial;
             if (action != null)
                 action(this);
@@ -100,10 +106,10 @@ namespace gardaLia.Engine
         public bool IsHoldable { get { return pCall->IsConnected() && !pCall->IsHeldLocal(); } }
         public bool IsRemoteSVRSDevice { get { return pCall->IsRemoteOnNetwork(); } }
         public bool IsRemoteVideoPhone { get { return pCall->IsRemoteOnNetwork(); } }
-        public bool IsRemoteHoldServer { get { return false; } }
-        public bool IsRemoteInterpreter { get { return false; } }
-        public bool IsRemoteTechSupport { get { return false; } }
-        public bool IsRemoteVRI { get { return false; } }
+        public bool IsRemoteHoldServer { get { return pCall->RemoteKindGet() == IstiCall.RemoteKind.HoldServer; } }
+        public bool IsRemoteInterpreter { get { return pCall->RemoteKindGet() == IstiCall.RemoteKind.Interpreter; } }
+        public bool IsRemoteTechSupport { get { return pCall->RemoteKindGet() == IstiCall.RemoteKind.TechSupport; } }
+        public bool IsRemoteVRI { get { return pCall->RemoteKindGet() == IstiCall.RemoteKind.VRI; } }
         public bool IsDirectSignMail { get { return pCall->IsDirectSignMail(); } }
         public bool IsSignMailInitiated { get { return pCall->LeftMessage(); } }
 
@@ -218,6 +224,9 @@ namespace gardaLia.Engine
                         _callMap.Remove(InstanceId);
                     CallDisconnected?.Invoke(this);
                     Disconnected?.Invoke();
+                    break;
+                case CCIAppNotifyEnum.DirectoryResolveResult:
+                    ConferenceManager.OnDialPrompt(this, (IstiCall.DialPrompt)eventParam);
                     break;
                 case CCIAppNotifyEnum.CallInformationChanged:
                     string text = new string(pCall->RemoteSharedTextGet());

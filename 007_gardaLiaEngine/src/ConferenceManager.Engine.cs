@@ -69,6 +69,7 @@ namespace gardaLia.Engine
                 case CCIAppNotifyEnum.ResumedCallLocal:
                 case CCIAppNotifyEnum.ResumedCallRemote:
                 case CCIAppNotifyEnum.LeaveMessage:
+                case CCIAppNotifyEnum.DirectoryResolveResult:
                 case CCIAppNotifyEnum.Transferring:
                 case CCIAppNotifyEnum.TransferFailed:
                 case CCIAppNotifyEnum.Disconnecting:
@@ -148,8 +149,9 @@ namespace gardaLia.Engine
         }
 
         /// <summary>
-        /// Places a call. A dial string the engine cannot dial raises CallCannotBeDialed and
-        /// returns null; a VRS call the user declines in PromptUserForVrsCall is hung up.
+        /// Places a call. A dial string the engine cannot dial raises CallCannotBeDialed (a relay
+        /// call the servers refuse, VrsCallNotAllowed) and returns null; the engine's prompts while
+        /// dialing come through OnDialPrompt.
         /// </summary>
         public static unsafe Call DialCall(string dialString, string relayLanguage, DialSource dialSource, bool forceEncryption, string nameFromCallList)
         {
@@ -159,15 +161,38 @@ namespace gardaLia.Engine
                 return null;
             }
             IstiCall* pCall = VideoPhoneEngine.Pointer()->CallDial(dialString, nameFromCallList ?? "",
-                dialSource == DialSource.DirectSignMail, forceEncryption || PropertyManager.SecureCallMode.Value == SecureCallMode.Required);
+                dialSource == DialSource.DirectSignMail, forceEncryption || PropertyManager.SecureCallMode.Value == SecureCallMode.Required, out CallResult refused);
             if (pCall == null)
             {
-                CallCannotBeDialed?.Invoke();
+                (refused == CallResult.VRSCallNotAllowed ? VrsCallNotAllowed : CallCannotBeDialed)?.Invoke();
                 return null;
             }
             Call call = Call.GetCall(pCall);
             call.Dialed(dialString, nameFromCallList, relayLanguage);
             return call;
+        }
+
+        /// <summary>
+        /// The engine waits on a dialing call until the user answers its prompt: the public-phone
+        /// warning (PromptUserForVrsCall; a decline hangs up), self-certification, or a redirect to a
+        /// new number; the answer calls ContinueDial or BeginHangUp.
+        /// </summary>
+        internal static void OnDialPrompt(Call call, IstiCall.DialPrompt prompt)
+        {
+            switch (prompt)
+            {
+                case IstiCall.DialPrompt.PublicPhone:
+                    Func<Call, bool> prompter = PromptUserForVrsCall;
+                    if (prompter == null || prompter(call))
+                        call.ContinueDial();
+                    break;
+                case IstiCall.DialPrompt.SelfCertification:
+                    SelfCertificationRequired?.Invoke(call);
+                    break;
+                case IstiCall.DialPrompt.Redirected:
+                    call.RaiseRedirected();
+                    break;
+            }
         }
 
         /// <summary>The message service's answer to sending the SignMail recorded on a call.</summary>

@@ -1,10 +1,14 @@
 // Stand-in for the native IstiCall objects: a placed call rings and connects, an incoming call rings
 // until answered or rejected; hold, resume, transfer, DTMF, shared text and hang-up report the
 // AppNotify messages the engine sends (a SignMail call records after the greeting and is sent on hang-up, unless the viewer was closed), and a finished call is added to the account's call history.
+// What the provider's servers work out while dialing comes from the callee's and the caller's records
+// in accounts.txt (marks "noanswer", "mailboxfull", "encryptionrequired", "forward=NUMBER",
+// "selfcertification") and from the properties the program set (interface mode, device location type).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using gardaLia.Engine;
 
 namespace StandIn
@@ -15,8 +19,16 @@ namespace StandIn
         public readonly IstiCall* Ptr;
         public readonly bool Incoming;
         public readonly DateTime Start = DateTime.UtcNow;
-        public string DialString, RemoteName, NewDialString = "", SharedText = "";
-        public bool Connected, Ended, HeldLocal, HeldRemote, DirectSignMail, LeftMessage;
+        /// <summary>SharedText is what the user sent; RemoteText what the far end sent.</summary>
+        public string DialString, RemoteName, NewDialString = "", SharedText = "", RemoteText = "";
+        public bool Connected, Ended, HeldLocal, HeldRemote, DirectSignMail, LeftMessage, Encrypted;
+        public IstiCall.RemoteKind Kind;
+        /// <summary>The prompt the call waits on while dialing, and those the user has answered.</summary>
+        public IstiCall.DialPrompt Prompt;
+        readonly HashSet<IstiCall.DialPrompt> answered = new HashSet<IstiCall.DialPrompt>();
+        DateTime recordStart;
+        /// <summary>How long one ring of an unanswered call lasts, and the blank greeting clip plays.</summary>
+        public const int RingMilliseconds = 1000, GreetingClipMilliseconds = 2000;
         public int LightRingFlashes;
         public readonly List<SharedContact> SharedContacts = new List<SharedContact>();
         public CallResult Result = CallResult.Unknown;
@@ -43,33 +55,134 @@ namespace StandIn
         /// <summary>The callee is one of the accounts the stand-in serves.</summary>
         public bool RemoteIsAccount { get { return Host.Accounts.ContainsKey(Digits(DialString)); } }
         public static string Digits(string s) { return new string((s ?? "").Where(char.IsDigit).ToArray()); }
+        Account Callee { get { Account a; return Host.Accounts.TryGetValue(Digits(DialString), out a) ? a : null; } }
+        /// <summary>A service number (911, 411, 611): it rings and connects.</summary>
+        bool IsServiceNumber { get { string d = Digits(DialString); return d.Length == 3 && d.EndsWith("11"); } }
+        /// <summary>A phone number no account answers: the call goes through relay (VRS).</summary>
+        static bool IsRelay(string dialString) { return !Host.Accounts.ContainsKey(Digits(dialString)) && !dialString.Any(char.IsLetter) && Host.Normal(Digits(dialString)).Length == 11; }
 
-        /// <summary>Places a call: Dialing, a remote ring, then Conferencing; an invalid number is unreachable.</summary>
-        public static IstiCall* Dial(string dialString, string name, bool directSignMail)
+        /// <summary>
+        /// Places a call. A relay call from an interface mode that forbids relay is refused
+        /// (<paramref name="refused"/>); otherwise the call asks its prompts, then dials.
+        /// </summary>
+        public static IstiCall* Dial(string dialString, string name, bool directSignMail, bool encrypted, out CallResult refused)
         {
+            refused = CallResult.Unknown;
             if (Host.Current == null) return null;
-            var c = new SimCall(dialString, name, false) { DirectSignMail = directSignMail };
-            c.Notify(CCIAppNotifyEnum.Dialing);
-            if (Digits(dialString).Length < 7) { c.End(CallResult.RemoteSystemUnreachable); return c.Ptr; }
-            c.Notify(CCIAppNotifyEnum.RemoteRingCount, 1);
-            c.Connected = true;
-            c.Notify(CCIAppNotifyEnum.Conferencing);
-            if (directSignMail)
+            var mode = (InterfaceMode)PropertyStore.GetInt("UserInterfaceMode", 0, out _);
+            if (IsRelay(dialString ?? "") && (mode == InterfaceMode.HearingMode || mode == InterfaceMode.InterpreterMode || mode == InterfaceMode.VRIMode))
             {
-                c.LeftMessage = Host.Media.Recording = true;
-                c.Notify(CCIAppNotifyEnum.LeaveMessage);
-                c.Notify(CCIAppNotifyEnum.RecordMessage);
+                refused = CallResult.VRSCallNotAllowed;
+                return null;
             }
+            var c = new SimCall(dialString, name, false) { DirectSignMail = directSignMail, Encrypted = encrypted };
+            c.Go();
             return c.Ptr;
         }
 
-        /// <summary>Test hook: a call from <paramref name="from"/> arrives; a blocked number is turned away.</summary>
-        public static SimCall Ring(string from, string name)
+        /// <summary>The prompt this call still needs, worked out from the accounts and the program's properties.</summary>
+        IstiCall.DialPrompt NextPrompt()
+        {
+            string forward = Callee?.Marks.FirstOrDefault(m => m.StartsWith("forward=", StringComparison.OrdinalIgnoreCase));
+            if (forward != null && !answered.Contains(IstiCall.DialPrompt.Redirected))
+            {
+                NewDialString = forward.Substring("forward=".Length);
+                return IstiCall.DialPrompt.Redirected;
+            }
+            if (!IsRelay(DialString)) return IstiCall.DialPrompt.None;
+            if (Host.Current?.Marks.Contains("selfcertification") == true) return IstiCall.DialPrompt.SelfCertification;
+            var location = (DeviceLocationType)PropertyStore.GetInt("DeviceLocationType", (int)DeviceLocationType.Campus, out _);
+            bool shared = location == DeviceLocationType.SharedWorkspace || location == DeviceLocationType.SharedLivingSpace || location == DeviceLocationType.OtherSharedSpace;
+            return shared && !answered.Contains(IstiCall.DialPrompt.PublicPhone) ? IstiCall.DialPrompt.PublicPhone : IstiCall.DialPrompt.None;
+        }
+
+        /// <summary>
+        /// Asks the next prompt (the call waits for ContinueDial or a hang-up), or dials: a connected
+        /// call is held, the callee rings; an unanswered call goes to SignMail, an unencrypted call to a
+        /// callee requiring encryption ends (a SignMail to it is taken), an invalid number is unreachable.
+        /// </summary>
+        void Go()
+        {
+            Prompt = NextPrompt();
+            if (Prompt != IstiCall.DialPrompt.None) { Notify(CCIAppNotifyEnum.DirectoryResolveResult, (uint)Prompt); return; }
+            foreach (SimCall other in Active()) if (other != this && other.Connected) other.Hold();
+            Notify(CCIAppNotifyEnum.Dialing);
+            Account callee = Callee;
+            if (Digits(DialString).Length < 7 && !IsServiceNumber) { End(CallResult.RemoteSystemUnreachable); return; }
+            Notify(CCIAppNotifyEnum.RemoteRingCount, 1);
+            if (DirectSignMail) { Task.Run(() => ToSignMail(callee)); return; }
+            if (callee != null && callee.Marks.Contains("encryptionrequired") && !Encrypted) { End(CallResult.EncryptionRequired); return; }
+            if (callee != null && callee.Marks.Contains("noanswer")) { Task.Run(() => Unanswered(callee)); return; }
+            Connected = true;
+            Notify(CCIAppNotifyEnum.Conferencing);
+        }
+
+        /// <summary>The callee's rings before its greeting (its user setting, else its Core setting, else 8), then SignMail.</summary>
+        void Unanswered(Account callee)
+        {
+            string value;
+            int rings;
+            lock (callee) if (!callee.UserSettings.TryGetValue("RingsBeforeGreeting", out value)) callee.CoreSettings.TryGetValue("RingsBeforeGreeting", out value);
+            if (!int.TryParse(value, out rings)) rings = 8;
+            for (int ring = 2; ring <= rings; ring++)
+            {
+                System.Threading.Thread.Sleep(RingMilliseconds);
+                if (Ended) return;
+                Notify(CCIAppNotifyEnum.RemoteRingCount, (uint)ring);
+            }
+            System.Threading.Thread.Sleep(RingMilliseconds);
+            ToSignMail(callee);
+        }
+
+        /// <summary>The callee's mailbox takes the call: full, or LeaveMessage, the greeting, then RecordMessage.</summary>
+        void ToSignMail(Account callee)
+        {
+            if (Ended) return;
+            bool full;
+            if (callee != null) lock (callee) full = callee.Marks.Contains("mailboxfull") || callee.Messages.Count >= Messages.MaxSignMail;
+            else full = false;
+            if (full)
+            {
+                Notify(CCIAppNotifyEnum.MailboxFull);
+                End(CallResult.RemoteHangup);
+                return;
+            }
+            LeftMessage = true;
+            Notify(CCIAppNotifyEnum.LeaveMessage);
+            System.Threading.Thread.Sleep(callee == null ? 0 : GreetingMilliseconds(Messages.Greeting(callee)));
+            if (Ended) return;
+            recordStart = DateTime.UtcNow;
+            Host.Media.Recording = true;
+            Notify(CCIAppNotifyEnum.RecordMessage);
+        }
+
+        /// <summary>None when off; a text greeting is read at about 15 characters a second; a video greeting plays its clip.</summary>
+        static int GreetingMilliseconds(SignMailPreferences greeting)
+        {
+            if (!greeting.GreetingEnabled || greeting.GreetingType == SignMailGreetingType.NONE) return 0;
+            if (greeting.GreetingType == SignMailGreetingType.TEXT) return Math.Max(1000, (greeting.GreetingText ?? "").Length * 1000 / 15);
+            return GreetingClipMilliseconds;
+        }
+
+        /// <summary>The user answered the prompt: the call goes on (to the new number when redirected).</summary>
+        public void ContinueDial()
+        {
+            IstiCall.DialPrompt prompt = Prompt;
+            if (prompt == IstiCall.DialPrompt.None || Ended) return;
+            answered.Add(prompt);
+            if (prompt == IstiCall.DialPrompt.Redirected) DialString = NewDialString;
+            Account me = Host.Current;
+            if (prompt == IstiCall.DialPrompt.SelfCertification && me != null) lock (me) me.Marks.Remove("selfcertification");
+            Go();
+        }
+
+        /// <summary>Test hook: a call from <paramref name="from"/> (a person, or an interpreter, tech support, VRI or a hold server) arrives; a blocked number is turned away.</summary>
+        public static SimCall Ring(string from, string name, IstiCall.RemoteKind kind = IstiCall.RemoteKind.Person)
         {
             Account a = Host.Current;
             if (a == null) return null;
             lock (a) if (a.Blocked.Any(b => b.ContainsDialString(from))) return null;
-            var c = new SimCall(from, name, true);
+            var c = new SimCall(from, name, true) { Kind = kind };
             c.Notify(CCIAppNotifyEnum.IncomingCall);
             c.Notify(CCIAppNotifyEnum.Ringing, 1);
             c.Notify(CCIAppNotifyEnum.FlashLightRing);
@@ -85,7 +198,7 @@ namespace StandIn
         }
 
         public bool HangUp() { return End(Connected ? CallResult.LocalHangup : CallResult.LocalHangupBeforeAnswer); }
-        public bool Reject() { return Incoming && !Connected && End(CallResult.LocalSystemRejected); }
+        public bool Reject() { return Incoming && !Connected && End(CallResult.Rejected); }
 
         public void Hold()
         {
@@ -119,6 +232,14 @@ namespace StandIn
         {
             if (!Connected) return;
             SharedText += text;
+            Notify(CCIAppNotifyEnum.CallInformationChanged);
+        }
+
+        /// <summary>Test hook: the far end sends shared text.</summary>
+        public void RemoteTextSend(string text)
+        {
+            if (!Connected) return;
+            RemoteText += text;
             Notify(CCIAppNotifyEnum.CallInformationChanged);
         }
 
@@ -162,7 +283,7 @@ namespace StandIn
             if (LeftMessage && Host.Media.Recording)
             {
                 Host.Media.Recording = false;
-                bool sent = Messages.Deliver(DialString, (int)(DateTime.UtcNow - Start).TotalSeconds);
+                bool sent = Messages.Deliver(DialString, (int)(DateTime.UtcNow - recordStart).TotalSeconds);
                 if (notify) Host.Notify(CCIAppNotifyEnum.MessageResponse, (uint)MessageResponseEnum.SignMailSendResult, Host.Post(sent));
             }
             if (notify) Notify(CCIAppNotifyEnum.Disconnected);
@@ -185,7 +306,7 @@ public unsafe partial struct IstiCall
     public sbyte* DialStringGet() { var c = C; return c == null ? null : c.Str(0, c.DialString); }
     public sbyte* RemoteNameGet() { var c = C; return c == null ? null : c.Str(1, c.RemoteName); }
     public sbyte* NewDialStringGet() { var c = C; return c == null ? null : c.Str(2, c.NewDialString); }
-    public sbyte* RemoteSharedTextGet() { var c = C; return c == null ? null : c.Str(3, c.SharedText); }
+    public sbyte* RemoteSharedTextGet() { var c = C; return c == null ? null : c.Str(3, c.RemoteText); }
     public bool IsIncoming() { return C != null && C.Incoming; }
     public bool IsConnected() { return C != null && C.Connected && !C.Ended; }
     public bool IsHeldLocal() { return C != null && C.HeldLocal; }
@@ -193,6 +314,12 @@ public unsafe partial struct IstiCall
     public bool IsDirectSignMail() { return C != null && C.DirectSignMail; }
     public bool LeftMessage() { return C != null && C.LeftMessage; }
     public int ResultGet() { return C == null ? 0 : (int)C.Result; }
+    public void ContinueDial() { C?.ContinueDial(); }
+    public RemoteKind RemoteKindGet() { return C == null ? RemoteKind.Person : C.Kind; }
+    /// <summary>Who answers at the far end.</summary>
+    public enum RemoteKind { Person, Interpreter, TechSupport, VRI, HoldServer }
+    /// <summary>What a dialing call waits for the user to answer (DirectoryResolveResult's event parameter).</summary>
+    public enum DialPrompt { None, PublicPhone, SelfCertification, Redirected }
 }
 
 public unsafe partial struct IstiCall
@@ -222,9 +349,10 @@ public unsafe partial struct IstiVideophoneEngine
         StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.CoreServiceConnected, 0, 0);
         StandIn.Host.Notify(gardaLia.Engine.CCIAppNotifyEnum.RadvisionTcpConnectionStateChanged, (uint)RvSipTransportConnectionState.RVSIP_TRANSPORT_CONN_STATE_TCP_CONNECTED, 0);
     }
-    public IstiCall* CallDial(string dialString, string calledName, bool directSignMail, bool encrypted)
+    /// <summary>Null when the call cannot be placed; <paramref name="refused"/> then says why, if the servers refused it.</summary>
+    public IstiCall* CallDial(string dialString, string calledName, bool directSignMail, bool encrypted, out gardaLia.Engine.CallResult refused)
     {
-        return StandIn.SimCall.Dial(dialString, calledName, directSignMail);
+        return StandIn.SimCall.Dial(dialString, calledName, directSignMail, encrypted, out refused);
     }
     public void Logout() { StandIn.Host.Logout(); }
     public void TunnelApplicationEventSet(IstiTunnelManager.EApplicationState state) { StandIn.Host.NetworkUp = state == IstiTunnelManager.EApplicationState.estiTUNNEL_STATE_NETWORK_UP; }

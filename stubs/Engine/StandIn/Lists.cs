@@ -155,7 +155,7 @@ namespace StandIn
                 item.ItemId = a.NextId++;
                 a.History.Add(item);
             }
-            Changed(CoreResponseEnum.CallListItemAddResult, item.Type, item);
+            Changed(item.Type == CallListType.Missed ? CoreResponseEnum.CallListGetResult : CoreResponseEnum.CallListItemAddResult, item.Type, item); // a missed call: the changed missed list
         }
 
         // Favorites: numbers of contacts (or of other directories) by public id, in order.
