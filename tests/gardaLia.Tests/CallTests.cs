@@ -74,6 +74,68 @@ namespace gardaLia.Tests
         }
 
         [Fact]
+        public void CallWaitingDeclineEndsAsRejectedAndTheFirstCallStaysUp()
+        {
+            Call first = Dial(Blair);
+            Call waiting = EngineTests.Await<Call>(h => Call.CallIncoming += h, h => Call.CallIncoming -= h, () => SimCall.Ring("18015550177", "Gray"));
+            // CallServicesModel.DeclineIncomingCall: BeginReject; its silent list names Rejected.
+            EngineTests.Wait(h => waiting.Disconnected += h, h => waiting.Disconnected -= h, () => Assert.True(waiting.BeginReject()));
+            Assert.Equal(CallResult.Rejected, waiting.Result);
+            Assert.Equal(CallState.Connected, first.State);
+        }
+
+        [Fact]
+        public void EmergencyNumberRingsAndConnects()
+        {
+            Call call = Dial("911");
+            Assert.Equal(CallState.Connected, call.State);
+            Assert.True(call.HangUp().Result);
+            Assert.Equal(CallResult.LocalHangup, call.Result);
+        }
+
+        [Fact]
+        public void DialingWhileACallIsUpHoldsThatCall()
+        {
+            Call first = Dial(Blair);
+            EngineTests.Wait(h => first.PlacedCallOnHold += h, h => first.PlacedCallOnHold -= h,
+                () => ConferenceManager.DialCall("18015550199", "", DialSource.DialPad, ""));
+            Assert.Equal(CallState.HoldLocal, first.State);
+            Assert.False(first.IsHoldable);
+        }
+
+        /// <summary>18015550121 does not answer: two rings (its RingsBeforeGreeting), SignMail, its greeting, then recording.</summary>
+        [Fact]
+        public void UnansweredCallGoesToTheCalleesSignMailAndRecordsAfterTheGreeting()
+        {
+            Call call = null;
+            Call leaving = EngineTests.Await<Call>(h => Call.CallLeaveMessage += h, h => Call.CallLeaveMessage -= h,
+                () => call = ConferenceManager.DialCall("18015550121", "", DialSource.DialPad, "Dana"));
+            Assert.Same(call, leaving);
+            Assert.True(call.IsSignMailInitiated);
+            Assert.NotEqual(CallState.Connected, call.State);
+            var started = DateTime.UtcNow;
+            Assert.NotNull(EngineTests.Await<VideoSettings>(h => ConferenceManager.StartVideoRecord += h, h => ConferenceManager.StartVideoRecord -= h, () => { }));
+            Assert.True(DateTime.UtcNow - started > TimeSpan.FromSeconds(1));
+            Assert.True(call.HangUp().Result);
+        }
+
+        /// <summary>
+        /// The caller gives up before an answer: the missed list comes as a whole, the list
+        /// CoreServicesModel.CoreService_CallListReceived hands to CallHistoryManagerVM.AddMissedList,
+        /// which raises CallMissed (the toast), the count and the light. (AddMissedList builds
+        /// CallHistoryItemVMs, which read Localize, so it cannot run here.)
+        /// </summary>
+        [Fact]
+        public void MissedCallIsReportedAsTheChangedMissedList()
+        {
+            SimCall caller = SimCall.Ring("18015550178", "Harper");
+            CallList missed = EngineTests.Await<CallList>(h => CoreService.CallListReceived += h.Invoke, h => CoreService.CallListReceived -= h.Invoke,
+                () => caller.RemoteHangUp());
+            Assert.Equal(CallListType.Missed, missed.Type);
+            Assert.Contains(missed.Items, i => i.DialString == "18015550178");
+        }
+
+        [Fact]
         public void SavedTextEditorStoresTheTextsAndRefusesOneTooLong()
         {
             var editor = new SavedTextEditorVM();

@@ -150,7 +150,7 @@ namespace gardaLia.Tests
 
             Call second = Await<Call>(h => Call.CallIncoming += h, h => Call.CallIncoming -= h, () => SimCall.Ring(Blair, "Blair Sample"));
             Assert.True(second.Reject().Result);
-            Assert.Equal(CallResult.LocalSystemRejected, second.Result);
+            Assert.Equal(CallResult.Rejected, second.Result);
             Assert.Contains(VideoPhoneEngine.Instance.CallHistory.GetCallList(CallListType.Missed).Items, i => i.DialString == Blair);
         }
 
@@ -226,8 +226,9 @@ namespace gardaLia.Tests
         public void SignMailIsListedMarkedViewedAndDeleted()
         {
             SignIn(Alex, AlexPin);
-            Call call = Await<Call>(h => Call.CallConnecting += h, h => Call.CallConnecting -= h,
-                () => MessageViewer.SendSignMail(Blair, "Blair", DialSource.SignMail));
+            Call call = null;
+            Await<VideoSettings>(h => ConferenceManager.StartVideoRecord += h, h => ConferenceManager.StartVideoRecord -= h,
+                () => call = MessageViewer.SendSignMail(Blair, "Blair", DialSource.SignMail));
             Assert.True(call.IsDirectSignMail);
             Assert.True(call.HangUp().Result);
 

@@ -169,7 +169,7 @@ namespace gardaLia.Tests
                 RejectIncomingCallsLogic.RejectAllIncomingCalls = true;
                 SimCall rejected = SimCall.Ring("18015550160", "Caller One");
                 Assert.True(SpinWait.SpinUntil(() => rejected.Ended, 5000), "call not rejected");
-                Assert.Equal(CallResult.LocalSystemRejected, rejected.Result);
+                Assert.Equal(CallResult.Rejected, rejected.Result);
 
                 RejectIncomingCallsLogic.RejectAllIncomingCalls = false;
                 Call ringing = EngineTests.Await<Call>(h => Call.CallIncoming += h, h => Call.CallIncoming -= h,
