@@ -53,21 +53,21 @@ namespace gardaLia.Tests
         [Fact]
         public async Task BusinessSearchIsAnsweredByTheServiceTheSettingNames()
         {
-            var (url, query) = Serve(200, "{\"total\":1,\"businesses\":[{\"name\":\"Pizza Place\",\"phone\":\"+18015550190\",\"rating\":4.5,\"review_count\":12," +
-                                          "\"location\":{\"display_address\":[\"1 Main St\",\"Springfield\"]}}]}");
-            Properties.Settings.Default.YelpClient = url;
+            using var service = new StandIn.BusinessSearchServer(FreePort(), Path.Combine(AppContext.BaseDirectory, "businesses.txt"));
+            Properties.Settings.Default.YelpClient = service.Address + "v2/search";
             YelpClient client = new YelpClient(Properties.Settings.Default.YelpClient);
             SearchResponse answer = null;
             client.SearchResponseReceived += r => answer = r;
 
             await client.Search("pizza", "84101");
-
-            Assert.Equal("?term=pizza&location=84101", await query);
             Business business = Assert.Single(answer.Businesses);
             Assert.Equal("Pizza Place", business.Name);
-            Assert.Equal("+18015550190", business.Phone);
+            Assert.Equal("+18015550180", business.Phone);
             Assert.Equal(12, business.ReviewCount);
-            Assert.Equal(new[] { "1 Main St", "Springfield" }, business.Location.DisplayAddress);
+            Assert.Equal(new[] { "1 Main St", "Salt Lake City, UT 84101" }, business.Location.DisplayAddress);
+
+            await client.Search("tuba repair", "84101");
+            Assert.Empty(answer.Businesses);
         }
 
         [Fact]
