@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using gardaLia.DataModels.Logging;
 using gardaLia.Engine;
+using gardaLia.Helpers.LDAP;
 using gardaLia.Logic;
 using gardaLia.Logic.CallInformation;
 using gardaLia.Logic.CoreRequests;
@@ -229,6 +230,43 @@ namespace gardaLia.Tests
             new SplunkLogger().LogEvent(data, EventType.ApplicationStartup);
             lock (Core.RemoteLog)
                 Assert.Contains(Core.RemoteLog, line => line.StartsWith("EventType=ApplicationStartup ") && line.Contains("PublicIP=127.0.0.1"));
+        }
+
+        /// <summary>The first bytes the searcher sends to a directory on this machine that answers nothing.</summary>
+        private static byte[] FirstBytesToDirectory(bool requiresAuthentication)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var searcher = new LdapProtocolsSearcher("127.0.0.1", requiresAuthentication, ((IPEndPoint)listener.LocalEndpoint).Port);
+            Task<byte[]> first = Task.Run(() =>
+            {
+                using TcpClient client = listener.AcceptTcpClient();
+                client.ReceiveTimeout = 3000;
+                var buffer = new byte[64];
+                return buffer.Take(client.GetStream().Read(buffer, 0, buffer.Length)).ToArray();
+            });
+            try { searcher.Search("dc=example,dc=invalid", null, LdapSearchScope.Base, TimeSpan.FromSeconds(1)); } catch (Exception) { }
+            searcher.TearDown();
+            byte[] bytes = first.Wait(5000) ? first.Result : null;
+            listener.Stop();
+            return bytes;
+        }
+
+        [Fact]
+        public void DirectorySearcherBindsAsTheDirectoryRequiresAndUsesSslAsSet()
+        {
+            EngineTests.StartEngine();
+            byte[] anonymousBind = { 0x30, 0x0C, 0x02, 0x01, 0x01, 0x60, 0x07, 0x02, 0x01, 0x03, 0x04, 0x00, 0x80, 0x00 };   // plain LDAP, simple bind, no name
+            PropertyManager.LDAPServerUseSSL.Value = false;
+            PropertyManager.LDAPUseWindowsIdentity.Value = false;
+            Assert.Equal(anonymousBind, FirstBytesToDirectory(true));     // a login is required but no Windows identity: anonymous, no SSL
+            PropertyManager.LDAPUseWindowsIdentity.Value = true;
+            Assert.NotEqual(anonymousBind, FirstBytesToDirectory(true));  // the Windows identity
+            Assert.Equal(anonymousBind, FirstBytesToDirectory(false));
+            PropertyManager.LDAPServerUseSSL.Value = true;
+            Assert.Equal(0x16, FirstBytesToDirectory(false)[0]);         // a TLS handshake
+            PropertyManager.LDAPServerUseSSL.Value = false;
+            PropertyManager.LDAPUseWindowsIdentity.Value = false;
         }
     }
 }

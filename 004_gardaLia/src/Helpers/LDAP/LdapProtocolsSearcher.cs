@@ -17,10 +17,11 @@ namespace gardaLia.Helpers.LDAP
         private readonly LdapConnection connection;
 
         /// <summary>
-        /// Binds with the Windows identity when the settings ask for it, anonymously otherwise.
+        /// For a directory that requires authentication, binds with the Windows identity when the
+        /// settings ask for it; otherwise anonymously. SSL follows LDAPServerUseSSL.
         /// </summary>
-        public LdapProtocolsSearcher(string server, bool useSsl, int port)
-            : this(server, useSsl, port, PropertyManager.LDAPUseWindowsIdentity.Value ? AuthType.Negotiate : AuthType.Anonymous, null)
+        public LdapProtocolsSearcher(string server, bool requiresAuthentication, int port)
+            : this(server, PropertyManager.LDAPServerUseSSL.Value, port, requiresAuthentication && PropertyManager.LDAPUseWindowsIdentity.Value ? AuthType.Negotiate : AuthType.Anonymous, null)
         {
         }
 
@@ -50,10 +51,7 @@ namespace gardaLia.Helpers.LDAP
                     request.Controls.Add(new SortRequestControl(keys.ToArray()) { IsCritical = false });
                 }
             }
-            if (timeout.HasValue)
-                connection.Timeout = timeout.Value;
-
-            SearchResponse response = (SearchResponse)connection.SendRequest(request);
+            SearchResponse response = (SearchResponse)(timeout.HasValue ? connection.SendRequest(request, timeout.Value) : connection.SendRequest(request));
             List<LdapSearchResult> found = new List<LdapSearchResult>();
             foreach (SearchResultEntry entry in response.Entries)
             {
