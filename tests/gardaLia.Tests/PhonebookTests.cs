@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using LdapException = System.DirectoryServices.Protocols.LdapException;
 using System.IO;
 using System.Net;
@@ -9,6 +10,7 @@ using gardaLia.DataModels.Ldap;
 using gardaLia.Engine;
 using gardaLia.Helpers;
 using gardaLia.Helpers.LDAP;
+using gardaLia.ViewModels;
 using gardaLia.Yelp;
 using gardaLia.Yelp.Models;
 using Xunit;
@@ -101,6 +103,43 @@ namespace gardaLia.Tests
             Assert.Equal("The LDAP server is unavailable.", error.Message); // the text LdapContactsManagerVM reads as CouldNotConnect
             Assert.Empty(searcher.Results);
             searcher.TearDown();
+        }
+
+        [Fact]
+        public void StarredNumberIsAFavoriteOnTheReopenedContactAndStaysOneAfterAnEdit()
+        {
+            EngineTests.SignIn("18015550101", "1234");
+            var contact = new CallListItem { Name = "Emery", Type = CallListType.Contact };
+            contact.PhoneNumberSet(PhoneNumberType.Work, "18015550180");
+            string id = EngineTests.Await<string>(h => CoreService.ContactItemAdd += h, h => CoreService.ContactItemAdd -= h, () => CoreService.AddCallListItem(contact));
+            ContactPhoneNumber number = CoreService.GetContact(id).ContactPhoneNumbers.Single();
+
+            // The star (ContactPhoneNumberVM.ToggleFavorite) calls Favorites.AddFavorite; the view model itself
+            // would bring in CallListManager, whose favorites list cannot run off WPF.
+            Assert.Equal(id, EngineTests.Await<string>(h => CoreService.ContactItemChanged += h, h => CoreService.ContactItemChanged -= h,
+                () => VideoPhoneEngine.Instance.Favorites.AddFavorite(number.PublicId, true)));
+            CallListItem reopened = CoreService.GetContact(id);
+            Assert.True(reopened.ContactPhoneNumbers.Single().IsFavorite);
+
+            reopened.Name = "Emery Sample";
+            Assert.True(CoreServicesModel.SaveCallListItem(reopened, false));
+            Assert.Contains(VideoPhoneEngine.Instance.Favorites.GetFavoriteList(), f => f.PhoneNumberPublicID == number.PublicId);
+            Assert.True(CoreService.GetContact(id).FavoriteWork);
+        }
+
+        [Fact]
+        public void AudioPrivacyButtonMutesThroughTheEngine()
+        {
+            EngineTests.StartEngine();
+            ConferenceManager.AudioPrivacy = false;
+            var audio = new AudioVM();
+
+            EngineTests.Wait(h => ConferenceManager.AudioPrivacyChanged += h, h => ConferenceManager.AudioPrivacyChanged -= h,
+                () => audio.TogglePrivacyCommand.Execute(null));
+            Assert.True(audio.IsPrivacyOn);
+            Assert.True(ConferenceManager.AudioPrivacy);
+            audio.Dispose();
+            ConferenceManager.AudioPrivacy = false;
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace gardaLia.ViewModels
                 if (_isPrivacyOn == value)
                     return;
                 _isPrivacyOn = value;
-                PropertyManager.AudioPrivacy.Value = value;
+                // The engine setter keeps the choice (PropertyManager.AudioPrivacy), mutes the media and raises AudioPrivacyChanged.
                 if (ConferenceManager.AudioPrivacy != value)
                     ConferenceManager.AudioPrivacy = value;
                 OnPropertyChanged("IsPrivacyOn");

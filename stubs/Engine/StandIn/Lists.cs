@@ -177,6 +177,7 @@ namespace StandIn
                 var fav = new SimFavorite { PublicId = publicId, IsContact = isContact, Position = a.FavoriteList.Count + 1 };
                 a.FavoriteList.Add(fav);
                 Host.Notify((CCIAppNotifyEnum)EstiCmMessage.estiMSG_FAVORITE_ADDED, Handles.Of(Handles.New<int>(fav)), 0);
+                MarkFavorite(a, publicId, true);
                 return true;
             }
         }
@@ -192,8 +193,25 @@ namespace StandIn
                 a.FavoriteList.Remove(fav);
                 foreach (SimFavorite f in a.FavoriteList.Where(f => f.Position > fav.Position)) f.Position--;
                 Host.Notify((CCIAppNotifyEnum)EstiCmMessage.estiMSG_FAVORITE_REMOVED, Handles.Of(Handles.New<int>(fav)), 0);
+                MarkFavorite(a, publicId, false);
                 return true;
             }
+        }
+
+        /// <summary>The contact holding the number keeps its favorite flags; a change is reported as an edit of that contact.</summary>
+        static void MarkFavorite(Account a, string publicId, bool on)
+        {
+            CallListItem contact = a.Contacts.FirstOrDefault(c => c.ContactPhoneNumbers.Any(n => n.PublicId == publicId));
+            ContactPhoneNumber number = contact?.ContactPhoneNumbers.First(n => n.PublicId == publicId);
+            if (number == null) return;
+            // A contact's own add or edit (SyncFavorites) already carries the flag and is reported by itself.
+            bool was = number.Type == PhoneNumberType.Home ? contact.FavoriteHome : number.Type == PhoneNumberType.Work ? contact.FavoriteWork : number.Type == PhoneNumberType.Mobile ? contact.FavoriteMobile : number.IsFavorite;
+            number.IsFavorite = on;
+            if (was == on) return;
+            if (number.Type == PhoneNumberType.Home) contact.FavoriteHome = on;
+            else if (number.Type == PhoneNumberType.Work) contact.FavoriteWork = on;
+            else if (number.Type == PhoneNumberType.Mobile) contact.FavoriteMobile = on;
+            Changed(CoreResponseEnum.CallListItemEditResult, CallListType.Contact, contact);
         }
 
         public static void SetFavoritePosition(string publicId, int position)
