@@ -90,7 +90,8 @@ namespace gardaLia.ViewModels.Phonebook
         /// </summary>
         private async void DeleteContacts(object param)
         {
-            ViewModelCollection<object> collection = param as ViewModelCollection<object>;
+            // The list's SelectedItems, an ObservableCollection<object> as for the other delete-checked commands.
+            var collection = param as System.Collections.ObjectModel.ObservableCollection<object>;
             if (collection != null)
             {
                 List<CallListItemVM> DefaultList = new List<CallListItemVM>(collection.OfType<CallListItemVM>());
