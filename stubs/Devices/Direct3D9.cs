@@ -1,6 +1,7 @@
 // Stand-in for Direct3D 9 (d3d9.dll: Direct3DCreate9, IDirect3D9, IDirect3DDevice9 and the surface,
 // texture, vertex buffer and pixel shader objects) as the DirectX playback classes use it. Objects
-// keep their sizes and texture memory; a scene draws nothing, the device only counts presented frames.
+// keep their sizes and texture memory; a scene draws nothing, the device only counts presented frames
+// (FramesDrawn), which a render target reaches through its Device.
 using System;
 using System.Runtime.InteropServices;
 
@@ -35,6 +36,7 @@ public unsafe struct IDirect3DDevice9
     {
         if (width == 0 || height == 0) return D3D.D3DERR_INVALIDCALL;
         var s = D3D.New<IDirect3DSurface9>(); s->_refs = 1; s->Width = width; s->Height = height;
+        fixed (IDirect3DDevice9* self = &this) s->Device = self;
         *surface = s; return 0;
     }
     public int CreateTexture(uint width, uint height, int bytesPerTexel, IDirect3DTexture9** texture)
@@ -63,7 +65,7 @@ public unsafe struct IDirect3DDevice9
     public uint Release() => D3D.Release(ref _refs, ref this);
 }
 
-public unsafe struct IDirect3DSurface9 { public int _refs; public uint Width, Height; public uint Release() => D3D.Release(ref _refs, ref this); }
+public unsafe struct IDirect3DSurface9 { public int _refs; public uint Width, Height; public IDirect3DDevice9* Device; public uint Release() => D3D.Release(ref _refs, ref this); }
 public unsafe struct IDirect3DVertexBuffer9 { public int _refs; public uint Length; public uint Release() => D3D.Release(ref _refs, ref this); }
 public unsafe struct IDirect3DPixelShader9 { public int _refs; public uint Length; public uint Release() => D3D.Release(ref _refs, ref this); }
 

@@ -161,5 +161,33 @@ namespace gardaLia.Tests
                 Assert.False(playback.RenderSizeChange(0, 240));
             }
         }
+
+        [Fact]
+        public unsafe void SelfViewDrawsTheCameraFramesIntoItsRenderer()
+        {
+            Camera camera = FirstCamera(out _);   // RGB24 frames, the output the capture manager asks for
+            using var renderer = new SelfViewRenderer();
+            using var drawn = new ManualResetEventSlim();
+            IntPtr surface = IntPtr.Zero;
+            int count = 0;
+            camera.ReceiveFrame = f =>
+            {
+                lock (renderer)
+                {
+                    IntPtr target = renderer.Draw(f.GetBuffer(), f.EncodeWidth, f.EncodeHeight, Engine.ColorSpace.RGB24);
+                    if (target == IntPtr.Zero)
+                        return;   // a frame the camera freed while an overlapping one waited
+                    surface = target;
+                    if (++count == 3) drawn.Set();
+                }
+            };
+            camera.Start();
+            try { Assert.True(drawn.Wait(5000), "frames not drawn"); }
+            finally { camera.Stop(); }
+
+            var drawnInto = (IDirect3DSurface9*)surface;
+            Assert.Equal(camera.EncodeWidth, (int)drawnInto->Width);
+            Assert.True(drawnInto->Device->FramesDrawn >= 3);
+        }
     }
 }

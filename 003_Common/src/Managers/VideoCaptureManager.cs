@@ -783,9 +783,11 @@ namespace Common.Managers
 					return gardaLia.Engine.ColorSpace.RGB24;
 				case VideoFormat.YUY2:
 					return gardaLia.Engine.ColorSpace.YUV422;
+				case VideoFormat.I420:
+					return gardaLia.Engine.ColorSpace.COLORSPACE_I420;
 				default:
-					// Placeholder and camera frames must be RGB24 or YUY2; any other format
-					// throws.
+					// Camera frames are RGB24 or YUY2 and placeholder frames I420; any other
+					// format throws.
 					throw new System.Exception("Invalid Color Space");
 			}
 		}
