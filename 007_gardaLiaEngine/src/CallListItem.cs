@@ -21,7 +21,8 @@ namespace gardaLia.Engine
         public DialMethod DialType { get; set; }
         public DateTime CallTime { get; set; }
         public string RelayLanguage { get; set; }
-        public string ImageId { get; set; }
+        /// <summary>Empty while the item has no image, as the engine's record holds it.</summary>
+        public string ImageId { get; set; } = "";
         public DateTime ImageDate { get; set; }
         public bool IsHidden { get; set; }
         public bool IsHiddenFromFastSearch { get; set; }

@@ -67,6 +67,7 @@ namespace gardaLia.Engine
             }
             ConferenceManager.UserAuthenticatedUtcTime = DateTime.UtcNow;
             ConferenceManager.IsCoreConnected = true;
+            CoreVersion = Core.ServiceVersion;
             Host.SendUserAccountInfo();
             PropertyManager.HasSuccessfulLogin.Value = true;
             HandleLoginSuccessful();

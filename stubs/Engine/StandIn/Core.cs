@@ -71,18 +71,28 @@ namespace StandIn
             if (a != null && a.Address != null) a.AddressStatus = accept ? EmergencyAddressProvisionStatus.Submitted : EmergencyAddressProvisionStatus.NotSubmitted;
         }
 
-        /// <summary>Image requests are answered with the URL of the image in the data folder.</summary>
+        /// <summary>The version of the core service played here: 4, whose image service finds a photo by phone number.</summary>
+        public static readonly Version ServiceVersion = new Version(4, 0);
+
+        /// <summary>
+        /// An image asked for by its image id or by a phone number is answered with its image id, the
+        /// number, its date and its address on the image server (Images.cs); with no photo kept, only
+        /// what was asked comes back.
+        /// </summary>
         public static uint ImageDownloadUrl(string key)
         {
-            string file = System.IO.Path.Combine(PropertyStore.DataFolder, "images", key + ".jpg");
-            return Respond(CoreResponseEnum.ImageDownloadURLGet, new[] { new Uri(file).AbsoluteUri, key + ".jpg", key, "GET", "" });
+            Images.Photo p = Images.Find(key);
+            bool byId = Guid.TryParse(key, out _);
+            return Respond(CoreResponseEnum.ImageDownloadURLGet, p == null ? new[] { byId ? key : "", byId ? "" : key, "", "", "" }
+                : new[] { p.Id, byId ? p.Number : key, p.Date.ToString("o"), p.Address, "" });
         }
 
+        /// <summary>An upload is answered with a new image id and the address to post the signed-in account's photo to.</summary>
         public static uint ImageUploadUrl()
         {
             Account a = A;
-            string file = System.IO.Path.Combine(PropertyStore.DataFolder, "images", (a?.Number ?? "unknown") + ".jpg");
-            return Respond(CoreResponseEnum.ImageUploadURLGet, new[] { new Uri(file).AbsoluteUri, "PUT", "" });
+            string id = Guid.NewGuid().ToString();
+            return Respond(CoreResponseEnum.ImageUploadURLGet, a == null ? new[] { "", "", "" } : new[] { id, Images.Address(a.Number, id), "" });
         }
 
         public static uint ImageDelete() { return Respond(CoreResponseEnum.ImageDeleteResult, A != null); }

@@ -162,10 +162,13 @@ namespace StandIn
             Strings.Write(info + 368, "1");
             RingGroupInfo group = a.RingGroup.FirstOrDefault(g => g.IsTheCreator);
             if (group != null) { Strings.Write(info + 584, group.LocalNumber); Strings.Write(info + 640, group.TollFreeNumber); Strings.Write(info + 664, group.Description); }
+            Images.Photo photo = Images.Find(a.Number);
+            if (photo != null) { Strings.Write(info + 688, photo.Id); Strings.Write(info + 712, photo.Date.ToString("o")); }
             IstiUser* user = Handles.New<IstiUser>((IntPtr)info);
             Signals.RaisePointer(Signals.UserAccountInfo, user);
             Handles.Free(user->_h);
             foreach (int offset in new[] { 0, 48, 72, 152, 296, 368, 584, 640, 664 }) Strings.Release(info + offset);
+            Strings.Release(info + 688); Strings.Release(info + 712);
             System.Runtime.InteropServices.NativeMemory.Free(info);
         }
 
