@@ -28,19 +28,26 @@ namespace gardaLia
 		public int Height { get; private set; }
 
 		/// <summary>
-		/// Points the image at a new renderer surface (IntPtr.Zero detaches it).
+		/// Points the image at a new renderer surface (IntPtr.Zero detaches it). A surface the image
+		/// cannot share throws, and the image stays unlocked.
 		/// </summary>
 		public void SetSurface(IntPtr surface, int width, int height)
 		{
 			Width = width;
 			Height = height;
 			_image.Lock();
-			_image.SetBackBuffer(D3DResourceType.IDirect3DSurface9, surface);
-			if (surface != IntPtr.Zero)
+			try
 			{
-				_image.AddDirtyRect(new System.Windows.Int32Rect(0, 0, width, height));
+				_image.SetBackBuffer(D3DResourceType.IDirect3DSurface9, surface);
+				if (surface != IntPtr.Zero)
+				{
+					_image.AddDirtyRect(new System.Windows.Int32Rect(0, 0, width, height));
+				}
 			}
-			_image.Unlock();
+			finally
+			{
+				_image.Unlock();
+			}
 		}
 
 		public void Dispose()

@@ -19,6 +19,7 @@ namespace gardaLia
         private int refCount;
         private DirectXImagePlayback _image;
         private SelfViewRenderer _renderer;
+        private IntPtr _refusedSurface;
 
         public static VideoCaptureFrameManager Instance => _instance ??= new VideoCaptureFrameManager();
 
@@ -62,6 +63,7 @@ namespace gardaLia
             {
                 _renderer.Dispose();
                 _renderer = null;
+                _refusedSurface = IntPtr.Zero;
             }
             _image.Dispose();
             _image = null;
@@ -88,11 +90,20 @@ namespace gardaLia
 
         private void ShowSurface(DirectXImagePlayback image, IntPtr surface, int width, int height)
         {
-            // A surface the renderer has since released or replaced is not shown.
+            // A surface the renderer has since released or replaced is not shown, nor one the image
+            // has refused as a surface it cannot share; the image then stays blank.
             lock (_lock)
             {
-                if (_image == image && _renderer != null && _renderer.Surface == surface)
+                if (_image != image || _renderer == null || _renderer.Surface != surface || surface == _refusedSurface)
+                    return;
+                try
+                {
                     image.SetSurface(surface, width, height);
+                }
+                catch (Exception)
+                {
+                    _refusedSurface = surface;
+                }
             }
         }
     }

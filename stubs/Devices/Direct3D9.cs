@@ -1,7 +1,8 @@
 // Stand-in for Direct3D 9 (d3d9.dll: Direct3DCreate9, IDirect3D9, IDirect3DDevice9 and the surface,
 // texture, vertex buffer and pixel shader objects) as the DirectX playback classes use it. Objects
 // keep their sizes and texture memory; a scene draws nothing, the device only counts presented frames
-// (FramesDrawn), which a render target reaches through its Device.
+// (FramesDrawn), which a render target reaches through its Device. A render target handed to code
+// outside the playback classes (WPF's D3DImage) answers its COM calls with a refusal.
 using System;
 using System.Runtime.InteropServices;
 
@@ -35,7 +36,7 @@ public unsafe struct IDirect3DDevice9
     public int CreateRenderTarget(uint width, uint height, IDirect3DSurface9** surface)
     {
         if (width == 0 || height == 0) return D3D.D3DERR_INVALIDCALL;
-        var s = D3D.New<IDirect3DSurface9>(); s->_refs = 1; s->Width = width; s->Height = height;
+        var s = D3D.New<IDirect3DSurface9>(); s->lpVtbl = D3D.RefusingVtbl; s->_refs = 1; s->Width = width; s->Height = height;
         fixed (IDirect3DDevice9* self = &this) s->Device = self;
         *surface = s; return 0;
     }
@@ -65,7 +66,7 @@ public unsafe struct IDirect3DDevice9
     public uint Release() => D3D.Release(ref _refs, ref this);
 }
 
-public unsafe struct IDirect3DSurface9 { public int _refs; public uint Width, Height; public IDirect3DDevice9* Device; public uint Release() => D3D.Release(ref _refs, ref this); }
+public unsafe struct IDirect3DSurface9 { public void** lpVtbl; public int _refs; public uint Width, Height; public IDirect3DDevice9* Device; public uint Release() => D3D.Release(ref _refs, ref this); }
 public unsafe struct IDirect3DVertexBuffer9 { public int _refs; public uint Length; public uint Release() => D3D.Release(ref _refs, ref this); }
 public unsafe struct IDirect3DPixelShader9 { public int _refs; public uint Length; public uint Release() => D3D.Release(ref _refs, ref this); }
 
@@ -88,6 +89,33 @@ public unsafe struct IDirect3DTexture9
 internal static unsafe class D3D
 {
     public const int D3DERR_INVALIDCALL = unchecked((int)0x8876086C);
+    const int E_NOINTERFACE = unchecked((int)0x80004002);
+
+    /// <summary>
+    /// A COM method table of which QueryInterface finds no interface, AddRef and Release keep the
+    /// object, and every other method fails (x64 and ARM64 callers clear their own arguments).
+    /// </summary>
+    public static readonly void** RefusingVtbl = NewRefusingVtbl();
+
+    static void** NewRefusingVtbl()
+    {
+        const int slots = 64;
+        var table = (void**)NativeMemory.Alloc((nuint)(slots * sizeof(void*)));
+        table[0] = (delegate* unmanaged[Stdcall]<void*, Guid*, void**, int>)&QueryInterface;
+        table[1] = table[2] = (delegate* unmanaged[Stdcall]<void*, uint>)&Keep;
+        for (int i = 3; i < slots; i++) table[i] = (delegate* unmanaged[Stdcall]<void*, int>)&Refuse;
+        return table;
+    }
+
+    [UnmanagedCallersOnly(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvStdcall) })]
+    static int QueryInterface(void* self, Guid* iid, void** result) { if (result != null) *result = null; return E_NOINTERFACE; }
+
+    [UnmanagedCallersOnly(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvStdcall) })]
+    static uint Keep(void* self) => 1;
+
+    [UnmanagedCallersOnly(CallConvs = new[] { typeof(System.Runtime.CompilerServices.CallConvStdcall) })]
+    static int Refuse(void* self) => E_NOINTERFACE;
+
     public static T* New<T>() where T : unmanaged => (T*)NativeMemory.AllocZeroed((nuint)sizeof(T));
     public static uint Release<T>(ref int refs, ref T self) where T : unmanaged
     {
