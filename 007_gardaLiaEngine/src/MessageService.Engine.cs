@@ -5,28 +5,48 @@ using StandIn;
 
 namespace gardaLia.Engine
 {
-    // The message channels and SignMail requests, and the message service's answers.
+    // The message channels (the SignMail inbox, then the Video Center channels) and SignMail requests, and the message service's answers.
     public partial class MessageService
     {
         private static int nextRequestId = 1;
 
-        public static int GetChannelCount() { return CoreService.LoggedIn ? 1 : 0; }
+        public static int GetChannelCount() { return CoreService.LoggedIn ? 1 + Messages.Channels().Count : 0; }
 
         public static Channel GetChannelByIndex(int index)
         {
-            if (index != 0 || !CoreService.LoggedIn)
+            if (index < 0 || index >= GetChannelCount())
                 return null;
+            if (index > 0)
+            {
+                VideoChannel c = Messages.Channels()[index - 1];
+                return new Channel((int)c.Id, ChannelTypeEnum.MessageFromTordelor, c.ShortName, c.LongName);
+            }
             List<Message> messages = Messages.List();
             return new Channel((int)Messages.SignMailChannel, ChannelTypeEnum.UserChannel, "SignMail", "SignMail") { UnviewedMessageCount = messages.Count(m => !m.Viewed) };
         }
 
         public static int GetMessageCount(uint channelId)
         {
-            return channelId == Messages.SignMailChannel ? Messages.List().Count : 0;
+            return channelId == Messages.SignMailChannel ? Messages.List().Count : Messages.Channel(channelId)?.Videos.Count ?? 0;
         }
 
         public static MessageListItem GetMessageListItemByIndex(uint channelId, int index)
         {
+            VideoChannel channel = Messages.Channel(channelId);
+            if (channel != null)
+            {
+                Video v = index >= 0 && index < channel.Videos.Count ? channel.Videos[index] : null;
+                return v == null ? null : new MessageListItem
+                {
+                    ItemId = v.Id,
+                    Name = v.Title,
+                    MessageLength = v.Seconds,
+                    Time = v.Time,
+                    Viewed = Messages.Viewed(v.Id),
+                    MessageTypeId = MessageTypeEnum.MessageFromTordelor,
+                    ItemType = MessageListItemType.VideoCenter,
+                };
+            }
             List<Message> messages = channelId == Messages.SignMailChannel ? Messages.List() : new List<Message>();
             if (index < 0 || index >= messages.Count)
                 return null;
@@ -47,10 +67,14 @@ namespace gardaLia.Engine
             };
         }
 
-        /// <summary>The SignMail channel has no program sub-categories.</summary>
-        public static int GetSubCategoryCount(uint channelId) { return 0; }
+        /// <summary>The programs of a Video Center channel; the SignMail channel has none.</summary>
+        public static int GetSubCategoryCount(uint channelId) { return Messages.Channel(channelId)?.Programs.Count ?? 0; }
 
-        public static Channel GetSubCategoryByIndex(uint channelId, int index) { return null; }
+        public static Channel GetSubCategoryByIndex(uint channelId, int index)
+        {
+            VideoChannel program = Messages.Channel(channelId)?.Programs.ElementAtOrDefault(index);
+            return program == null ? null : new Channel((int)program.Id, ChannelTypeEnum.ProgramEpisodesChannel, program.ShortName, program.LongName);
+        }
 
         public static void DeleteMessage(MessageListItem item) { if (item != null) Messages.Delete(item.ItemId); }
 
@@ -184,11 +208,23 @@ namespace gardaLia.Engine
                 ConferenceManager.RaiseGreetingInfoRequestFailed();
                 return;
             }
-            string folder = System.IO.Path.Combine(PropertyStore.DataFolder, "greetings");
-            Func<string, string> url = name => new Uri(System.IO.Path.Combine(folder, a.Number + "-" + name + ".mp4")).AbsoluteUri;
-            ConferenceManager.RaiseSignMailGreetingInfo(new SignMailGreetingInfoItem { Url1 = url("default"), Url2 = url("default-text") },
-                new SignMailGreetingInfoItem { Url1 = url("personal"), Url2 = url("personal-text") });
+            ConferenceManager.RaiseSignMailGreetingInfo(Messages.DefaultGreeting(), Messages.PersonalGreeting(a));
         }
+
+        /// <summary>Starts recording a personal greeting (a new take replaces the last); MessageFilePlayStateNotify reports Recording.</summary>
+        public static void GreetingRecord() { Messages.GreetingRecord(); }
+
+        /// <summary>Stops the recording; RecordFinished follows and RecordedGreetingGet offers the take.</summary>
+        public static void RecordStop() { Messages.RecordStop(); }
+
+        /// <summary>The greeting recorded and not yet uploaded, or null.</summary>
+        public static SignMailGreetingInfoItem RecordedGreetingGet() { return Messages.RecordedGreeting(); }
+
+        /// <summary>Uploads the recorded greeting as the account's personal greeting: Uploading, then UploadComplete.</summary>
+        public static void GreetingUpload() { Messages.GreetingUpload(); }
+
+        /// <summary>The viewer's state: Recording while the engine records a SignMail or a greeting.</summary>
+        public static MessageViewerStates StateGet() { return Messages.ViewerState(); }
 
         /// <summary>Places a call straight to the mailbox of <paramref name="dialString"/>.</summary>
         public static Call SendSignMail(string dialString, string calledName, DialSource dialSource)
