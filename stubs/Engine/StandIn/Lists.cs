@@ -123,7 +123,9 @@ namespace StandIn
                 else if (type == CallListType.Blocked) a.Blocked.Clear();
                 else a.History.Clear();
             }
-            Changed(CoreResponseEnum.CallListSetResult, type, null);
+            // The call history is answered list by list, as the program keeps them apart.
+            foreach (CallListType cleared in type == CallListType.Contact || type == CallListType.Blocked ? new[] { type } : new[] { CallListType.Answered, CallListType.Missed, CallListType.Dialed })
+                Changed(CoreResponseEnum.CallListSetResult, cleared, null);
         }
 
         /// <summary>Copies the contacts of another account whose number and PIN are given.</summary>
