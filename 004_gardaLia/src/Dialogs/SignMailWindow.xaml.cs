@@ -24,14 +24,16 @@ namespace gardaLia.Dialogs
             InitializeComponent();
             this.call = call;
             DataContext = recorder;
-            recorder.IsPlaying = true;
-            CallServicesModel.RecordingSignMail = true;
-            UpdateStatus();
-
             ConferenceManager.StartVideoRecord += OnStartVideoRecord;
             ConferenceManager.SignMailHangUp += OnSignMailHangUp;
             ConferenceManager.SignMailSentSuccessfully += OnSignMailSent;
             ConferenceManager.SignMailMessageSendFailed += OnSignMailSendFailed;
+
+            // The engine may have begun recording before this window was made.
+            recorder.IsRecording = MessageViewer.StateGet() == MessageViewerStates.Recording;
+            recorder.IsPlaying = !recorder.IsRecording;
+            CallServicesModel.RecordingSignMail = true;
+            UpdateStatus();
         }
 
         public override TordelorSettings.WindowSettings GetWindowSettings()
