@@ -459,7 +459,7 @@ namespace gardaLia
 			}
 
 			// Showing the group-created notice closes any other MyPhone window and drops any
-			// pending invite first. It then marks the automatic re-login that
+			// pending invite first. It then marks and starts the automatic re-login that
 			// ReceivedAllUserSettings completes.
 			_unprocessedMyPhoneGroupCreatedByCIRNotification = false;
 
@@ -480,6 +480,7 @@ namespace gardaLia
 			_myPhoneGroupCreatedByCIRWindow = null;
 
 			_myPhoneAutomaticLoginGroupCreatedByCIR = true;
+			CoreService.Login(CoreService.AccountInfo.LocalNumber, CoreService.Pin);
 			CheckPendingMyPhoneNotifications();
 		}
 

@@ -159,6 +159,9 @@ namespace gardaLia.Engine
                 case StateNotifyResponseEnum.UserNotification:
                     UserNotification?.Invoke(value);
                     break;
+                case StateNotifyResponseEnum.RingGroupCreated:
+                    CoreService.HandleRingGroupCreated();
+                    break;
                 case StateNotifyResponseEnum.CallListChanged:
                     CallListType type;
                     CallListChanged?.Invoke(Enum.TryParse(value, out type) ? type : CallListType.Unknown);

@@ -36,7 +36,7 @@ namespace StandIn
         public static List<SimCall> Active() { lock (All) return All.ToList(); }
         public uint H { get { return Handles.Of(Ptr); } }
         public static SimCall Of(int h) { return Handles.Get<SimCall>(h); }
-        void Notify(CCIAppNotifyEnum code, uint ev = 0) { Host.Notify(code, ev, H); }
+        void Notify(CCIAppNotifyEnum code, uint ev = 0) { Host.Notify(code, ev, H); if (code == CCIAppNotifyEnum.Conferencing) Core.CallConnected(this); }
 
         public sbyte* Str(int slot, string value) { Strings.Write(strings + slot, value); return strings[slot].c_str(); }
 

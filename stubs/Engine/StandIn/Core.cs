@@ -1,6 +1,6 @@
 // Stand-in for the provider's core service as the native engine reaches it: user settings, login
-// check, agreements, emergency address, contact photos, remote logging and the ring group (myPhone),
-// answered per account with the AppNotify CoreResponse messages the engine sends.
+// check, agreements, emergency address, contact photos and remote logging (the ring group, myPhone, is
+// in RingGroup.cs), answered per account with the AppNotify CoreResponse messages the engine sends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ using gardaLia.Engine;
 
 namespace StandIn
 {
-    public static class Core
+    public static partial class Core
     {
         static uint nextRequest = 1;
         public static readonly List<string> RemoteLog = new List<string>();
@@ -99,114 +99,6 @@ namespace StandIn
                 .Where(x => x.Version != null).OrderByDescending(x => x.Version).FirstOrDefault();
             if (newest != null)
                 Respond(CoreResponseEnum.UpdateVersionCheckResult, new ApplicationUpdate { Version = newest.Version, DownloadPath = newest.File });
-        }
-
-        // Ring group (myPhone): the members of the signed-in account's group.
-        static void RingGroupNotify(CCIAppNotifyEnum code, uint error, string number)
-        {
-            Host.Notify(code, error, number == null ? 0 : Host.Post(number));
-        }
-
-        public static void RingGroupCreate(string alias, string pin)
-        {
-            Account a = A;
-            if (a == null) return;
-            if (a.RingGroup.Count > 0 || string.IsNullOrEmpty(pin)) { Respond(CoreResponseEnum.RingGroupCreateResult, (uint)CoreErrorEnum.ErrorCreatingGroup); return; }
-            lock (a) a.RingGroup.Add(new RingGroupInfo { Description = alias, LocalNumber = a.Number, TollFreeNumber = a.TollFree, State = RingGroupMemberState.Active, IsTheCreator = true });
-            a.Pin = pin;
-            Respond(CoreResponseEnum.RingGroupCreateResult, 0u);
-            Host.SendUserAccountInfo();
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupInfoChanged, 0, null);
-        }
-
-        public static List<RingGroupInfo> RingGroupItems()
-        {
-            Account a = A;
-            if (a == null) return new List<RingGroupInfo>();
-            lock (a) return a.RingGroup.Select(g => new RingGroupInfo { Description = g.Description, LocalNumber = g.LocalNumber, TollFreeNumber = g.TollFreeNumber, State = g.State, IsTheCreator = g.IsTheCreator }).ToList();
-        }
-
-        public static void RingGroupItemAdd(string number, string description)
-        {
-            Account a = A;
-            if (a == null) return;
-            bool ok;
-            lock (a) ok = a.RingGroup.Count > 0 && !a.RingGroup.Any(g => g.LocalNumber == number) && Host.Accounts.ContainsKey(number ?? "");
-            if (!ok) { RingGroupNotify(CCIAppNotifyEnum.RingGroupItemAddError, (uint)CoreErrorEnum.PhoneNumberNotFound, null); return; }
-            lock (a) a.RingGroup.Add(new RingGroupInfo { Description = description, LocalNumber = number, TollFreeNumber = Host.Accounts[number].TollFree, State = RingGroupMemberState.Pending });
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupItemAdded, 0, number);
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupInfoChanged, 0, null);
-        }
-
-        public static void RingGroupItemEdit(string number, string description)
-        {
-            Account a = A;
-            RingGroupInfo g = null;
-            if (a != null) lock (a) g = a.RingGroup.FirstOrDefault(x => x.LocalNumber == number);
-            if (g == null) { RingGroupNotify(CCIAppNotifyEnum.RingGroupItemEditError, (uint)CoreErrorEnum.PhoneNumberNotFound, null); return; }
-            g.Description = description;
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupItemEdited, 0, number);
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupInfoChanged, 0, null);
-        }
-
-        public static void RingGroupItemDelete(string number)
-        {
-            Account a = A;
-            int removed = 0;
-            if (a != null) lock (a) removed = a.RingGroup.RemoveAll(x => x.LocalNumber == number && !x.IsTheCreator);
-            if (removed == 0) { RingGroupNotify(CCIAppNotifyEnum.RingGroupItemDeleteError, (uint)CoreErrorEnum.PhoneNumberNotFound, null); return; }
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupItemDeleted, 0, number);
-            RingGroupNotify(CCIAppNotifyEnum.RingGroupInfoChanged, 0, null);
-        }
-
-        public static void RingGroupCredentialsValidate(string number, string pin)
-        {
-            Respond(CoreResponseEnum.RingGroupCredentialsValidateResult, Host.Find(number, pin) != null ? 0u : (uint)CoreErrorEnum.UsernameOrPasswordInvalid);
-        }
-
-        public static void RingGroupCredentialsUpdate(string number, string pin)
-        {
-            Account a = A;
-            RingGroupInfo g = null;
-            if (a != null) lock (a) g = a.RingGroup.FirstOrDefault(x => x.IsTheCreator);
-            if (g != null && !string.IsNullOrEmpty(number) && !string.IsNullOrEmpty(pin)) { g.LocalNumber = number; a.Pin = pin; }
-            Respond(CoreResponseEnum.RingGroupCredentialsUpdateResult, g != null ? 0u : (uint)CoreErrorEnum.NotLoggedIn);
-        }
-
-        public static void RingGroupPasswordSet(string pin)
-        {
-            Respond(CoreResponseEnum.RingGroupPasswordSetResult, PinSet(pin) ? 0u : (uint)CoreErrorEnum.InvalidPin);
-        }
-
-        /// <summary>The group of another account that lists this one as pending, if any.</summary>
-        static Account Inviter()
-        {
-            Account a = A;
-            return a == null ? null : Host.Accounts.Values.FirstOrDefault(o => o != a && o.RingGroup.Any(g => g.LocalNumber == a.Number && g.State == RingGroupMemberState.Pending));
-        }
-
-        public static void RingGroupInviteInfoGet()
-        {
-            Account o = Inviter();
-            RingGroupInfo g = o?.RingGroup.FirstOrDefault(x => x.IsTheCreator);
-            Respond(CoreResponseEnum.RingGroupInviteInfoGetResult, g == null ? null : new RingGroupInviteInfo { RingGroupName = g.Description, RingGroupLocalNumber = g.LocalNumber, RingGroupTollFreeNumber = g.TollFreeNumber });
-        }
-
-        public static void RingGroupInviteAnswer(string groupNumber, bool accept)
-        {
-            Account o = Inviter(), a = A;
-            bool ok = o != null && o.RingGroup.Any(g => g.IsTheCreator && g.LocalNumber == groupNumber);
-            if (ok)
-            {
-                lock (o)
-                {
-                    RingGroupInfo me = o.RingGroup.First(g => g.LocalNumber == a.Number);
-                    if (accept) { me.State = RingGroupMemberState.Active; a.RingGroup.Clear(); a.RingGroup.AddRange(o.RingGroup); }
-                    else o.RingGroup.Remove(me);
-                }
-            }
-            Respond(accept ? CoreResponseEnum.RingGroupInviteAcceptResult : CoreResponseEnum.RingGroupInviteRejectResult, ok ? 0u : (uint)CoreErrorEnum.PhoneNumberNotFound);
-            if (ok && accept) { Host.SendUserAccountInfo(); RingGroupNotify(CCIAppNotifyEnum.RingGroupInfoChanged, 0, null); }
         }
     }
 }

@@ -140,6 +140,7 @@ namespace StandIn
                 : number != null && Accounts.ContainsKey(number) ? (int)CoreErrorEnum.InvalidPin : (int)CoreErrorEnum.UsernameOrPasswordInvalid;
             Signals?.RaiseString(Signals.ClientAuthenticate, status.ToString());
             if (a != null) Messages.ListChanged("");
+            if (a != null) Core.SignedIn(a);
         }
 
         public static void Logout()
@@ -160,10 +161,12 @@ namespace StandIn
             Strings.Write(info + 152, a.Number);
             Strings.Write(info + 296, a.Email);
             Strings.Write(info + 368, "1");
-            RingGroupInfo group = a.RingGroup.FirstOrDefault(g => g.IsTheCreator);
+            RingGroupInfo group = Core.RingGroupRecord(a);
             if (group != null) { Strings.Write(info + 584, group.LocalNumber); Strings.Write(info + 640, group.TollFreeNumber); Strings.Write(info + 664, group.Description); }
+            Strings.Write(info + 392, Core.MustCallCIR(a));
             IstiUser* user = Handles.New<IstiUser>((IntPtr)info);
             Signals.RaisePointer(Signals.UserAccountInfo, user);
+            Strings.Release(info + 392);
             Handles.Free(user->_h);
             foreach (int offset in new[] { 0, 48, 72, 152, 296, 368, 584, 640, 664 }) Strings.Release(info + offset);
             System.Runtime.InteropServices.NativeMemory.Free(info);
