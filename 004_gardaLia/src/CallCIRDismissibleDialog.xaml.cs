@@ -49,6 +49,7 @@ namespace gardaLia
             buttonCallCIRClicked = true;
             CallCIRCommand command = new CallCIRCommand();
             command.Execute(null);
+            Close();
         }
 
         private void _buttonCallLater_Click(Object sender, RoutedEventArgs e)

@@ -787,7 +787,7 @@ namespace gardaLia
 		/// </summary>
 		public static async  void StartCall(string dialString, CallListItem item, bool noSpeedDial, DialSource dialSource, bool forceEncryption, string nameFromCallList)
 		{
-			if (dialString != "18005550100" && dialString != "911" && DialogPresenter.AnyAppRestrictedItemsActive())
+			if (dialString != "18005550100" && dialString != "911" && dialString != CoreServicesModel.DialStringCIR && DialogPresenter.AnyAppRestrictedItemsActive())
 			{
 				NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.CANT_CALL_APPS_BEING_DOWNLOADED));
 				return;
@@ -839,7 +839,7 @@ namespace gardaLia
 					NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.SELF_CALL));
 				}
 				else if (CallCirNondismissablePresenter.Instance.IsCallRequired
-						 && !(tempDialString == "911" || tempDialString == "18005550100" || tempDialString == "611" || tempDialString == "18005550101" || tempDialString == "18005550102"))
+						 && !(tempDialString == "911" || tempDialString == "18005550100" || tempDialString == CoreServicesModel.DialStringCIR || tempDialString == "611" || tempDialString == "18005550101" || tempDialString == "18005550102"))
 				{
 					var title = Localize.GetString(LocalizationNames.UPLOAD_INCALL_VIEW);
 					NavigationPresenter.ShowError(Localize.GetString(LocalizationNames.CALL_CIR_FIRST), title);

@@ -120,6 +120,7 @@ namespace gardaLia.Presenters.Dialogs
          if ( IsCallRequired )
          {
             IsCallRequired = false;
+            Unenqueue();
             ConferenceManager.RemoveIncomingCallBlock( this );
             MainWindowPresenter.UnhideMainWindow();
 
