@@ -45,7 +45,8 @@ namespace gardaLia.Presenters.Dialogs
         {
             UpdatePresenter.Instance, AgreementDialogPresenter.Instance, UserRegistrationPresenter.Instance,
             CallCirNondismissablePresenter.Instance, CallCirDismissablePresenter.Instance, DeviceLocationPresenter.Instance,
-            SubmitAddressPresenter.Instance, VerifyChangedAddressPresenter.Instance, ShareTextPromoPresenter.Instance
+            SubmitAddressPresenter.Instance, VerifyChangedAddressPresenter.Instance, ShareTextPromoPresenter.Instance,
+            PsmgPromoPresenter.Instance, ContactPhotosPromoPresenter.Instance
         };
 
         #region Static: all presenters
