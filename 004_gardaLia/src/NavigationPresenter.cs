@@ -461,7 +461,7 @@ namespace gardaLia
 			}
 
 			// Showing the group-created notice closes any other MyPhone window and drops any
-			// pending invite first. It then marks the automatic re-login that
+			// pending invite first. It then marks and starts the automatic re-login that
 			// ReceivedAllUserSettings completes.
 			_unprocessedMyPhoneGroupCreatedByCIRNotification = false;
 
@@ -482,6 +482,7 @@ namespace gardaLia
 			_myPhoneGroupCreatedByCIRWindow = null;
 
 			_myPhoneAutomaticLoginGroupCreatedByCIR = true;
+			CoreService.Login(CoreService.AccountInfo.LocalNumber, CoreService.Pin);
 			CheckPendingMyPhoneNotifications();
 		}
 

@@ -145,6 +145,7 @@ namespace StandIn
             Signals?.RaiseString(Signals.ClientAuthenticate, status.ToString());
             if (a != null) Notify(CCIAppNotifyEnum.RingGroupModeChanged, 0, 0);
             if (a != null) Messages.ListChanged("");
+            if (a != null) Core.SignedIn(a);
         }
 
         /// <summary>
@@ -205,13 +206,15 @@ namespace StandIn
             Strings.Write(info + 72, a.Number);
             Strings.Write(info + 152, a.Number);
             Strings.Write(info + 296, a.Email);
-            RingGroupInfo group = a.RingGroup.FirstOrDefault(g => g.IsTheCreator);
+            RingGroupInfo group = Core.RingGroupRecord(a);
             if (group != null) { Strings.Write(info + 584, group.LocalNumber); Strings.Write(info + 640, group.TollFreeNumber); Strings.Write(info + 664, group.Description); }
+            Strings.Write(info + 392, Core.MustCallCIR(a));
             WriteSignInFields(a, info);
             Images.Photo photo = Images.Find(a.Number);
             if (photo != null) { Strings.Write(info + 688, photo.Id); Strings.Write(info + 712, photo.Date.ToString("o")); }
             IstiUser* user = Handles.New<IstiUser>((IntPtr)info);
             Signals.RaisePointer(Signals.UserAccountInfo, user);
+            Strings.Release(info + 392);
             Handles.Free(user->_h);
             foreach (int offset in new[] { 0, 48, 72, 152, 296, 368, 584, 640, 664 }) Strings.Release(info + offset);
             ReleaseSignInFields(info);
