@@ -271,6 +271,7 @@ namespace gardaLia.Tests
         public void SignMailPausePointSentIsWhereTheNextViewingResumes()
         {
             SignIn(Alex, AlexPin);
+            Wait(h => EventQueue.Instance.PostEvent(h, new object[0]), h => { }, () => { }); // the sign-in's own list change is done
             string id = Await<string>(h => CoreService.VideoMessagesChanged += h, h => CoreService.VideoMessagesChanged -= h, () => Messages.Deliver(Alex, 12, Host.Accounts[Blair]));
             Channel inbox = MessageService.GetChannelByIndex(0);
             Func<MessageListItem> get = () => Enumerable.Range(0, MessageService.GetMessageCount(inbox.ItemId))

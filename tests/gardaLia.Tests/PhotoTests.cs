@@ -24,6 +24,8 @@ namespace gardaLia.Tests
         public void ProfilePhotoUploadedByOneAccountIsWhatItsNumberShowsInAnother()
         {
             EngineTests.StartEngine();
+            // The manager's ring-group handler (async void) reaches WPF, absent here: later tests' groups would end the run.
+            CoreService.RingGroupMembersChanged -= (RingGroupMembersChangedEvent)Delegate.CreateDelegate(typeof(RingGroupMembersChangedEvent), ContactPhotoManager.Instance, "CoreService_RingGroupMembersChanged");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             PropertyManager.SetPropertyValue("ImageServerPort", ((IPEndPoint)probe.LocalEndpoint).Port);

@@ -95,6 +95,7 @@ namespace gardaLia.Tests
         public void DeliveredSignMailsAddressNamesAFile()
         {
             EngineTests.SignIn("18015550101", "1234");
+            EngineTests.Wait(h => EventQueue.Instance.PostEvent(h, new object[0]), h => { }, () => { }); // the sign-in's own list change is done
             string id = EngineTests.Await<string>(h => CoreService.VideoMessagesChanged += h, h => CoreService.VideoMessagesChanged -= h,
                 () => Messages.Deliver("18015550101", 8, Host.Accounts["18015550102"]));
             Channel inbox = MessageService.GetChannelByIndex(0);
