@@ -96,7 +96,13 @@ namespace StandIn
             return Respond(CoreResponseEnum.ImageUploadURLGet, a == null ? new[] { "", "", "" } : new[] { id, Images.Address(a.Number, id), "" });
         }
 
-        public static uint ImageDelete() { return Respond(CoreResponseEnum.ImageDeleteResult, A != null); }
+        /// <summary>The signed-in account's photo is taken off the image server.</summary>
+        public static uint ImageDelete()
+        {
+            Account a = A;
+            if (a != null) Images.Delete(a.Number);
+            return Respond(CoreResponseEnum.ImageDeleteResult, a != null);
+        }
 
         public static void Log(string text) { lock (RemoteLog) RemoteLog.Add(text); }
 

@@ -1,7 +1,8 @@
 // Stand-in for the provider's image server, where profile and contact photos are kept: a small HTTP
 // endpoint on 127.0.0.1, its port from the "ImageServerPort" property (8088 when unset). A photo posted
 // as multipart form data to an upload address (Core.ImageUploadUrl) becomes the account's photo, kept as
-// images/<number>/<image id>.jpg under the data folder; a GET of the same address serves it.
+// images/<number>/<image id>.jpg under the data folder; a GET of the same address serves it. A removal
+// (Core.ImageDelete) deletes it.
 using System;
 using System.IO;
 using System.Linq;
@@ -58,6 +59,13 @@ namespace StandIn
             if (file == null) return null;
             string number = Path.GetFileName(Path.GetDirectoryName(file)), id = Path.GetFileNameWithoutExtension(file);
             return new Photo { Id = id, Number = number, Date = File.GetLastWriteTimeUtc(file), Address = Address(number, id) };
+        }
+
+        /// <summary>An account's photo is removed; its number and image id then find none.</summary>
+        public static void Delete(string number)
+        {
+            string folder = Path.Combine(Folder, Host.Normal(number));
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
         }
 
         static void Serve(HttpListener l)
