@@ -247,7 +247,7 @@ namespace gardaLia.Tests
         }
 
         [Fact]
-        public void SignMailCallRecordsAfterTheGreetingAndIsSentOnHangUp()
+        public void SignMailCallRecordsAfterTheGreetingAndIsSentOnHangUpUnlessTheMailboxIsFull()
         {
             SignIn(Blair, BlairPin);
             int count = MessageService.GetSignMailCount();
@@ -265,6 +265,21 @@ namespace gardaLia.Tests
             SignIn(Blair, BlairPin);
             Assert.Equal(count + 1, MessageService.GetSignMailCount());
             Assert.Equal(Alex, MessageService.GetMessageListItemByIndex(MessageService.GetChannelByIndex(0).ItemId, 0).DialString);
+
+            // Gray's mailbox is full: it answers the direct SignMail (CallServicesModel makes the call
+            // active on Conferencing), then says it is full while that call is the direct SignMail; nothing is recorded.
+            var seen = new System.Collections.Generic.List<string>();
+            Call active = null;
+            Action<Call> answered = c => { active = c; seen.Add("Conferencing"); };
+            Action full = () => seen.Add("MailboxFull " + active?.IsDirectSignMail);
+            Action<VideoSettings> record = v => seen.Add("Record");
+            Call.CallConnecting += answered; ConferenceManager.RemoteMailBoxFull += full; ConferenceManager.StartVideoRecord += record;
+            Call gray = Await<Call>(h => Call.CallDisconnected += h, h => Call.CallDisconnected -= h,
+                () => MessageViewer.SendSignMail("18015550122", "Gray", DialSource.SignMail));
+            Call.CallConnecting -= answered; ConferenceManager.RemoteMailBoxFull -= full; ConferenceManager.StartVideoRecord -= record;
+            Assert.Equal(new[] { "Conferencing", "MailboxFull True" }, seen);
+            Assert.Same(active, gray);
+            Assert.False(gray.IsSignMailInitiated);
         }
 
         [Fact]

@@ -70,6 +70,25 @@ namespace gardaLia.Tests
             Assert.Equal("100 Main St", CoreService.EmergencyAddressCurrent.Address);
         }
 
+        /// <summary>
+        /// The servers changed Devon's address: the sign-in gives the Developer mode, the one mode in
+        /// which VerifyChangedAddressPresenter (WPF) shows the verification, with the changed-address status.
+        /// </summary>
+        [Fact]
+        public void AddressAccountSignsInInDeveloperModeWithItsChangedAddressStatus()
+        {
+            EngineTests.StartEngine();
+            ConferenceManager.Logout();
+            var status = EngineTests.Await<EmergencyAddressProvisionStatus>(
+                h => CoreService.EmergencyAddressProvisionStatusReceived += new ProvisionStatusEvent(h),
+                h => CoreService.EmergencyAddressProvisionStatusReceived -= new ProvisionStatusEvent(h),
+                () => CoreService.Login("18015550192", "2580"));
+
+            Assert.Equal(EmergencyAddressProvisionStatus.ChangedAddressNotValidated, status);
+            Assert.Equal(InterfaceMode.Developer, EnabledUserSettingsVM.Instance.UserInterfaceMode);
+            ConferenceManager.Logout();
+        }
+
         [Fact]
         public void EmergencyAddressFieldsAreRefusedByTheirRules()
         {

@@ -134,7 +134,7 @@ namespace StandIn
             ToSignMail(callee);
         }
 
-        /// <summary>The callee's mailbox takes the call: full, or LeaveMessage, the greeting, then RecordMessage.</summary>
+        /// <summary>The callee's mailbox takes the call: full (a direct SignMail is first answered by it), or LeaveMessage, the greeting, then RecordMessage.</summary>
         void ToSignMail(Account callee)
         {
             if (Ended) return;
@@ -143,6 +143,8 @@ namespace StandIn
             else full = false;
             if (full)
             {
+                // A direct SignMail is answered by the callee's mailbox, which then says it is full.
+                if (DirectSignMail) { Connected = true; Notify(CCIAppNotifyEnum.Conferencing); }
                 Notify(CCIAppNotifyEnum.MailboxFull);
                 End(CallResult.RemoteHangup);
                 return;
