@@ -118,14 +118,14 @@ namespace Common.AppAudioVideo
 				Marshal.WriteByte(result, i, (byte)YUVData[i].Y);
 			}
 
-			var VOffset = (Pels);
-			// V is written at Pels and U a quarter-plane after it, so V comes before U in the
+			var VOffset = (Pels + (Pels / 4));
+			// U is written at Pels and V a quarter-plane after it, so U comes before V in the
 			// buffer.
-			var UOffset = (VOffset + (Pels / 4));
+			var UOffset = (Pels);
 			// Copy the U and V data (averaging the components)
 			for(int i = 0; i < (Pels / 4); i++)
 			{
-				var Avg = FrameData.Average(YUVData, (i % Width), (i / Width), Width, Height);
+				var Avg = FrameData.Average(YUVData, (i % (Width / 2)) * 2, (i / (Width / 2)) * 2, Width, Height);
 				Marshal.WriteByte(result, UOffset + i, (byte)Avg.U);
 				Marshal.WriteByte(result, VOffset + i, (byte)Avg.V);
 			}
