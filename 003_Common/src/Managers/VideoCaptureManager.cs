@@ -150,13 +150,16 @@ namespace Common.Managers
 		public VideoCaptureManager()
 		{
 			AllowVideoCapture = true;
+			var dispatcherReady = new ManualResetEventSlim(false);
 			var captureThread = new System.Threading.Thread(() =>
 			{
 				CaptureDispatcher = Dispatcher.CurrentDispatcher;
+				dispatcherReady.Set();
 				Dispatcher.Run();
 			}) { Name = "VideoCaptureManager" };
 			captureThread.SetApartmentState(System.Threading.ApartmentState.STA);
 			captureThread.Start();
+			dispatcherReady.Wait();
 		}
 
 		/// <summary>
