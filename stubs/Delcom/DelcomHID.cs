@@ -22,6 +22,8 @@ namespace HIDIOWINCS
             public bool IsRHK;
             public byte Port1 = 0xFF;
             public byte FlashMask;
+            /// <summary>A light that opens but fails every command.</summary>
+            public bool RefusesCommands;
             public readonly List<Common.USBLight.HidTxPacketStruct> Received = new List<Common.USBLight.HidTxPacketStruct>();
 
             public byte Lit => (byte)(~Port1 & 0x07);
@@ -53,10 +55,10 @@ namespace HIDIOWINCS
             isRhk = _open.IsRHK;
         }
 
-        /// <summary>0 on success; fails when closed or when the device was unplugged.</summary>
+        /// <summary>0 on success; fails when closed, when the device was unplugged or when it refuses commands.</summary>
         public uint SendCommand(HidTxPacketStruct packet)
         {
-            if (_open == null || _open != Plugged)
+            if (_open == null || _open != Plugged || _open.RefusesCommands)
                 return 1u;
             Common.USBLight.HidTxPacketStruct p = Unsafe.As<HidTxPacketStruct, Common.USBLight.HidTxPacketStruct>(ref packet);
             _open.Received.Add(p);

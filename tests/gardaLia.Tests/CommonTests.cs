@@ -84,6 +84,14 @@ namespace gardaLia.Tests
                 DelcomHID.Plugged = light;
                 Assert.True(USBLightControl.SetMessageLED(true));
                 Assert.Equal((byte)LightColor.Red, light.Lit);
+
+                // Re-opened while it refuses every command, with the message light remembered on:
+                // opening fails once instead of restoring that light over and over.
+                USBLightControl.Teardown();
+                light.RefusesCommands = true;
+                Assert.False(USBLightControl.Initialize());
+                light.RefusesCommands = false;
+                Assert.True(USBLightControl.Initialize());
             }
             finally
             {

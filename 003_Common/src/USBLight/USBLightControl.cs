@@ -17,6 +17,7 @@ namespace Common.USBLight
 
         private static DelcomHID Delcom = new DelcomHID();
 
+        [ThreadStatic]
         private static DelcomHID.HidTxPacketStruct TxCmd;
 
         private static bool gzInitialized;
@@ -140,12 +141,12 @@ namespace Common.USBLight
                     // states remembered from before a re-open.
                     TurnAllLightsOff();
 
-                    if (gzMessageLedIsOn)
+                    if (gzInitialized && gzMessageLedIsOn)
                     {
                         SetMessageLED(true);
                     }
 
-                    if (gzFlasherOn)
+                    if (gzInitialized && gzFlasherOn)
                     {
                         SetFlasher(true);
                     }
