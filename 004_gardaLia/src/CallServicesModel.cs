@@ -822,9 +822,12 @@ namespace gardaLia
 				// Determine if the call is to a MyPhone Endpoint Description
 				if (CoreServicesModel.IsMyPhoneEnabled && CoreServicesModel.IsOneOfMyNumbers(dialString))
 				{
-					// Here item may still be null if no contact matched, and then this line
-					// throws.
-					item.Name = CoreServicesModel.UserAccountInfo.RingGroupName;
+					// Here item may still be null if no contact matched, and then the name
+					// is not set.
+					if (item != null)
+					{
+						item.Name = CoreServicesModel.UserAccountInfo.RingGroupName;
+					}
 					myphoneEndpointDeallOnCalled = CoreServicesModel.LookupMyPhonePrivateNumberByDescription(dialString, ref tempDialString);
 				}
 
