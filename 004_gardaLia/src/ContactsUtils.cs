@@ -83,6 +83,10 @@ namespace gardaLia
 
         public static ImageSource ImageSourceFromResourceKey(string imageKey)
         {
+            if (imageKey == null)
+            {
+                return LoadImageFromKey(imageKey);
+            }
             if(!_cachedImages.ContainsKey(imageKey))
             {
                 _cachedImages[imageKey] = LoadImageFromKey(imageKey);
