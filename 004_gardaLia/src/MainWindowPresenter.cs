@@ -112,8 +112,8 @@ namespace gardaLia
             if (DialogPresenter.AnyAppRestrictedItemsDisplaying())
                 return CoreService.LoggedIn;
 
-            // The window is reused across calls and rebuilt only after Close has cleared it.
-            if (MainWindow == null)
+            // The window is reused across calls and rebuilt once it has been cleared or closed.
+            if (MainWindow == null || MainWindow.IsClosed)
                 InitializeMainWindow(userID);
 
             // The value is read once so the view model and the conference manager cannot disagree.
