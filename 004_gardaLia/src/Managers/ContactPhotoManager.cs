@@ -111,6 +111,8 @@ namespace gardaLia.Managers
 
 		private HashSet<string> ThreadSafePhone = new HashSet<string>();
 
+		private object PhoneLock = new object();
+
 		private DateTime LastPhoneUpdate = DateTime.MinValue;
 
 		internal static ContactPhotoManager Instance
@@ -489,7 +491,7 @@ namespace gardaLia.Managers
 						}
 						// Downloads only when the image ID changed or the server date is newer
 						// than the cached one.
-						if (CurrentPhoto == null || !CurrentPhoto.ImageID.Equals(imageID) || CurrentPhoto.Date < result4)
+						if (CurrentPhoto == null || CurrentPhoto.ImageID != imageID || CurrentPhoto.Date < result4)
 						{
 							GetPhoto(Info, imageID, result4, uri);
 						}
@@ -600,9 +602,12 @@ namespace gardaLia.Managers
 		/// </summary>
 		private List<string> PhoneRequests()
 		{
-			List<string> result = new List<string>(ThreadSafePhone);
-			ThreadSafePhone = new HashSet<string>();
-			return result;
+			lock (PhoneLock)
+			{
+				List<string> result = new List<string>(ThreadSafePhone);
+				ThreadSafePhone = new HashSet<string>();
+				return result;
+			}
 		}
 
 		private void PhoneRequestThread()
@@ -639,7 +644,10 @@ namespace gardaLia.Managers
 			LastPhoneUpdate = DateTime.Now;
 			if (ConferenceManager.PhoneNumberReformat(PhoneNumber, out var Result))
 			{
-				ThreadSafePhone.Add(Result);
+				lock (PhoneLock)
+				{
+					ThreadSafePhone.Add(Result);
+				}
 				return true;
 			}
 			return false;
@@ -902,7 +910,7 @@ namespace gardaLia.Managers
 		{
 			foreach (PhotoVM current in ContactPhotoLookup.Values)
 			{
-				if (current.ImageID.Equals(ProfilePhotoID.ToString()))
+				if (ProfilePhotoID.ToString().Equals(current.ImageID))
 				{
 					current.Photo = userPhoto.Photo;
 				}
