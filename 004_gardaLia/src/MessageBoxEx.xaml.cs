@@ -14,6 +14,8 @@ namespace gardaLia
     {
         public static MessageBoxEx _newMessageBox;
 
+        private MessageBoxResult _result = MessageBoxResult.Cancel;
+
         public MessageBoxEx()
         {
             InitializeComponent();
@@ -168,44 +170,45 @@ namespace gardaLia
 
             // Closing on cancellation leaves the result at Cancel. The DialogResult check skips a
             // box that has already been closed with a result.
+            var box = _newMessageBox;
             if (cancellationToken != null)
             {
                 cancellationToken.Value.Register(() =>
                 {
-                    _newMessageBox.Dispatcher.InvokeAsync(() =>
+                    box.Dispatcher.InvokeAsync(() =>
                     {
-                        if (!_newMessageBox.DialogResult.HasValue)
+                        if (!box.DialogResult.HasValue)
                         {
-                            _newMessageBox.Close();
+                            box.Close();
                         }
                     });
                 });
             }
-            _newMessageBox.ShowDialog();
+            box.ShowDialog();
 		    // Read after ShowDialog returns, so it reflects the box just closed and is overwritten
 		    // by every later box, including ones without the checkbox.
-		    DontShowAgainCheckboxChecked = _newMessageBox._checkBoxDontShowAgain.IsChecked.GetValueOrDefault();
+		    DontShowAgainCheckboxChecked = box._checkBoxDontShowAgain.IsChecked.GetValueOrDefault();
             
-			// Shared static result: the constructor resets it to Cancel, so the title-bar close or
-			// a token close reports Cancel.
-			return MessageBoxResult;
+			// Per-box result: it starts at Cancel, so the title-bar close or a token close
+			// reports Cancel.
+			return box._result;
         }
         
         private void _buttonYes_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult = MessageBoxResult.Yes;
+            MessageBoxResult = _result = MessageBoxResult.Yes;
             this.Close();
         }
 
         private void _buttonOk_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult = MessageBoxResult.OK;
+            MessageBoxResult = _result = MessageBoxResult.OK;
             this.Close();
         }
         
         private void _buttonClose_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult = MessageBoxResult.Cancel;
+            MessageBoxResult = _result = MessageBoxResult.Cancel;
             this.Close();
         }
     }
