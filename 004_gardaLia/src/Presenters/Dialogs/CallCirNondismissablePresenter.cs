@@ -98,6 +98,7 @@ namespace gardaLia.Presenters.Dialogs
 
          if ( View != null )
          {
+            ConferenceManager.RemoveIncomingCallBlock( this );
             ( (CallCIRNonDismissibleDialog)View ).okToClose = true;
             OnCloseRequested();
          }
