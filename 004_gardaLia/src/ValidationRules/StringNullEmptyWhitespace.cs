@@ -9,9 +9,8 @@ namespace gardaLia.ValidationRules
     {
         public override System.Windows.Controls.ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            // A null value throws here before validation runs; blank or whitespace-only text
-            // fails.
-            return new ValidationResult(!String.IsNullOrWhiteSpace(value.ToString()), "You must enter a greeting.");
+            // A null value, blank or whitespace-only text fails.
+            return new ValidationResult(!String.IsNullOrWhiteSpace(value?.ToString()), "You must enter a greeting.");
         }
     }
 }
