@@ -39,6 +39,7 @@ namespace gardaLia.ViewModels.MainWindow
         bool hasNagShown = false;
         private YelpClient yelpClient;
         bool _hasYelpResults = false;
+        bool isYelpSearchCurrent = false;
         #endregion
 
         #region Properties
@@ -135,6 +136,7 @@ namespace gardaLia.ViewModels.MainWindow
             }
 
             HasYelpResults = false;
+            isYelpSearchCurrent = false;
             // Upper-casing once here lets every later Contains check compare case-insensitively
             // against upper-cased search strings.
             searchString = searchString.ToUpper();
@@ -288,6 +290,7 @@ namespace gardaLia.ViewModels.MainWindow
                                 if (PropertyManager.IsInternetSearchAllowed.Value)
                                 {
                                     StartGeoCoordinateWatcher();
+                                    isYelpSearchCurrent = true;
                                     yelpClient.Search(searchString, PropertyManager.InternetSearchZipCode.Value);
                                 }
                             }));
@@ -301,6 +304,7 @@ namespace gardaLia.ViewModels.MainWindow
                     // through yelpClient_SearchResponseReceived.
                     if (PropertyManager.IsInternetSearchAllowed.Value)
                     {
+                        isYelpSearchCurrent = true;
                         yelpClient.Search(searchString, PropertyManager.InternetSearchZipCode.Value);
                     }
                 }
@@ -377,6 +381,10 @@ namespace gardaLia.ViewModels.MainWindow
         /// </summary>
         private void UpdateYelpResults(SearchResponse searchResponse)
         {
+            if (!isYelpSearchCurrent)
+            {
+                return;
+            }
             //loads current list of local results to clear out any old yelp results
             LoadFastSearchResults();
             // Rebuilding from local results first means only the latest response's businesses are
