@@ -129,12 +129,12 @@ namespace gardaLia.ViewModels.Phonebook
 
                 // remove them all at once so the UI only catches one change event
                 BackingCallList.RemoveRange(removeList);
-            }
 
-            // then remove them from the call map
-            foreach (CallListItemVM call in removeList)
-            {
-                CallMap.Remove(call.ItemId);
+                // then remove them from the call map
+                foreach (CallListItemVM call in removeList)
+                {
+                    CallMap.Remove(call.ItemId);
+                }
             }
         }
 
@@ -223,20 +223,19 @@ namespace gardaLia.ViewModels.Phonebook
             {
                 // If the item already exists, it is left untouched and false is returned.
                 // Duplicate ItemIds are never added twice.
-                if (CallMap.ContainsKey(Item.ItemId))
-                    return false;
-                else
+                lock (BackingCallList)
                 {
-                    CallHistoryItemVM callHistory = new CallHistoryItemVM();
-                    callHistory.Update(Item);
-                    // CallMap is updated outside the lock. Only BackingCallList access is
-                    // serialized.
-                    CallMap.Add(Item.ItemId, callHistory);
-                    lock (BackingCallList)
+                    if (CallMap.ContainsKey(Item.ItemId))
+                        return false;
+                    else
                     {
+                        CallHistoryItemVM callHistory = new CallHistoryItemVM();
+                        callHistory.Update(Item);
+                        // CallMap and BackingCallList are updated under the same lock.
+                        CallMap.Add(Item.ItemId, callHistory);
                         BackingCallList.Add(callHistory);
+                        return true;
                     }
-                    return true;
                 }
             }
 
@@ -250,20 +249,20 @@ namespace gardaLia.ViewModels.Phonebook
         private void AddCallListItems(List<CallListItem> items)
         {
             List<CallListItemVM> newItemList = new List<CallListItemVM>();
-            foreach (CallListItem item in items)
-            {
-                // Duplicates inside the incoming list are also dropped, because each ItemId goes
-                // into CallMap as soon as it is first seen.
-                if (CallMap.ContainsKey(item.ItemId) == false)
-                {
-                    CallHistoryItemVM callHistory = new CallHistoryItemVM();
-                    callHistory.Update(item);
-                    newItemList.Add(callHistory);
-                    CallMap.Add(item.ItemId, callHistory);
-                }
-            }
             lock (BackingCallList)
             {
+                foreach (CallListItem item in items)
+                {
+                    // Duplicates inside the incoming list are also dropped, because each ItemId goes
+                    // into CallMap as soon as it is first seen.
+                    if (CallMap.ContainsKey(item.ItemId) == false)
+                    {
+                        CallHistoryItemVM callHistory = new CallHistoryItemVM();
+                        callHistory.Update(item);
+                        newItemList.Add(callHistory);
+                        CallMap.Add(item.ItemId, callHistory);
+                    }
+                }
                 // The new items are added in one AddRange so the UI gets one change notification
                 // instead of one per item.
                 BackingCallList.AddRange(newItemList);
@@ -317,12 +316,15 @@ namespace gardaLia.ViewModels.Phonebook
         /// <returns></returns>
         public bool RemoveCallListItem(long ItemID)
         {
-            if (CallMap.ContainsKey(ItemID))
+            lock (BackingCallList)
             {
-                CallListItemVM callHistory = CallMap[ItemID];
-                BackingCallList.Remove(callHistory);
-                CallMap.Remove(ItemID);
-                return true;
+                if (CallMap.ContainsKey(ItemID))
+                {
+                    CallListItemVM callHistory = CallMap[ItemID];
+                    BackingCallList.Remove(callHistory);
+                    CallMap.Remove(ItemID);
+                    return true;
+                }
             }
 
             return false;
@@ -337,7 +339,13 @@ namespace gardaLia.ViewModels.Phonebook
                 new char[] { '|' },
                 StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (CallListItemVM item in BackingCallList.OfType<CallListItemVM>())
+            List<CallListItemVM> snapshot;
+            lock (BackingCallList)
+            {
+                snapshot = BackingCallList.OfType<CallListItemVM>().ToList();
+            }
+
+            foreach (CallListItemVM item in snapshot)
             {
                 foreach (string part in parts)
                 {
@@ -393,9 +401,9 @@ namespace gardaLia.ViewModels.Phonebook
             // Nothing is cleared when there is no running WPF Application.
             if (Application.Current != null)
             {
-                CallMap.Clear();
                 lock (BackingCallList)
                 {
+                    CallMap.Clear();
                     BackingCallList.Clear();
                 }
             }
