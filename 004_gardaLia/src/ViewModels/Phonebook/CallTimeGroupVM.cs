@@ -5,8 +5,8 @@ using System;
 namespace gardaLia.ViewModels.Phonebook
 {
     /// <summary>
-    /// Day heading row in a date-grouped call list. CallTime is today plus the day offset, so the
-    /// heading sorts among calls by time.
+    /// Day heading row in a date-grouped call list. CallTime is the last moment of the day that
+    /// lies the given number of days before today, so the heading sorts among calls by time.
     /// </summary>
     public class CallTimeGroupVM : NonselectableItemVM, ICallTime
     {
@@ -19,10 +19,10 @@ namespace gardaLia.ViewModels.Phonebook
 
         public string DisplayName { get; set; }
         /// <summary>
-        /// Recomputed from the current clock on every read; with an offset of -1 it is this moment
-        /// yesterday, so the heading falls just after yesterday's calls in a newest-first sort.
+        /// Recomputed from the current date on every read; with a difference of 1 it is the end of
+        /// yesterday, so the heading falls just before yesterday's calls in a newest-first sort.
         /// </summary>
-        public DateTime CallTime { get { return DateTime.Now.AddDays(DayDifference); } }
+        public DateTime CallTime { get { return DateTime.Today.AddDays(1 - DayDifference).AddTicks(-1); } }
 
         public override string ToString()
         {
