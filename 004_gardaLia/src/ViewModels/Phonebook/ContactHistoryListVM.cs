@@ -68,9 +68,9 @@ namespace gardaLia.ViewModels.Phonebook
                         }
                     }
 
-                    // The display-all entry is added only when fewer than MaxCount calls matched,
-                    // that is, when the list ended before reaching the limit.
-                    if (i < MaxCount)
+                    // The display-all entry is added only when more calls matched than were listed,
+                    // that is, when the list stopped at the limit.
+                    if (callList.Count((CallListItemVM VM) => LocalFilter.CallListFilter(VM)) > i)
                     {
                         string showMore = "-- " + Localize.GetString(LocalizationNames.DisplayAllHistory);
                         yield return new StringVM(showMore, "", "");
