@@ -239,19 +239,22 @@ namespace gardaLia.ViewModels.Phonebook
                         // One enumerator is shared by the worker action and the removal handler,
                         // and both read Current, so only one delete may be in flight at a time.
                         var iterator = DefaultList.GetEnumerator();
+                        Action<string> RemoveEvent = null;
 
                         Action TaskAction = new Action(() =>
                         {
                             var Contact = iterator.Current;
                             // Only positive ids are sent to the core; an id of zero is skipped
-                            // without a removal event, and the chain then stops there.
+                            // and counted here as removed, so the chain moves on.
                             if (Contact.ItemId > 0)
                             {
                                 CoreServicesModel.DeleteCallListItem(Contact.Model);
                             }
+                            else
+                            {
+                                RemoveEvent(Contact.ItemId.ToString());
+                            }
                         });
-
-                        Action<string> RemoveEvent = null;
 
                         // Events for other ids, or ids that are not numbers, are ignored, so
                         // progress moves only when the current contact's removal is confirmed.
