@@ -239,10 +239,10 @@ namespace gardaLia.ViewModels.Phonebook
                         {
                             foreach (LdapSearchResult searchResult in searcher.Results)
                             {
-                                // lastItem only advances on entries whose path is not already
-                                // cached. If a whole page is already cached, lastItem stays null
-                                // and paging stops with NoMoreResults.
-                                if (!cache.Contains(searchResult.Path)) // only get new contacts
+                                // lastItem only advances on entries whose common name is not
+                                // already in this list. If a whole page is already listed, lastItem
+                                // stays null and paging stops with NoMoreResults.
+                                if (!ldapItemLookup.ContainsKey(searchResult.GetString(COMMON_NAME))) // only get new contacts
                                     lastItem = searchResult;
 
                                 LdapItem ldapItem = CreateLdapItem(searchResult);
@@ -445,14 +445,21 @@ namespace gardaLia.ViewModels.Phonebook
                     // Get the information about a single entry using a path.
                     LdapProtocolsSearcher singleSearcher;    
               
-                        // This single-entry searcher gets no username or password. The "requires
-                        // authentication" value goes where the paging searcher's anonymous
-                        // constructor takes it.
+                        // This single-entry searcher is built the same way as the paging searcher
+                        // in Setup.
+                        if (PropertyManager.LDAPUseWindowsIdentity.Value || (!PropertyManager.LDAPServerRequiresAuthentication.Value))
                         singleSearcher = new LdapProtocolsSearcher(
                             PropertyManager.LDAPServer.Value,                      
                             PropertyManager.LDAPServerRequiresAuthentication.Value,                       
                             PropertyManager.LDAPServerPort.Value
                         );
+                        else
+                        singleSearcher = new LdapProtocolsSearcher(
+                            PropertyManager.LDAPServer.Value,
+                            PropertyManager.LDAPServerUseSSL.Value,
+                            PropertyManager.LDAPUserName.Value,
+                            PropertyManager.LDAPPassword.Value,
+                            PropertyManager.LDAPServerPort.Value);
                     AddProperties(singleSearcher);
                     using (singleSearcher.Search(distinguishedName, null, LdapSearchScope.Base))
                     {
@@ -510,8 +517,7 @@ namespace gardaLia.ViewModels.Phonebook
             // With no prior page, the number-field clauses are OR-ed and the fourth slot is empty,
             // e.g. "(|(homePhone=*)(telephoneNumber=*)(mobile=*))". After a page, the OR is AND-ed
             // with "(givenName>=last)", so the next query resumes at the last new entry's first
-            // name. The boundary entry comes back again and is matched by cache key and common
-            // name.
+            // name. The boundary entry comes back again and is matched by common name.
             return String.Format(lastResult == null ? "(|{0}{1}{2}){3}" : "(&(|{0}{1}{2}){3})",
                 String.IsNullOrWhiteSpace(homeNumberField) ? string.Empty : String.Format("({0}=*)", homeNumberField),
                 String.IsNullOrWhiteSpace(workNumberField) ? string.Empty : String.Format("({0}=*)", workNumberField),
