@@ -187,7 +187,11 @@ namespace gardaLia.ViewModels.Phonebook
         /// </summary>
         private async void UpdatePhoto()
         {
-            Photo = await ContactPhotoManager.Instance.GetPhoto(model);
+            PhotoVM modelPhoto = await ContactPhotoManager.Instance.GetPhoto(model);
+            if (!IsProfileContact || Photo == null)
+            {
+                Photo = modelPhoto;
+            }
         }
 
         protected override void SetContactRep()
