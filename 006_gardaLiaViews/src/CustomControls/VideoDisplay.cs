@@ -75,8 +75,8 @@ namespace gardaLia.Views.CustomControls
 
         private void VideoDisplay_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Uses Width and Height, not the rendered size; when either is unset this gives NaN.
-            AspectRatio = Width / Height;
+            // Uses the rendered size, so it holds whether or not Width and Height are set.
+            AspectRatio = ActualWidth / ActualHeight;
         }
 
         #region Properties
