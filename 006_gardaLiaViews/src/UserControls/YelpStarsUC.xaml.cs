@@ -91,10 +91,11 @@ namespace gardaLia.Views.UserControls
             //Round rating down to nearest half integer 
             int StarsInHalves = (int)(thisStars.Rating * 2);
             // Row index is half-stars minus one, clamped at zero. Large 3.5 gives 7*19+0-19 = 114.
-            // Small 4.5 gives 9*14+190-14 = 302. A rating of 0 gives -19, which clamps to 0. The
-            // cast truncates, so 3.7 counts as 7 halves.
+            // Small 4.5 gives 9*14+190-14 = 302. A rating below one half star gives the row above
+            // the first, which clamps to the size's first row (0 or 190). The cast truncates, so
+            // 3.7 counts as 7 halves.
             thisStars.VerticalPosition = Math.Max((StarsInHalves * thisStars.VerticalScaler) + thisStars.VerticalOffset
-                                                           - thisStars.VerticalScaler, 0);
+                                                           - thisStars.VerticalScaler, thisStars.VerticalOffset);
             // Uses the Width and Height just set above, so the viewbox always matches the chosen
             // size.
             thisStars._imageBrush.Viewbox = new Rect(0, thisStars.VerticalPosition, thisStars.Width, thisStars.Height);
