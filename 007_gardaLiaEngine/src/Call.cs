@@ -155,7 +155,12 @@ namespace gardaLia.Engine
         /// </summary>
         internal static void OnLocalRingCountChanged(int localRingCount)
         {
-            foreach (Call call in _callMap.Values)
+            List<Call> calls;
+            using (new ScopeLock(_callMap))
+            {
+                calls = new List<Call>(_callMap.Values);
+            }
+            foreach (Call call in calls)
             {
                 if (call._callState == CallState.Connecting)
                 {
@@ -174,7 +179,12 @@ namespace gardaLia.Engine
         /// </summary>
         internal static void OnRemoteRingCountChanged(int remoteRingCount)
         {
-            foreach (Call call in _callMap.Values)
+            List<Call> calls;
+            using (new ScopeLock(_callMap))
+            {
+                calls = new List<Call>(_callMap.Values);
+            }
+            foreach (Call call in calls)
             {
                 if (call._callState == CallState.Connecting)
                 {
