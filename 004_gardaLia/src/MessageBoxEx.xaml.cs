@@ -28,12 +28,9 @@ namespace gardaLia
 
             MaxHeight = SystemInformation.WorkingArea.Height + 4;
             MaxWidth = SystemInformation.VirtualScreen.Width + 4;
-            // Each new box starts at Cancel, so any close without a button press reports Cancel.
-            MessageBoxResult = MessageBoxResult.Cancel;
         }
 
         public static bool DontShowAgainCheckboxChecked { get; set; }
-        private static MessageBoxResult MessageBoxResult { get; set; }
 
         private static string Yes => Localize.GetString(LocalizationNames.Yes);
         private static string No => Localize.GetString(LocalizationNames.No);
@@ -196,19 +193,19 @@ namespace gardaLia
         
         private void _buttonYes_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult = _result = MessageBoxResult.Yes;
+            _result = MessageBoxResult.Yes;
             this.Close();
         }
 
         private void _buttonOk_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult = _result = MessageBoxResult.OK;
+            _result = MessageBoxResult.OK;
             this.Close();
         }
         
         private void _buttonClose_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult = _result = MessageBoxResult.Cancel;
+            _result = MessageBoxResult.Cancel;
             this.Close();
         }
     }
