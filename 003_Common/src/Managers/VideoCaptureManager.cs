@@ -874,8 +874,7 @@ namespace Common.Managers
 
 		private DispatcherOperation CaptureThreadInvoke(Action action, [CallerMemberName] string message = "")
 		{
-			// Returns null when the dispatcher thread has not yet set CaptureDispatcher, and the
-			// action is then dropped.
+			// The constructor waits until the capture thread has set CaptureDispatcher.
 			return CaptureDispatcher?.InvokeAsync(() =>
 			{
 				Logger.Trace("CaptureDispatcher: " + message, TraceCategory.DispatcherTrace);

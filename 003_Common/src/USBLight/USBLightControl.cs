@@ -5,8 +5,8 @@ using System.Timers;
 namespace Common.USBLight
 {
     /// <summary>
-    /// Static driver for one HID signal light; all state is shared process-wide, and commands reuse
-    /// the single TxCmd buffer.
+    /// Static driver for one HID signal light; all state is shared process-wide, and each thread
+    /// builds its commands in its own TxCmd buffer.
     /// </summary>
     public class USBLightControl
     {
