@@ -115,7 +115,7 @@ namespace gardaLia.Views.CustomControls
             ScalingTextBlock tb = d as ScalingTextBlock;
             if (tb != null)
             {
-                tb.SetCurrentValue(ContainerHeightProperty, (double)e.NewValue);
+                tb.SetCurrentValue(ContainerHeightProperty, e.NewValue);
                 tb.UpdateFontSize();  
             }
         }
@@ -132,7 +132,7 @@ namespace gardaLia.Views.CustomControls
             ScalingTextBlock tb = d as ScalingTextBlock;
             if (tb != null)
             {
-                tb.SetCurrentValue(TextBlock.TextProperty, (string)e.NewValue);
+                tb.SetCurrentValue(TextBlock.TextProperty, e.NewValue);
                 tb.UpdateFontSize();
             }
         }
