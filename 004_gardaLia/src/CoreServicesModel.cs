@@ -234,10 +234,11 @@ namespace gardaLia
                 {
                     if (UserAccountInfo != null)
                     {
-                        // TryParse writes 0 when parsing fails. An unparseable or null quota
-                        // therefore gives 0, not 500; the default applies only when there is no
-                        // account info.
-                        int.TryParse(UserAccountInfo.CLContactQuota, out result);
+                        // Keep the default unless the quota parses.
+                        if (!int.TryParse(UserAccountInfo.CLContactQuota, out result))
+                        {
+                            result = defaultLimit;
+                        }
                     }
                 }
                 catch
@@ -258,9 +259,11 @@ namespace gardaLia
                 {
                     if (UserAccountInfo != null)
                     {
-                        // As with contacts, an unparseable quota yields 0, and 30 applies only
-                        // when there is no account info.
-                        int.TryParse(UserAccountInfo.FavoritesQuota, out result);
+                        // As with contacts, keep the default unless the quota parses.
+                        if (!int.TryParse(UserAccountInfo.FavoritesQuota, out result))
+                        {
+                            result = defaultLimit;
+                        }
                     }
                 }
                 catch

@@ -106,6 +106,16 @@ namespace gardaLia.Tests
         }
 
         [Fact]
+        public void AccountWithoutListQuotasMayAddContactsAndFavoritesUpToTheDefaults()
+        {
+            // New Contact (PhoneBookPanelVM.ShowAddContact) and the editor's favorite check read these two limits.
+            EngineTests.SignIn("18015550102", "5678");
+            Assert.NotNull(CoreServicesModel.UserAccountInfo);
+            Assert.Equal(500, CoreServicesModel.ContactLimit);
+            Assert.Equal(30, CoreServicesModel.FavoriteLimit);
+        }
+
+        [Fact]
         public void StarredNumberIsAFavoriteOnTheReopenedContactAndStaysOneAfterAnEdit()
         {
             EngineTests.SignIn("18015550101", "1234");
