@@ -245,8 +245,8 @@ namespace gardaLia.ViewModels
             }
 
             // Chooses the message from the state of the other address: the "primary" message when
-            // it is also malformed, the "both" message when it is not.
-            if (!IsValidEmailAddressAsPerRFC(otherEmail))
+            // it is well-formed or blank, the "both" message when it is also malformed.
+            if (IsValidEmailAddressAsPerRFC(otherEmail))
             { 
                 return Localize.GetString(LocalizationNames.Error_MUST_ENTER_PRIMARY_EMAIL_ADDRESS); 
             } 
