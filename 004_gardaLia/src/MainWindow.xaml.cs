@@ -270,11 +270,9 @@ namespace gardaLia
                         hangupConfirmed = await HangUpConfirmation.ShowConfirmation(Localize.GetString(LocalizationNames.Call_EndActiveCallConfirm),
                         captionText);
                     }
-
-                    // Checked after the active-call branches, so this answer replaces
-                    // hangupConfirmed. Declining the incoming call governs whether HangupAllCalls
-                    // runs.
-                    if (CallServicesModel.IncomingCall != null)
+                    // Only a lone incoming call is asked about here; with a connected call as well,
+                    // the two-call question above covers it.
+                    else if (CallServicesModel.IncomingCall != null)
                     {
                         string captionText = Localize.GetString(LocalizationNames.Call_DeclineIncomingCall);
                         hangupConfirmed = await HangUpConfirmation.ShowConfirmation(Localize.GetString(LocalizationNames.Call_DeclineIncomingCallConfirm),
