@@ -66,9 +66,9 @@ namespace gardaLia.ViewModels.Phonebook
                         return Localize.GetString(LocalizationNames.PhonebookTabHeaderContact);
 
                     case SelectionListType.Ldap:
-                        // Directory tabs have no fixed localized caption and show this item's own
-                        // display text instead.
-                        return this.DisplayText;
+                        // Directory tabs have no fixed localized caption and show the wrapped
+                        // directory list's display text instead.
+                        return Content.DisplayText;
 
                     case SelectionListType.CallHistory:
                         return Localize.GetString(LocalizationNames.PhonebookTabHeaderHistory);
@@ -98,7 +98,7 @@ namespace gardaLia.ViewModels.Phonebook
                         return Localize.GetString(LocalizationNames.PhonebookTabContact);
 
                     case SelectionListType.Ldap:
-                        return this.DisplayText;
+                        return Content.DisplayText;
 
                     case SelectionListType.CallHistory:
                         return Localize.GetString(LocalizationNames.PhonebookTabHistory);
