@@ -216,7 +216,7 @@ namespace gardaLia
 					string title = Localize.GetString(LocalizationNames.EndCall);
 					string desc = Localize.GetString(LocalizationNames.CloseWindowHangUpGenericNoInterpreter);
 
-					if (await HangUpConfirmation.ShowConfirmation(title, desc))
+					if (await HangUpConfirmation.ShowConfirmation(desc, title))
                     {
                         TelemetryManager.Instance.InCallUsage("Window closed to end call", "");
                         // The held call is hung up before the active one, so that ending the
