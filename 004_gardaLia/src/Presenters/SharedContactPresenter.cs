@@ -32,12 +32,13 @@ namespace gardaLia.Presenters
 
         private void OnShareContactReceive(SharedContact sharedContact)
         {
-            // Assigned before the dispatch, so a quick second contact can replace this one before
-            // the window binds to it.
-            ViewModel = new SharedContactVM(sharedContact);
-
             App.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
+                // Assigned on the UI thread, so a window closed before this runs cannot null it
+                // first.
+                SharedContactVM replaced = ViewModel;
+                ViewModel = new SharedContactVM(sharedContact);
+
                 if (View == null)
                 {
                     View = new SharedContactWindow { DataContext = ViewModel };
@@ -53,6 +54,8 @@ namespace gardaLia.Presenters
                 }
                 else
                 {
+                    replaced.CloseRequested -= View.Close;
+                    replaced.Dispose();
                     View.DataContext = ViewModel;
                     ViewModel.CloseRequested += View.Close;
                 }
