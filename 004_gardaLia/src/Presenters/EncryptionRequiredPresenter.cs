@@ -23,12 +23,13 @@ namespace gardaLia.Presenters
 
         public void ShowEncryptionRequired(string phoneNumber)
         {
-            ViewModel = new EncryptionRequiredVM(phoneNumber);
-
-            // The window is built on the UI thread, because this may be called from a non-UI
-            // thread.
+            // The view model and window are set on the UI thread, because this may be called
+            // from a non-UI thread and a window closed meanwhile clears ViewModel there.
             App.Current.Dispatcher.BeginInvoke((Action)(() =>
             {
+                EncryptionRequiredVM replaced = ViewModel;
+                ViewModel = new EncryptionRequiredVM(phoneNumber);
+
                 if (View == null)
                 {
                     View = new EncryptionRequiredWindow { DataContext = ViewModel };
@@ -46,6 +47,8 @@ namespace gardaLia.Presenters
                 }
                 else
                 {
+                    replaced.CloseRequested -= View.Close;
+                    replaced.Dispose();
                     View.DataContext = ViewModel;
                     ViewModel.CloseRequested += View.Close;
                 }
