@@ -73,6 +73,10 @@ namespace gardaLia
                 // with no sign mail messages it stays at 1970-01-01.
                 MostRecentSignMailTime = new System.DateTime(1970, 1, 1);
                 _channels.Clear();
+                // Counted and gathered across every sign mail type channel.
+                UnviewedSignMailCount = 0;
+                List<MessageListItem> signMailMessages =
+                    new System.Collections.Generic.List<gardaLia.Engine.MessageListItem>();
 
                 for (int channelCount = MessageService.GetChannelCount(), i = 0; i < channelCount; i++)
                 {
@@ -83,11 +87,6 @@ namespace gardaLia
                         channel.ChannelType == ChannelTypeEnum.AdminChannel || channel.ChannelType == ChannelTypeEnum.HuntGroupChannel)
                     {
                         int messageCount = gardaLia.Engine.MessageService.GetMessageCount(channel.ItemId);
-                        // Reset per channel, so when several sign mail type channels exist only
-                        // the last one's unviewed messages are counted.
-                        UnviewedSignMailCount = 0;
-                        List<MessageListItem> signMailMessages =
-                            new System.Collections.Generic.List<gardaLia.Engine.MessageListItem>();
                         for (int j = 0; j < messageCount; j++)
                         {
                             MessageListItem msg = gardaLia.Engine.MessageService.GetMessageListItemByIndex(channel.ItemId, j);
@@ -110,8 +109,7 @@ namespace gardaLia
                             }
                         }
 
-                        // The list is reset once per sign mail type channel, so each matching
-                        // channel replaces the messages loaded from the one before it.
+                        // Reset with the messages of this and every earlier sign mail type channel.
                         gardaLia.Managers.CallListManager.Instance.SignMailMessageList.Reset(signMailMessages);
                     }
                     else
