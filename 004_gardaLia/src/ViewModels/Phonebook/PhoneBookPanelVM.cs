@@ -266,9 +266,9 @@ namespace gardaLia.ViewModels.Phonebook
         async private void ShowAddContact(object param)
         {
             TelemetryManager.Instance.PhonebookUsage("New Contact Clicked");
-            // New contacts are allowed only below CoreServicesModel.ContactLimit; at the limit an
-            // error box is shown.
-            if (contactList.ItemCount < CoreServicesModel.ContactLimit)
+            // New contacts are allowed only while all contacts, whatever the search filter, are
+            // below CoreServicesModel.ContactLimit; at the limit an error box is shown.
+            if (contactList.TotalItemCount < CoreServicesModel.ContactLimit)
             {
                 DetailsPanel = new EditContactDetailsPanelVM(this)
                 {
