@@ -127,6 +127,9 @@ namespace gardaLia.Views.Windows
         private void RestoreDefaultSizes()
 		{
 			OnRestoreDefaultSizes();
+			// Full screen is left first, because leaving it restores windowRect and
+			// savedWindowState; the defaults set below then replace them.
+			IsFullScreen = false;
 			WindowState = defaultWindowState;
 						
 			//Here we apply the window state again because the SettingsWindow erroniously changes the WindowState back...
@@ -159,9 +162,6 @@ namespace gardaLia.Views.Windows
 			// not the current one.
 			Width = DefaultWidth;
 			Height = DefaultHeight;
-			// Turning full screen off restores windowRect and savedWindowState, so those are then
-			// overwritten by the defaults set above only through the property order here.
-			IsFullScreen = false;
 		}
 
 		protected virtual void OnRestoreDefaultSizes()
